@@ -1,0 +1,9 @@
+using MileRex.ViewModels.ModelInteraction;
+
+namespace MileRex.UI.Views.RenewSettings;
+
+public partial class RenewSettingsLocalView {
+    public RenewSettingsLocalView() {
+        InitializeComponent();
+    }
+}

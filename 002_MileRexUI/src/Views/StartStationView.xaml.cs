@@ -1,0 +1,10 @@
+using MileRex.ViewModels;
+using MileRex.ViewModels.ModelInteraction;
+
+namespace MileRex.UI.Views;
+
+public partial class StartStationView {
+    public StartStationView() {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,9 @@
+using MileRex.ViewModels.ModelInteraction;
+
+namespace MileRex.UI.Views;
+
+public partial class StartView {
+    public StartView() {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,7 @@
+namespace MileRex.UI.Views.SupportRequest;
+
+public partial class RequestDescriptionView {
+    public RequestDescriptionView() {
+        InitializeComponent();
+    }
+}
