@@ -347,8 +347,7 @@ public sealed class Localizer : ILocalizer, INotifyPropertyChanged
                 // Workaround for language files that prefix the keys.
                 bool hasLangPrefix = pair.Key.Contains('_');
                 // The key is split at the first underscore only: "Main_Save" gives key "Save" in
-                // scope Global. Keys with the same remainder overwrite each other, so of "EN_Save"
-                // and "DE_Save" the later one wins.
+                // scope "Main"; a key without an underscore is in scope Global.
                 int langPrefixIdx = pair.Key.IndexOf('_');
 
                 string? languageId = hasLangPrefix ? pair.Key[..langPrefixIdx] : null;
@@ -358,8 +357,8 @@ public sealed class Localizer : ILocalizer, INotifyPropertyChanged
                 {
                     Assembly = ass.GetName().Name!,
 
-                    // Resolve the global scope for prefixed language files.
-                    Scope = hasLangPrefix ? "Global" : languageId!,
+                    // The prefix is the scope; unprefixed keys are global.
+                    Scope = hasLangPrefix ? languageId! : "Global",
                     Key = keyContents
                 }] = pair.Value;
             }
