@@ -1,0 +1,9 @@
+namespace Ralvenor.UI.Common.Abstractions;
+
+/// <summary>
+/// A view model that starts its work when asked.
+/// </summary>
+public interface IExecutableViewModel
+{
+    void Run();
+}

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace Ralvenor.UI.Common.Abstractions;
+
+/// <summary>
+/// Opens a help file at a topic.
+/// </summary>
+public interface IHelpService
+{
+    Task ShowHelp(string helpFileName, string topicName);
+}
