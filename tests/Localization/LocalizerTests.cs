@@ -1,5 +1,10 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
+using System.Text.Json;
 using Ralvenor.Localization;
+using Ralvenor.UI.Common;
 using Xunit;
 
 namespace Tests.Localization;
@@ -23,6 +28,62 @@ public class LocalizerTests
         L.SelectLang(LocalizationLanguage.Russian);
         Assert.StartsWith("Вас приветствует", L.GetValue("MileRex.ViewModels", "Global", "WelcomeSetupText"));
         L.SelectLang(LocalizationLanguage.English);
+    }
+
+    [Fact]
+    public void TaskTextsAreScopedToTheirViewModel()
+    {
+        L.SelectLang(LocalizationLanguage.English);
+        Assert.Equal("Removing the program from C:\\P...", string.Format(L.GetValue("MileRex.ViewModels", "ExecViewModel", "RunningActionDelete"), "C:\\P"));
+        Assert.Equal("ExecViewModel.RunningActionUpdate{?}", L.GetValue("MileRex.ViewModels", "ExecViewModel", "RunningActionUpdate"));
+        L.SelectLang(LocalizationLanguage.Russian);
+        Assert.Equal("Программа обновлена до версии 2.1.", string.Format(L.GetValue("MileRex.ViewModels", "ExecViewModel", "ResultStringSuccessUpdate"), "2.1"));
+        L.SelectLang(LocalizationLanguage.English);
+    }
+
+    [Fact]
+    public void FullKeyIndexerFindsScopedTexts()
+    {
+        Assert.Equal("Help", L["MileRex.ViewModels:MainWindow.HelpLink"]);
+        Assert.Equal("Welcome to the setup of {0}", L["WelcomeSetupText"]);
+        Assert.Equal("MainWindow.NoSuchKey{?}", L["MileRex.ViewModels:MainWindow.NoSuchKey"]);
+    }
+
+    [Fact]
+    public void EveryEnglishKeyHasARussianText()
+    {
+        var ass = Assembly.Load("MileRex.ViewModels");
+        var english = JsonSerializer.Deserialize<Dictionary<string, string>>(ass.GetManifestResourceStream("MileRex.ViewModels.Resources.Localization.English.json")!)!;
+        L.SelectLang(LocalizationLanguage.Russian);
+        foreach (var key in english.Keys)
+        {
+            var parts = key.Split('_', 2);
+            Assert.DoesNotContain("{?}", L.GetValue("MileRex.ViewModels", parts[0], parts[1]));
+        }
+        L.SelectLang(LocalizationLanguage.English);
+    }
+
+    [Fact]
+    public void SavedLanguageComesBackAtTheNextStart()
+    {
+        var old = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        var dir = Directory.CreateTempSubdirectory().FullName;
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", dir);
+        try
+        {
+            LanguageSelectorHelper.RestoreSelectedLanguage();
+            Assert.Equal(LocalizationLanguage.English, L.CurrentLang);
+            LanguageSelectorHelper.SaveSelectedLanguage(LocalizationLanguage.Russian);
+            L.SelectLang(LocalizationLanguage.English);
+            LanguageSelectorHelper.RestoreSelectedLanguage();
+            Assert.Equal("Справка", L.GetValue("MileRex.ViewModels", "MainWindow", "HelpLink"));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", old);
+            Directory.Delete(dir, true);
+            L.SelectLang(LocalizationLanguage.English);
+        }
     }
 
     [Fact]

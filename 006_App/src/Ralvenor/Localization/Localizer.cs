@@ -266,9 +266,10 @@ public sealed class Localizer : ILocalizer, INotifyPropertyChanged
     public string this[LocalizerItemKey key] => GetValue(key);
 
     /// <summary>
-    /// Always looks in the global scope of the default assembly.
+    /// A full key "Assembly:Scope.Key" (the path LocalizeExtension binds to) is looked up as such;
+    /// a plain key looks in the global scope of the default assembly.
     /// </summary>
-    public string this[string key] => GetValue(_defaultAssemblyName, GlobalScope, key);
+    public string this[string key] => key.Contains(':') ? GetValue(new LocalizerItemKey(key)) : GetValue(_defaultAssemblyName, GlobalScope, key);
 
     #endregion
 
