@@ -39,6 +39,7 @@ namespace Ralvenor.UI.Wpf
 
             PreviewKeyDown += ResizableWindow_OnPreviewKeyDown;
             Loaded += ResizableWindow_Loaded;
+            Closing += (_, _) => UserPreferences.Save(this);
         }
 
         private void ResizableWindow_Loaded(object sender, RoutedEventArgs e)

@@ -8,12 +8,9 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 using Ralvenor.Model.Shared.Enums;
 using Ralvenor.UI.Common.ViewModels;
-using Ralvenor.UI.Common.Views;
 using MileRex.Model.Shared.MessageBox;
 using MileRex.Model.Shared.UIInteraction;
 using MileRex.Model.Shared.UIInteraction.Interfaces;
-using MessageBoxWindow = Ralvenor.UI.Wpf.Windows.MessageBoxWindow;
-using ResultWithConfirmWindow = Ralvenor.UI.Wpf.Windows.ResultWithConfirmWindow;
 using MessageBoxButton = MileRex.Model.Shared.MessageBox.MessageBoxButton;
 using MessageBoxIcon = Ralvenor.Model.Shared.Enums.MessageBoxIcon;
 

@@ -48,7 +48,7 @@ namespace Ralvenor.UI.Wpf.Controls
 
 
         public static readonly DependencyProperty ImageLinkProperty =
-            DependencyProperty.Register("Imagelink", typeof(string), typeof(TextBoxRalvenorWithHeader)
+            DependencyProperty.Register("ImageLink", typeof(string), typeof(TextBoxRalvenorWithHeader)
             , new PropertyMetadata(EmptyImageLink));
         public string ImageLink
         {
