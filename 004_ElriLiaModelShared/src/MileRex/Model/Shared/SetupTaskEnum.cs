@@ -1,0 +1,37 @@
+namespace MileRex.Model.Shared;
+
+/// <summary>
+/// The task a setup run performs. Where callers name one task two ways, the second name is an
+/// alias of the first, so a task set under one name is read under the other; the first name is
+/// the one ToString gives (it builds the localized text keys).
+/// </summary>
+public enum SetupTaskEnum
+{
+    NotSet,
+    NotSelected = NotSet,
+    Install,
+    SetupWithRenew = Install,
+    Update,
+    Delete,
+    Repair,
+    RollBack = Repair,
+    Renew,
+    Check,
+    Unpack,
+    UnZip = Unpack,
+    BuildDistr,
+    CreateDistrib = BuildDistr,
+    CreateControlStand,
+    SetupWithoutRenew = CreateControlStand,
+    CreateShortcuts,
+    SetAutorenewService,
+    Remove,
+    Restore,
+    RenewDistributionFiles,
+    Full,
+
+    /// <summary>
+    /// A bit added to a task: download and filter the distribution before installing.
+    /// </summary>
+    HardwareSettings = 0x100,
+}

@@ -1,0 +1,93 @@
+using System;
+using MileRex.Model.Shared.UIInteraction.Base;
+using MileRex.Model.Shared.UIInteraction.ForAuto;
+using MileRex.Model.Shared.UIInteraction.Interfaces;
+using MileRex.Model.Shared.UIInteraction.MessagesHandler;
+
+namespace MileRex.Model.Shared.UIInteraction;
+
+/// <summary>
+/// What a run reaches the user through: its progress, its questions and its result messages.
+/// </summary>
+public class UIInteractionClass
+{
+    public UIInteractionClass(IProgressInteraction progressInteraction, IUserQuestionsHandler userQuestionsHandler)
+        : this(progressInteraction, userQuestionsHandler, new ResultMessagesHandler())
+    {
+    }
+
+    /// <summary>
+    /// An interaction of the window manager's host: it asks through the host's questions handler
+    /// and leaves its result messages with the host; its progress is automatic, as the window
+    /// manager opens the progress windows itself.
+    /// </summary>
+    public UIInteractionClass(IWindowManager windowManager, bool isAutomationMode = false)
+        : this(new ProgressInteractionAuto(), windowManager.UiInteraction.UserQuestionsHandler, windowManager.UiInteraction.ResultMessagesHandler)
+    {
+        IsAutomationMode = isAutomationMode;
+        OwnerHandle = windowManager.OwnerHandle;
+    }
+
+    /// <summary>
+    /// A second interaction on the same progress, questions and messages. Without one to share,
+    /// an unattended one.
+    /// </summary>
+    public UIInteractionClass(UIInteractionClass uiInteraction)
+        : this(uiInteraction?.ProgressInteraction ?? new ProgressInteractionAuto(),
+            uiInteraction?.UserQuestionsHandler ?? new UserQuestionsHandlerAuto(),
+            uiInteraction?.ResultMessagesHandler ?? new ResultMessagesHandler())
+    {
+        IsAutomationMode = uiInteraction?.IsAutomationMode ?? false;
+        OwnerHandle = uiInteraction?.OwnerHandle ?? IntPtr.Zero;
+    }
+
+    private UIInteractionClass(IProgressInteraction progressInteraction, IUserQuestionsHandler userQuestionsHandler, ResultMessagesHandler resultMessagesHandler)
+    {
+        ProgressInteraction = progressInteraction;
+        UserQuestionsHandler = userQuestionsHandler;
+        ResultMessagesHandler = resultMessagesHandler;
+        ProgressInteraction.UserQuestionsHandler = userQuestionsHandler;
+    }
+
+    public IProgressInteraction ProgressInteraction { get; }
+
+    public IUserQuestionsHandler UserQuestionsHandler { get; }
+
+    public ResultMessagesHandler ResultMessagesHandler { get; }
+
+    /// <summary>
+    /// The window questions are asked over.
+    /// </summary>
+    public IntPtr OwnerHandle { get; set; }
+
+    /// <summary>
+    /// A result the action leaves for its caller beyond its messages (such as the check errors).
+    /// </summary>
+    public object SpecialData { get; set; }
+
+    /// <summary>
+    /// Driven by a host program through the tools library.
+    /// </summary>
+    public bool IsAutomationMode { get; }
+
+    /// <summary>
+    /// Nobody to ask: questions get their default answers.
+    /// </summary>
+    public bool IsServiceMode => UserQuestionsHandler is UserQuestionsHandlerAuto;
+
+    /// <summary>
+    /// A progress value (its text a number) moves the current part to it; a status text becomes
+    /// the current action.
+    /// </summary>
+    public void HandleMessage(ExecActionMessage message)
+    {
+        if (message.Action == ExecAction.Progress)
+        {
+            ProgressInteraction.Next(int.Parse(message.Message) - ProgressInteraction.CurValue);
+        }
+        else
+        {
+            ProgressInteraction.ExecutionActionMessage = message;
+        }
+    }
+}
