@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using MileRex.Model.Shared.MessageBox;
 using MileRex.Model.Shared.UIInteraction;
 using System.Windows.Threading;
 

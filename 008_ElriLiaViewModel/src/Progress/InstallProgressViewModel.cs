@@ -2,7 +2,6 @@ using Ralvenor.UI.Common.Abstractions;
 using MileRex.Model.Shared.UIInteraction;
 using System;
 using System.ComponentModel;
-using System.Security.Cryptography;
 using Ralvenor.UI.Common.ViewModels;
 using MileRex.Model.Shared.UIInteraction.Interfaces;
 using MileRex.Model.Shared.UIInteraction.MessagesHandler;
