@@ -1,12 +1,13 @@
 using System;
 using System.Linq;
 using System.Windows;
+using MileRex.Model.Shared;
 
 namespace Ralvenor.UI.Wpf;
 
 public static class WindowExtension
 {
-    private static readonly Uri CompanyResourcesUri = new Uri("pack://application:,,,/Priledor.UI.Wpf;component/Themes/CompanyResources.xaml");
+    private static readonly Uri CompanyResourcesUri = new Uri($"pack://application:,,,/{CommonInfo.VendorAssemblyNames.Ralvenor_UI_Wpf};component/src/Themes/CompanyResources.xaml");
 
     /// <summary>
     /// Merges the company's resource dictionary (styles and images) into the window's resources,

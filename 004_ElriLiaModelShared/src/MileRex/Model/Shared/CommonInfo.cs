@@ -12,4 +12,22 @@ public static class CommonInfo
     public static string CompanyNameByLang => IsRussian ? "ООО «Ралвенор»" : "Ralvenor Ltd.";
 
     public static string CompanyNameShortByLang => IsRussian ? "Ралвенор" : "Ralvenor";
+
+    /// <summary>
+    /// Assembly names used in pack URIs of resources.
+    /// </summary>
+    public static class VendorAssemblyNames
+    {
+        public const string Ralvenor_UI_Wpf = "Priledor.UI.Wpf";
+    }
+
+    /// <summary>
+    /// The vendor's web site, opened from the about box.
+    /// </summary>
+    public static string DefaultSite => "https://www.vendor.example";
+
+    /// <summary>
+    /// The vendor's updates FTP site, opened from the about box.
+    /// </summary>
+    public static string UpdatesFtp => "ftp://ftp.vendor.example";
 }
