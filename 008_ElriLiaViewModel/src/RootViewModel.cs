@@ -298,5 +298,29 @@ namespace ElriLia.ViewModel {
         /// Always zero, whatever was passed to SetApplicationHandler.
         /// </summary>
         public IntPtr OwnerHandle => IntPtr.Zero;
+
+        /// <summary>
+        /// The service window, as set by the host.
+        /// </summary>
+        public IntPtr MainWindowHandle => WindowHandle;
+
+        public void SetMainWindow(IntPtr handle) => WindowHandle = handle;
+
+        /// <summary>
+        /// Views by name are the host's: they are opened through its window manager.
+        /// </summary>
+        public IWindowView Get(string viewName) => _windowManager.Get(viewName);
+
+        public string GetOsName() => System.Runtime.InteropServices.RuntimeInformation.OSDescription;
+
+        public string GetCurrentResolution() {
+            GetMonitorInfo(out int xres, out int yres, out _, out _);
+            return $"{xres}x{yres}";
+        }
+
+        public string GetPixelDensity() {
+            GetMonitorInfo(out _, out _, out int xdpi, out int ydpi);
+            return $"{xdpi}x{ydpi}";
+        }
     }
 }
