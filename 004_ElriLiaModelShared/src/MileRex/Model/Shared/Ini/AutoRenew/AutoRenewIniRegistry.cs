@@ -1,0 +1,70 @@
+using System.IO;
+using System.Text;
+using IniParser;
+using IniParser.Model;
+
+namespace MileRex.Model.Shared.Ini.AutoRenew;
+
+/// <summary>
+/// The auto-renew settings a program keeps in AutoRenew.ini in its own folder: where updates come
+/// from (the Internet or a local folder) and the local folder.
+/// </summary>
+public class AutoRenewIniRegistry : IAutoRenewIni
+{
+    public const string DefaultFileName = "AutoRenew.ini";
+    public const string SourceInternet = "Internet";
+    public const string SourceLocal = "Local";
+    private const string Section = "AutoRenew";
+    private IniData _data;
+
+    public AutoRenewIniRegistry(string programDirectory)
+    {
+        FilePath = Path.Combine(programDirectory ?? string.Empty, DefaultFileName);
+        _data = File.Exists(FilePath) ? new FileIniDataParser().ReadFile(FilePath, Encoding.UTF8) : new IniData();
+    }
+
+    public string FilePath { get; }
+
+    public string DownloadSource
+    {
+        get => _data[Section]["Source"] is { Length: > 0 } source ? source : SourceInternet;
+        set => _data[Section]["Source"] = value;
+    }
+
+    public string CurrentProgramVersionName
+    {
+        get => _data[Section]["CurrentVersion"];
+        set => _data[Section]["CurrentVersion"] = value;
+    }
+
+    public string LocalRootDir
+    {
+        get => _data[Section]["LocalRootDir"];
+        set => _data[Section]["LocalRootDir"] = value;
+    }
+
+    public bool Exists() => File.Exists(FilePath);
+
+    /// <summary>
+    /// Saves the settings; with keepBackup the previous file stays beside it as .bak.
+    /// </summary>
+    public void Write(bool keepBackup)
+    {
+        if (keepBackup && Exists())
+        {
+            File.Copy(FilePath, FilePath + ".bak", true);
+        }
+        new FileIniDataParser().WriteFile(FilePath, _data, Encoding.UTF8);
+    }
+
+    public IAutoRenewIni Clone()
+    {
+        var clone = (AutoRenewIniRegistry)MemberwiseClone();
+        clone._data = (IniData)_data.Clone();
+        return clone;
+    }
+
+    public override bool Equals(object obj) => obj is AutoRenewIniRegistry other && other._data.ToString() == _data.ToString();
+
+    public override int GetHashCode() => _data.ToString().GetHashCode();
+}

@@ -1,0 +1,15 @@
+namespace MileRex.Model.Shared.Ini.AutoRenew
+{
+    /// <summary>
+    /// The auto-renew settings of a program; two settings objects are equal when they hold the
+    /// same values.
+    /// </summary>
+    public interface IAutoRenewIni
+    {
+        /// <summary>Name of the program version the renewals start from.</summary>
+        string CurrentProgramVersionName { get; set; }
+
+        /// <summary>Where updates come from: the Internet or a local folder.</summary>
+        string DownloadSource { get; set; }
+    }
+}
