@@ -20,11 +20,9 @@ public class RelayCommand : ICommand
     /// <summary>
     /// The command is always available, so this never fires.
     /// </summary>
-    public event EventHandler? CanExecuteChanged
-    {
-        add { }
-        remove { }
-    }
+#pragma warning disable CS0067
+    public event EventHandler? CanExecuteChanged;
+#pragma warning restore CS0067
 
     public bool CanExecute(object? parameter) => true;
 

@@ -24,8 +24,18 @@ public class ViewModelExt : INotifyPropertyChanged
     public ViewModelExt()
     {
         ViewModelLocalizer = new ViewModelLocalizer(GetType());
-        // A language switch refreshes every text the view shows.
-        Localizer.Instance.PropertyChanged += (_, _) => RefreshAll();
+        // A language switch refreshes every text the view shows. The handler holds the view model
+        // weakly, so a view model nothing uses any more can still be collected.
+        var self = new WeakReference<ViewModelExt>(this);
+        PropertyChangedEventHandler? handler = null;
+        handler = (_, _) =>
+        {
+            if (self.TryGetTarget(out var vm))
+                vm.RefreshAll();
+            else
+                Localizer.Instance.PropertyChanged -= handler;
+        };
+        Localizer.Instance.PropertyChanged += handler;
     }
 
     /// <summary>
