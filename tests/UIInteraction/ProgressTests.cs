@@ -41,6 +41,7 @@ public class ProgressTests
         ui.ProgressInteraction.RequestCancel("Cancel?", IntPtr.Zero);
 
         Assert.True(ui.ProgressInteraction.IsCancelled);
+        Assert.False(ui.TryWaitToContinue());
         Assert.Throws<UserCancelledException>(() => ui.ProgressInteraction.Next());
     }
 
@@ -53,6 +54,7 @@ public class ProgressTests
         ui.ProgressInteraction.Next();
 
         Assert.False(ui.ProgressInteraction.IsCancelled);
+        Assert.True(ui.TryWaitToContinue());
         Assert.Equal(1, ui.ProgressInteraction.CurValue);
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using MileRex.Model.Shared.UIInteraction.Base;
 using MileRex.Model.Shared.UIInteraction.ForAuto;
 using MileRex.Model.Shared.UIInteraction.Interfaces;
@@ -49,6 +50,11 @@ public class UIInteractionClass
         ProgressInteraction.UserQuestionsHandler = userQuestionsHandler;
     }
 
+    /// <summary>
+    /// An unattended interaction, for runs that ask nobody.
+    /// </summary>
+    public static UIInteractionClass NoInteraction => new UIInteractionClass((UIInteractionClass)null);
+
     public IProgressInteraction ProgressInteraction { get; }
 
     public IUserQuestionsHandler UserQuestionsHandler { get; }
@@ -66,6 +72,11 @@ public class UIInteractionClass
     public object SpecialData { get; set; }
 
     /// <summary>
+    /// The items a request works on (such as the update batches to download).
+    /// </summary>
+    public object RequestItems { get; set; }
+
+    /// <summary>
     /// Driven by a host program through the tools library.
     /// </summary>
     public bool IsAutomationMode { get; }
@@ -74,6 +85,16 @@ public class UIInteractionClass
     /// Nobody to ask: questions get their default answers.
     /// </summary>
     public bool IsServiceMode => UserQuestionsHandler is UserQuestionsHandlerAuto;
+
+    /// <summary>
+    /// Whether the run may go on: not once it is cancelled.
+    /// </summary>
+    public bool TryWaitToContinue() => !ProgressInteraction.IsCancelled;
+
+    /// <summary>
+    /// Runs the action apart from the run's own thread.
+    /// </summary>
+    public Task InvokeAsync(Action action) => Task.Run(action);
 
     /// <summary>
     /// A progress value (its text a number) moves the current part to it; a status text becomes
