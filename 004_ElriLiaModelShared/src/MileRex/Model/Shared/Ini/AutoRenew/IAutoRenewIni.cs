@@ -8,8 +8,5 @@ namespace MileRex.Model.Shared.Ini.AutoRenew
     {
         /// <summary>Name of the program version the renewals start from.</summary>
         string CurrentProgramVersionName { get; set; }
-
-        /// <summary>Where updates come from: the Internet or a local folder.</summary>
-        string DownloadSource { get; set; }
     }
 }
