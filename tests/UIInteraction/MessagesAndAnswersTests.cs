@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using ElriLia.Model.Shared.UIInteraction;
+using MessageBoxButtons = FenmeBex.WpfMessageBox.MessageBoxButtons;
+using MessageBoxRequestEventArgs = FenmeBex.WpfMessageBox.MessageBoxRequestEventArgs;
 using MileRex.Model.Shared.MessageBox;
 using MileRex.Model.Shared.UIInteraction;
 using MileRex.Model.Shared.UIInteraction.ForAuto;
@@ -44,6 +46,11 @@ public class MessagesAndAnswersTests
         Assert.Equal(UserQuestionResult.Ok, auto.AskUser("?", UserQuestionResult.Ok | UserQuestionResult.Yes));
         Assert.True(await auto.ShowResultWithConfirmAsync("saved", "", "", () => ran = true, null));
         Assert.True(ran);
+
+        // A setup question of the tools library, unattended: its default button answers.
+        var ui = UIInteractionClass.NoInteraction;
+        Assert.True(new RequestInteraction().ConfirmSetup(new MessageBoxRequestEventArgs("Continue?", "", null, null, FenmeBex.WpfMessageBox.MessageBoxIcon.Exclamation, MessageBoxButtons.YesNo, 0), ui.InvokeNavigationLocal));
+        Assert.False(new RequestInteraction().ConfirmSetup(new MessageBoxRequestEventArgs("Continue?", "", null, null, FenmeBex.WpfMessageBox.MessageBoxIcon.Exclamation, MessageBoxButtons.YesNo, 1), ui.InvokeNavigationLocal));
     }
 
     [Fact]

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
+using FenmeBex.WpfMessageBox;
+using MileRex.Model.Shared.MessageBox;
 using MileRex.Model.Shared.UIInteraction.Base;
 using MileRex.Model.Shared.UIInteraction.ForAuto;
 using MileRex.Model.Shared.UIInteraction.Interfaces;
@@ -95,6 +98,17 @@ public class UIInteractionClass
     /// Runs the action apart from the run's own thread.
     /// </summary>
     public Task InvokeAsync(Action action) => Task.Run(action);
+
+    /// <summary>
+    /// Asks a question of the tools library (a warning with Yes and No, the only kind it asks)
+    /// through the questions handler, over the owner window, and waits for the answer.
+    /// </summary>
+    public MessageBoxButton InvokeNavigationLocal(MessageBoxRequestEventArgs request)
+    {
+        var buttons = new List<MessageBoxButton> { MessageBoxButton.Yes, MessageBoxButton.No };
+        return UserQuestionsHandler.AskUserNewAsync(request.Text, request.Caption, Ralvenor.Model.Shared.Enums.MessageBoxIcon.Warning, buttons, false, OwnerHandle,
+            buttons[request.DefaultButtonIndex]).GetAwaiter().GetResult();
+    }
 
     /// <summary>
     /// A progress value (its text a number) moves the current part to it; a status text becomes
