@@ -1,18 +1,23 @@
+using System;
 using System.IO;
 using System.Text;
 using IniParser;
 using IniParser.Model;
+using MileRex.Model.Shared.Enums;
 
 namespace MileRex.Model.Shared.Ini;
 
 /// <summary>
 /// InstCfg.ini of a distribution: the settings a station install takes over, among them whether
-/// auto-renew is active (1) or off (0).
+/// auto-renew is active (1) or off (0). Its presence makes the distribution a station distribution;
+/// [Station] gives the station name, the station's tool settings file, the shortcuts ("Menu",
+/// "Desktop", comma separated) and the folder of the stations.
 /// </summary>
 public class InstCfgIni
 {
     public const string DefaultFileName = "InstCfg.ini";
     private const string AutoRenewSection = "AutoRenew";
+    private const string StationSection = "Station";
     private readonly IniData _data;
 
     public InstCfgIni(string directory)
@@ -41,5 +46,33 @@ public class InstCfgIni
             File.Copy(FilePath, FilePath + ".bak", true);
         }
         new FileIniDataParser().WriteFile(FilePath, _data, Encoding.UTF8);
+    }
+
+    public string StationName => GetStation("Name");
+
+    public string ToolSettingsFile => GetStation("ToolSettings") ?? "Station.ini";
+
+    public string StationRoot => GetStation("Root");
+
+    public MainFileShortcutLevel Shortcuts
+    {
+        get
+        {
+            var level = MainFileShortcutLevel.None;
+            foreach (var name in (GetStation("Shortcuts") ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
+            {
+                if (Enum.TryParse<MainFileShortcutLevel>(name, true, out var flag))
+                {
+                    level |= flag;
+                }
+            }
+            return level;
+        }
+    }
+
+    private string GetStation(string key)
+    {
+        var value = _data.Sections.GetSectionData(StationSection)?.Keys[key];
+        return string.IsNullOrEmpty(value) ? null : value;
     }
 }

@@ -39,8 +39,6 @@ namespace MileRex.Model.Shared.Ini
         public string TargetGroup { get => Get(ProgramSection, "Group"); set => Set(ProgramSection, "Group", value); }
         /// <summary>Default install folder; a relative one lies under the user's local application data.</summary>
         public string TargetDirectory { get => Get(ProgramSection, "Directory"); set => Set(ProgramSection, "Directory", value); }
-        /// <summary>Name of the file list (.lst) beside the ini.</summary>
-        public string FileList { get => Get(ProgramSection, "FileList") ?? "Setup.lst"; set => Set(ProgramSection, "FileList", value); }
         public bool AutoRenewSupport { get => Get(ProgramSection, "AutoRenew") == "1"; set => Set(ProgramSection, "AutoRenew", value ? "1" : "0"); }
         public bool HideExecCheckBox { get => Get(ProgramSection, "HideExec") == "1"; set => Set(ProgramSection, "HideExec", value ? "1" : "0"); }
 

@@ -1,0 +1,30 @@
+namespace MileRex.Model.Shared.Localization
+{
+    /// <summary>
+    /// Texts of the setup tasks' statuses and results.
+    /// </summary>
+    public static class Msg
+    {
+        public const string Install = "Установка";
+        public const string Check = "Проверка";
+        public const string Repair = "Восстановление";
+        public const string Delete = "Удаление";
+        public const string Renew = "Обновление";
+        public const string Unpack = "Распаковка";
+        public const string StationSetup = "Установка рабочего места";
+        public const string CheckVerComplete = "Проверка версий завершена.";
+        public const string DataBasesFileVerLost = "Список файлов программы утерян.";
+        public const string CheckVerImpossible = "Проверка версий невозможна.";
+        public const string SomeFilesAreAbsent = "В дистрибутиве отсутствуют файлы:";
+        public const string InstallNotComplete = "Установка не завершена.";
+        public const string DistribCantInstall = "Дистрибутив не может быть установлен.";
+        public const string ShortcutFolderAbsent = "Папка для ярлыка недоступна, ярлык не создан.";
+        public const string StationNameEmpty = "Не задано имя рабочего места.";
+        public const string OldFilesLeave = "Рабочее место уже существует, его файлы остаются.";
+
+        public static string DistribNotFound(string directory) => $"Дистрибутив не найден (нет Setup.ini или Setup.lst): {directory}";
+        public static string ProgramNotInstalled(string directory) => $"Программа не установлена: {directory}";
+        public static string RenewFileDoesNotFit(string file, string version) => $"Файл обновления {file} не подходит к установленной версии {version}.";
+        public static string InitProgramVer(string version) => $"Версия программы: {version}";
+    }
+}
