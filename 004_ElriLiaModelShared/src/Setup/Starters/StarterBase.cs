@@ -4,20 +4,14 @@ using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using NLog;
-using Priledor.Exceptions;
-using Priledor.Localization;
 using MileRex.Model.Shared;
 using MileRex.Model.Shared.Agents;
 using MileRex.Model.Shared.Enums;
 using MileRex.Model.Shared.Exceptions;
 using MileRex.Model.Shared.Ini;
 using MileRex.Model.Shared.Ini.AutoRenew;
-using MileRex.Model.Shared.MMServices.RenewService.Base;
 using MileRex.Model.Shared.MMServices.RenewService.Events;
 using MileRex.Model.Shared.UIInteraction;
-using ElriLia.Model.Shared.Logger;
-using Priledor.Model.Shared.Exceptions;
-using System.Text.Json;
 
 namespace ElriLia.Model.Shared.Setup.Starters
 {
@@ -25,7 +19,7 @@ namespace ElriLia.Model.Shared.Setup.Starters
     /// Shared state for all starters: program id and path, ini objects, window manager and UI
     /// channel. Subclasses supply Start and ExecuteSetup.
     /// </summary>
-    public abstract class StarterBase : IDisposable
+    public abstract partial class StarterBase : IDisposable
     {
         private readonly NLog.Logger logger = LogManager.GetCurrentClassLogger();
         protected IAutoRenewIni _autoRenewIni;
@@ -34,12 +28,12 @@ namespace ElriLia.Model.Shared.Setup.Starters
         protected IWindowManager _windowManager;
         protected UIInteractionClass _uiInteraction;
         protected string _programId;
-        protected abstract void ExecuteSetup(bool useRenewService, SetupTaskEnum setupTask, string param1,
+        protected virtual void ExecuteSetup(bool useRenewService, SetupTaskEnum setupTask, string param1,
             string param2, bool? autoRenewCheckOn, bool? grantUserAccess, string startDirectory,
             string curInstallDirectory, UIInteractionClass uiInteration, string MileRexPath = "",
             MainFileShortcutLevel mainShortcutLevel = MainFileShortcutLevel.None, string abortEventName = "",
             string baseProgressStatus = "", Dictionary<IntPtr, string> numberedStatusesDic = null,
-            bool hideForm = false, bool backupFiles = false);
+            bool hideForm = false, bool backupFiles = false) => Start().GetAwaiter().GetResult();
 
         /// <summary>
         /// The result is an exit code. The shown implementations return 0, or 1 when the update

@@ -1,5 +1,3 @@
-using MileRex.Model.Setup.CMT;
-using MileRex.Model.Setup.Setup;
 using MileRex.Model.Shared.Enums;
 using MileRex.Model.Shared.UIInteraction;
 using MileRex.Model.Shared;
@@ -8,12 +6,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using MileRex.CheckVersion.ErrorResults;
-using MileRex.Model.Setup.Checking;
-using MileRex.Lst;
-using MileRex.Model.Shared.InstallationData;
-using MileRex.Model.Setup.Helpers;
 using ElriLia.Model.Shared.Setup.Starters;
 using MileRex.Model.Shared.LogJournals;
+using MileRex.Model.Shared.Localization;
 
 namespace ElriLia.Model.Setup.Starters;
 
@@ -39,13 +34,14 @@ public class CheckStarter : StarterBase
 
         Progress.Timer.ChangeTimeLimit(500);
 
-        // Only ReportError goes to ReportCheckResult, which shows the collected errors. Other
-        // commands go to UIActionSilent.
-        UIInteractionClass customUIInteraction = m => { if (m == UIInteractionCmd.ReportError) { ReportCheckResult(m); } else { UIActionSilent(m); } };
+        // Found errors go to ReportCheckResult, which shows the collected errors.
+        UIInteractionClass customUIInteraction = new UIInteractionClass(UI);
 
         MileRex.Progress.CancelByUser();
 
         CheckVerErrors = CheckAppVersions(customUIInteraction, jrnl.CurTask);
+        if (CheckVerErrors.Any())
+            ReportCheckResult(customUIInteraction);
         Progress.EndAction();
 
         // AppVerDbLostError does not count. The result is 0 when at least one other error was

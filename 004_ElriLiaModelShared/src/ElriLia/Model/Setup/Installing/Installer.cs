@@ -80,7 +80,6 @@ namespace ElriLia.Model.Setup.Installing
                 foreach (var item in lst.ItemsDict.Values)
                     installedLst.ItemsDict[item.FullName] = item;
                 oldIni.ProgramVersion = oldIni.LastVersion = setupIni.ProgramVersion;
-                oldIni.LastRenewFilesDirectory = startDirectory;
                 oldIni.LastUpdateDateTime = DateTime.Now;
                 installedLst.Save(Path.Combine(curInstallDirectory, InstallableLstFile.LstBagFileName));
                 oldIni.Save();

@@ -16,12 +16,13 @@ namespace MileRex.Model.Shared.Ini
         public const string DefaultFileName = "Setup.ini";
         private const string ProgramSection = "Program";
         private const string InstalledSection = "Installed";
+        private const string RenewSection = "Renew";
         private readonly IniData _data;
 
         public SetupIni(string programId, string programPath)
         {
             ProgramPath = programPath;
-            FilePath = Path.Combine(programPath ?? string.Empty, DefaultFileName);
+            FilePath = string.IsNullOrEmpty(programPath) ? null : Path.Combine(programPath, DefaultFileName);
             _data = File.Exists(FilePath) ? new FileIniDataParser().ReadFile(FilePath, Encoding.UTF8) : new IniData();
             if (string.IsNullOrEmpty(ProgramId))
                 ProgramId = programId;
@@ -41,6 +42,9 @@ namespace MileRex.Model.Shared.Ini
         public string TargetDirectory { get => Get(ProgramSection, "Directory"); set => Set(ProgramSection, "Directory", value); }
         public bool AutoRenewSupport { get => Get(ProgramSection, "AutoRenew") == "1"; set => Set(ProgramSection, "AutoRenew", value ? "1" : "0"); }
         public bool HideExecCheckBox { get => Get(ProgramSection, "HideExec") == "1"; set => Set(ProgramSection, "HideExec", value ? "1" : "0"); }
+
+        /// <summary>In an update file: the installed version the update applies to.</summary>
+        public string VersionFrom { get => Get(RenewSection, "From"); set => Set(RenewSection, "From", value); }
 
         /// <summary>Installed version; empty when the folder holds no install.</summary>
         public string LastVersion { get => Get(InstalledSection, "Version"); set => Set(InstalledSection, "Version", value); }

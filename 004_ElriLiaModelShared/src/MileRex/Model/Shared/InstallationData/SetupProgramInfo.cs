@@ -45,6 +45,21 @@ namespace MileRex.Model.Shared.InstallationData
         public bool InstCfgSetupExists => !string.IsNullOrEmpty(SetupDirectory) && File.Exists(Path.Combine(SetupDirectory, InstCfgFileName));
         public bool IsProgramInstalled => !string.IsNullOrEmpty(InstallDirectory) && !string.IsNullOrEmpty(ProgramVersionInstalled);
 
+        /// <summary>
+        /// The info of an installed program when installDirectory holds one, otherwise of the
+        /// distribution in setupDirectory; a setup directory given fills a missing one.
+        /// </summary>
+        public static SetupProgramInfo Load(string installDirectory, string setupDirectory)
+        {
+            var info = new SetupProgramInfo(!string.IsNullOrEmpty(installDirectory) && new SetupIni(null, installDirectory).IsInstalled ? installDirectory : setupDirectory);
+            info.Load();
+            if (string.IsNullOrEmpty(info.SetupDirectory) && !string.IsNullOrEmpty(setupDirectory) && File.Exists(Path.Combine(setupDirectory, SetupIni.DefaultFileName)))
+                info.SetupDirectory = setupDirectory;
+            if (string.IsNullOrEmpty(info.InstallDirectory))
+                info.InstallDirectory = installDirectory;
+            return info;
+        }
+
         public Task LoadAsync() => Task.Run(Load);
 
         public void Load()

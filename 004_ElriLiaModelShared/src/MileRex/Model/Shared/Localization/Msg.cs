@@ -20,9 +20,12 @@ namespace MileRex.Model.Shared.Localization
         public const string DistribCantInstall = "Дистрибутив не может быть установлен.";
         public const string ShortcutFolderAbsent = "Папка для ярлыка недоступна, ярлык не создан.";
         public const string StationNameEmpty = "Не задано имя рабочего места.";
+        public const string DistribConstructing = "Создание дистрибутива";
+        public const string CancelledByUser = "Выполнение прервано пользователем.";
         public const string OldFilesLeave = "Рабочее место уже существует, его файлы остаются.";
 
         public static string DistribNotFound(string directory) => $"Дистрибутив не найден (нет Setup.ini или Setup.lst): {directory}";
+        public static string StationCfgNotFound(string directory) => $"В дистрибутиве нет InstCfg.ini: {directory}";
         public static string ProgramNotInstalled(string directory) => $"Программа не установлена: {directory}";
         public static string RenewFileDoesNotFit(string file, string version) => $"Файл обновления {file} не подходит к установленной версии {version}.";
         public static string InitProgramVer(string version) => $"Версия программы: {version}";

@@ -125,4 +125,21 @@ public class UIInteractionClass
             ProgressInteraction.ExecutionActionMessage = message;
         }
     }
+
+    /// <summary>
+    /// Data a starter sends to the interaction; the name of the current action becomes the
+    /// progress text.
+    /// </summary>
+    public void SendData(string key, string value)
+    {
+        if (key == Agents.ActionReceiverNames.NameOfActualAction)
+        {
+            ProgressInteraction.SetText(value);
+        }
+    }
+
+    /// <summary>
+    /// False once the user cancelled the run.
+    /// </summary>
+    public bool TryWaitToContinue() => !ProgressInteraction.IsCancelled;
 }

@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using MileRex;
+using MileRex.CheckVersion.ErrorResults;
+using MileRex.Model.Shared;
+using MileRex.Model.Shared.Enums;
+using MileRex.Model.Shared.UIInteraction;
+using ElriLia.Model.Setup.Installing;
+
+namespace ElriLia.Model.Shared.Setup
+{
+    /// <summary>
+    /// The setup run of the current flow of control: what the setup door was asked to do. The
+    /// starters, which are built without arguments, and the installer read it.
+    /// </summary>
+    public static class Controller
+    {
+        private static readonly AsyncLocal<RunParameters> _run = new AsyncLocal<RunParameters>();
+
+        public static RunParameters Run
+        {
+            get => _run.Value ??= new RunParameters();
+            set => _run.Value = value;
+        }
+
+        /// <summary>
+        /// Uninstalls the program of the run. False when it was not installed there.
+        /// </summary>
+        public static Task<bool> ApplyDelete(UIInteractionClass uiInteraction)
+        {
+            var installDirectory = Run.InstallDirectory;
+            return Task.Run(() => Installer.Delete(installDirectory, new Progress(uiInteraction)));
+        }
+
+        public class RunParameters
+        {
+            public string ProgramId { get; set; }
+            public string SetupDirectory { get; set; }
+            public string InstallDirectory { get; set; }
+            public string TargetGroup { get; set; }
+            public bool SaveUserFiles { get; set; }
+            public bool AutoRenewActive { get; set; }
+            public MainFileShortcutLevel ShortcutLevel { get; set; }
+            /// <summary>Files an earlier check named; a repair restores only these.</summary>
+            public IEnumerable<ICheckVerError> CheckVerErrors { get; set; }
+            public UIInteractionClass UIInteraction { get; set; }
+            public IWindowManager WindowManager { get; set; }
+        }
+    }
+}

@@ -1,0 +1,164 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using MileRex.CheckVersion.ErrorResults;
+using MileRex.Impl;
+using MileRex.Model.Shared.Enums;
+using MileRex.Model.Shared.UIInteraction;
+using MileRex.Model.Shared.UIInteraction.ForAuto;
+using Xunit;
+
+namespace Tests.Engine;
+
+/// <summary>
+/// The setup engine through its door, as the wizard's ExecViewModel calls it, on a small
+/// distribution written into a temp folder.
+/// </summary>
+public class SetupEngineTests : IDisposable
+{
+    private readonly string _root = Path.Combine(Path.GetTempPath(), "engine-" + Guid.NewGuid().ToString("N"));
+    private readonly string _id = "T" + Guid.NewGuid().ToString("N").Substring(0, 8);
+    private readonly UIInteractionClass _ui = new UIInteractionClass(new ProgressInteractionAuto(), new UserQuestionsHandlerAuto());
+
+    private string SetupDir => Path.Combine(_root, "setup");
+    private string InstallDir => Path.Combine(_root, "program");
+
+    public SetupEngineTests()
+    {
+        WriteDistribution(SetupDir, "1.0", null, ("demo.exe", "exe 1"), ("data/readme.txt", "text"));
+    }
+
+    public void Dispose() => Directory.Delete(_root, true);
+
+    private Setup NewSetup(MainFileShortcutLevel level = MainFileShortcutLevel.None) =>
+        new Setup(RunMode.Interactive, level, true, false, true, _ui);
+
+    private void Install(string setupDir, MainFileShortcutLevel level = MainFileShortcutLevel.None) =>
+        NewSetup(level).RunSetup(InstallDir, setupDir, false, false, false, string.Empty, "Group " + _id, false);
+
+    private void WriteDistribution(string dir, string version, string versionFrom, params (string Name, string Text)[] files)
+    {
+        Directory.CreateDirectory(dir);
+        var ini = $"[Program]\nId={_id}\nName=Demo {_id}\nVersion={version}\nMainFile=demo.exe\nRenewMask={_id}\n";
+        File.WriteAllText(Path.Combine(dir, "Setup.ini"), ini + (versionFrom == null ? "" : $"[Renew]\nFrom={versionFrom}\n"));
+        var lst = new StringBuilder();
+        foreach (var (name, text) in files)
+        {
+            var path = Path.Combine(dir, name);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, text);
+            lst.AppendLine($"{name}|{Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(text)))}|{(name.EndsWith(".exe") ? 1 : 0)}");
+        }
+        File.WriteAllText(Path.Combine(dir, "Setup.lst"), lst.ToString());
+    }
+
+    [Fact]
+    public void InstallThenCheckIsClean()
+    {
+        Install(SetupDir);
+
+        Assert.False(_ui.ResultMessagesHandler.ContainsErrors);
+        Assert.Equal("exe 1", File.ReadAllText(Path.Combine(InstallDir, "demo.exe")));
+        Assert.Equal("1.0", Setup.GetProgramInfo(InstallDir).ProgramVersionInstalled);
+        Assert.Empty(NewSetup().RunCheck(InstallDir, SetupDir));
+    }
+
+    [Fact]
+    public void CheckReportsAChangedAndAMissingFileAndRepairRestoresThem()
+    {
+        Install(SetupDir);
+        File.WriteAllText(Path.Combine(InstallDir, "demo.exe"), "patched");
+        File.Delete(Path.Combine(InstallDir, "data", "readme.txt"));
+
+        var errors = NewSetup().RunCheck(InstallDir, SetupDir).ToList();
+        Assert.Equal(2, errors.Count);
+        Assert.Contains(errors, m => m is FileChangedError && m.FileName == "demo.exe");
+        Assert.Contains(errors, m => m is FileAbsentError && m.FileName == "data/readme.txt" && m.GetMessage().Contains("data/readme.txt"));
+
+        NewSetup().RunRepair(InstallDir, errors, SetupDir);
+
+        Assert.Equal("exe 1", File.ReadAllText(Path.Combine(InstallDir, "demo.exe")));
+        Assert.Empty(NewSetup().RunCheck(InstallDir, SetupDir));
+    }
+
+    [Fact]
+    public void DeleteLeavesNothingBehind()
+    {
+        Install(SetupDir, MainFileShortcutLevel.Desktop);
+        var shortcut = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory, Environment.SpecialFolderOption.DoNotVerify), $"Demo {_id}.url");
+        Assert.Contains("demo.exe", File.ReadAllText(shortcut));
+
+        NewSetup().RunDelete(InstallDir, SetupDir);
+
+        Assert.False(_ui.ResultMessagesHandler.ContainsErrors);
+        Assert.False(Directory.Exists(InstallDir));
+        Assert.False(File.Exists(shortcut));
+    }
+
+    [Fact]
+    public void InstallWithoutSetupIniEndsInAnErrorMessage()
+    {
+        File.Delete(Path.Combine(SetupDir, "Setup.ini"));
+
+        Install(SetupDir);
+
+        Assert.True(_ui.ResultMessagesHandler.ContainsErrors);
+        Assert.False(File.Exists(Path.Combine(InstallDir, "demo.exe")));
+    }
+
+    [Fact]
+    public void UpdateFileMovesToTheNewVersionAndAWrongOneIsRefused()
+    {
+        Install(SetupDir);
+        var update = Path.Combine(_root, "update");
+        WriteDistribution(update, "1.1", "1.0", ("demo.exe", "exe 2"), ("new.txt", "added"));
+        var renewFile = Path.Combine(_root, $"{_id}1_0-1_1.rnw");
+        ZipFile.CreateFromDirectory(update, renewFile);
+
+        NewSetup().RunRenew(InstallDir, renewFile);
+
+        Assert.False(_ui.ResultMessagesHandler.ContainsErrors);
+        Assert.Equal("1.1", Setup.GetProgramInfo(InstallDir).ProgramVersionInstalled);
+        Assert.Equal("exe 2", File.ReadAllText(Path.Combine(InstallDir, "demo.exe")));
+        Assert.Empty(NewSetup().RunCheck(InstallDir, SetupDir));
+
+        // The same update again no longer fits the installed 1.1.
+        NewSetup().RunRenew(InstallDir, renewFile);
+
+        Assert.True(_ui.ResultMessagesHandler.ContainsErrors);
+        Assert.Equal("1.1", Setup.GetProgramInfo(InstallDir).ProgramVersionInstalled);
+    }
+
+    [Fact]
+    public void UnpackGivesADistributionThatInstalls()
+    {
+        var packed = Path.Combine(_root, "demo.zip");
+        ZipFile.CreateFromDirectory(SetupDir, packed);
+        var target = Path.Combine(_root, "unpacked");
+
+        var info = NewSetup().RunUnpack(packed, target);
+
+        Assert.Equal(_id, info.ProgramId);
+        Assert.Equal(target, info.SetupDirectory);
+        Install(info.SetupDirectory);
+        Assert.True(Setup.GetProgramInfo(InstallDir).IsProgramInstalled);
+    }
+
+    [Fact]
+    public void StationSetupInstallsTheStationAndItsToolSettings()
+    {
+        var stations = Path.Combine(_root, "stations");
+        File.WriteAllText(Path.Combine(SetupDir, "InstCfg.ini"), $"[Station]\nName=ST1\nToolSettings=Tools.ini\nRoot={stations}\n");
+
+        NewSetup().RunStationSetup(SetupDir);
+
+        var station = Path.Combine(stations, "ST1");
+        Assert.False(_ui.ResultMessagesHandler.ContainsErrors);
+        Assert.Equal("exe 1", File.ReadAllText(Path.Combine(station, "demo.exe")));
+        Assert.Contains("Name = ST1", File.ReadAllText(Path.Combine(station, "Tools.ini")));
+        Assert.True(Setup.GetProgramInfo(station).IsProgramInstalled);
+    }
+}
