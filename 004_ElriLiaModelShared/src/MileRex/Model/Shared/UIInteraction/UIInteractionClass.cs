@@ -137,9 +137,4 @@ public class UIInteractionClass
             ProgressInteraction.SetText(value);
         }
     }
-
-    /// <summary>
-    /// False once the user cancelled the run.
-    /// </summary>
-    public bool TryWaitToContinue() => !ProgressInteraction.IsCancelled;
 }
