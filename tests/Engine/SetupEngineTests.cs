@@ -66,6 +66,21 @@ public class SetupEngineTests : IDisposable
         Assert.Empty(NewSetup().RunCheck(InstallDir, SetupDir));
     }
 
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void ReinstallKeepsUserFilesOnlyWhenAsked(bool saveUserFiles)
+    {
+        Install(SetupDir);
+        var userFile = Path.Combine(InstallDir, "data", "mine.txt");
+        File.WriteAllText(userFile, "user");
+
+        NewSetup().RunSetup(InstallDir, SetupDir, saveUserFiles, false, false, string.Empty, null, false);
+
+        Assert.Equal(saveUserFiles, File.Exists(userFile));
+        Assert.Empty(NewSetup().RunCheck(InstallDir, SetupDir));
+    }
+
     [Fact]
     public void CheckReportsAChangedAndAMissingFileAndRepairRestoresThem()
     {

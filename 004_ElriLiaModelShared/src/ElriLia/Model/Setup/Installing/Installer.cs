@@ -62,9 +62,9 @@ namespace ElriLia.Model.Setup.Installing
             var oldIni = new SetupIni(null, curInstallDirectory);
             var installedLst = new InstallableLstFile();
             installedLst.LoadLst(InstallableLstFile.LstBagFileName, curInstallDirectory);
-            if (!renew && oldIni.IsInstalled && !Controller.Run.SaveUserFiles)
+            if (!renew && oldIni.IsInstalled && oldIni.ProgramId == setupIni.ProgramId && !Controller.Run.SaveUserFiles)
             {
-                // Reinstall without keeping user files: what is not in the new list goes.
+                // Reinstall of the program without keeping user files: what is not in the new list goes.
                 foreach (var file in Directory.GetFiles(curInstallDirectory, "*", SearchOption.AllDirectories)
                              .Where(m => !lst.ItemsDict.ContainsKey(LstItem.Normalize(Path.GetRelativePath(curInstallDirectory, m)))))
                     File.Delete(file);
