@@ -1,10 +1,8 @@
-using ElriLia.ViewModel.ImageBased;
 using ElriLia.ViewModel.News;
 using System;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
-using ElriLia.UI.Wpf.Windows;
 using System.Windows.Input;
 using System.Windows.Navigation;
 
@@ -82,6 +80,7 @@ public partial class NewsHtmlView : UserControl
             {
                 //prevents the 'redirect' to occur!
                 e.Cancel = true;
+                vm.ShowDocument(e.Uri.IsFile ? e.Uri.LocalPath : e.Uri.AbsoluteUri);
             }
         }
 }

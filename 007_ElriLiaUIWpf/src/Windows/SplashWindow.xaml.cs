@@ -1,5 +1,4 @@
 using ElriLia.ViewModel.ImageBased;
-using MileRex.Model.Shared;
 using SVGImage.SVG;
 using SVGImage.SVG.Shapes;
 using System;
