@@ -1,12 +1,20 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using MileRex;
 using MileRex.CheckVersion.ErrorResults;
 using MileRex.Model.Setup.Setup;
+using MileRex.Model.Shared;
+using MileRex.Model.Shared.Exceptions;
+using MileRex.Model.Shared.Ini;
 using MileRex.Model.Shared.InstallationData;
+using MileRex.Model.Shared.Localization;
 using MileRex.Model.Shared.LogJournals;
+using MileRex.Model.Shared.MMServices.RenewService.Events;
 using MileRex.Model.Shared.UIInteraction;
 using MileRex.Model.Shared.UIInteraction.MessagesHandler;
 using ElriLia.Model.Setup.Installing;
+using Ralvenor.Exceptions.MileRex.Model.Shared;
 
 namespace ElriLia.Model.Shared.Setup.Starters
 {
@@ -61,5 +69,70 @@ namespace ElriLia.Model.Shared.Setup.Starters
         /// </summary>
         protected void UIAction(UIInteractionClass uiInteraction, object data, string message) =>
             uiInteraction.ResultMessagesHandler.HandleMessage(message, ResultMessageType.Warning);
+
+        /// <summary>Version of the distribution being installed.</summary>
+        protected string LastRemoteVer { get; set; }
+
+        /// <summary>
+        /// Prepares a repair or update: the task's progress shows baseProgressStatus, and a set
+        /// abort event stops it before it starts.
+        /// </summary>
+        protected void ActionOfRecovery(string abortEventName, string baseProgressStatus, Dictionary<IntPtr, string> numberedStatusesDic, bool hideForm)
+        {
+            InitStart();
+            if (!string.IsNullOrEmpty(baseProgressStatus))
+                Progress.ChangeDescription(baseProgressStatus);
+            if (!string.IsNullOrEmpty(abortEventName) && new ServiceEvent(abortEventName).IsSet)
+                throw new UserCancelledException(Msg.CancelledByUser);
+        }
+
+        /// <summary>
+        /// Stops an install into a folder that holds another program's install.
+        /// </summary>
+        protected void CheckDuplicate(string curInstallDirectory)
+        {
+            var installed = new SetupIni(null, curInstallDirectory);
+            if (installed.IsInstalled && !string.Equals(installed.ProgramId, ProgramInfo.ProgramId, StringComparison.OrdinalIgnoreCase))
+                throw new SetupParamException(Msg.FolderHoldsOtherProgram(Path.GetFullPath(curInstallDirectory), installed.ProgramName));
+        }
+
+        /// <summary>
+        /// Installs the distribution of the run into the starter's folder.
+        /// </summary>
+        protected bool MainInstallAction(SetupTaskEnum setupTask, UIInteractionClass uiInteraction) =>
+            ((IInstaller)new Installer()).InstalInSetup(setupTask, null, null, Controller.Run.SetupDirectory, ProgramInfo,
+                new Progress(uiInteraction), ProgressBar, SetupTaskEnum.Full, installDirectory, null, Controller.Run.ShortcutLevel);
+
+        protected void SetAllDescriptions(string text) => Progress.ChangeDescription(text);
+
+        protected void SetError(string text) => Progress.Error(text);
+
+        protected void UIAction(string message) => Progress.Error(message);
+
+        /// <summary>
+        /// Reports to the user; a yes/no question gets the user's answer in the event's message type
+        /// (Messaging for yes, Warning for no).
+        /// </summary>
+        protected void UIAction(UIInteractionCmd cmd, MessageEventArgs args)
+        {
+            if (cmd != UIInteractionCmd.GetResultMimicYesNo)
+            {
+                UIActionSilent(cmd, args);
+                return;
+            }
+            var answer = UI.UserQuestionsHandler.AskUser(args.Message, UserQuestionResult.Yes | UserQuestionResult.No, false, UI.OwnerHandle);
+            args.MessageType = answer == UserQuestionResult.Yes ? MessageType.Messaging : MessageType.Warning;
+        }
+
+        /// <summary>
+        /// Reports without asking: errors to the errors of the result messages, the rest to the warnings.
+        /// </summary>
+        protected void UIActionSilent(UIInteractionCmd cmd, MessageEventArgs args)
+        {
+            if (cmd == UIInteractionCmd.ReportError || args.MessageType == MessageType.Error)
+                Progress.Error(args.Message);
+            else
+                Progress.Warning(args.Message);
+        }
     }
 }

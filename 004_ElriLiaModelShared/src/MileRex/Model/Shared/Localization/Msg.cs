@@ -26,6 +26,7 @@ namespace MileRex.Model.Shared.Localization
 
         public static string DistribNotFound(string directory) => $"Дистрибутив не найден (нет Setup.ini или Setup.lst): {directory}";
         public static string StationCfgNotFound(string directory) => $"В дистрибутиве нет InstCfg.ini: {directory}";
+        public static string FolderHoldsOtherProgram(string directory, string program) => $"В папке {directory} установлена другая программа: {program}";
         public static string ProgramNotInstalled(string directory) => $"Программа не установлена: {directory}";
         public static string RenewFileDoesNotFit(string file, string version) => $"Файл обновления {file} не подходит к установленной версии {version}.";
         public static string InitProgramVer(string version) => $"Версия программы: {version}";
