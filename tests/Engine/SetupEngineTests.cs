@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using MileRex.CheckVersion.ErrorResults;
@@ -9,6 +10,8 @@ using MileRex.Impl;
 using MileRex.Model.Shared.Enums;
 using MileRex.Model.Shared.UIInteraction;
 using MileRex.Model.Shared.UIInteraction.ForAuto;
+using MileRex.Model.Shared.UIInteraction.Interfaces;
+using Tests.UIInteraction;
 using Xunit;
 
 namespace Tests.Engine;
@@ -97,6 +100,21 @@ public class SetupEngineTests : IDisposable
 
         Assert.Equal("exe 1", File.ReadAllText(Path.Combine(InstallDir, "demo.exe")));
         Assert.Empty(NewSetup().RunCheck(InstallDir, SetupDir));
+    }
+
+    [Fact]
+    public void ACancelledCheckEndsInItsCancelMarker()
+    {
+        Install(SetupDir);
+        var yes = DispatchProxy.Create<IUserQuestionsHandler, ProgressTests.AnswerProxy>();
+        ((ProgressTests.AnswerProxy)(object)yes).Answer = UserQuestionResult.Yes;
+        var ui = new UIInteractionClass(new ProgressInteractionAuto(), yes);
+        ui.ProgressInteraction.RequestCancel("Cancel?", IntPtr.Zero);
+
+        var errors = new Setup(RunMode.CheckIntegrity, MainFileShortcutLevel.None, true, false, true, ui).RunCheck(InstallDir, SetupDir);
+
+        Assert.IsType<CheckVerErrorUserCancelled>(Assert.Single(errors));
+        Assert.False(ui.ResultMessagesHandler.ContainsErrors);
     }
 
     [Fact]
