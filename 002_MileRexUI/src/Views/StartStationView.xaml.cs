@@ -1,6 +1,3 @@
-using MileRex.ViewModels;
-using MileRex.ViewModels.ModelInteraction;
-
 namespace MileRex.UI.Views;
 
 public partial class StartStationView {

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using MileRex.ViewModels.ModelInteraction;
 using System.Windows.Input;
 using System.Windows;
 

@@ -1,5 +1,3 @@
-using MileRex.ViewModels.ModelInteraction;
-
 namespace MileRex.UI.Views.RenewSettings;
 
 public partial class RenewSettingsMainView {

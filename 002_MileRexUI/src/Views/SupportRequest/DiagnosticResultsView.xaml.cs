@@ -1,5 +1,3 @@
-using MileRex.ViewModels.ModelInteraction;
-
 namespace MileRex.UI.Views.SupportRequest;
 
 public partial class DiagnosticResultsView {

@@ -1,4 +1,3 @@
-using MileRex.ViewModels.ModelInteraction;
 using System.Windows;
 using Ralvenor.UI.Wpf;
 using MileRex.ViewModels.SupportRequest;
