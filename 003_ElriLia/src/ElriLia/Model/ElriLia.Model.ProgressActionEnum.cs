@@ -1,5 +1,3 @@
-using Priledor.Localization;
-
 namespace ElriLia.Model;
 
 /// <summary>
