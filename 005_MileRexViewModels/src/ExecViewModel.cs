@@ -10,7 +10,6 @@ using MileRex.Model.Shared.InstallationData;
 using MileRex.Impl;
 using MileRex.ViewModels.ModelInteraction;
 using MileRex.Model.Shared.MessageBox;
-using MileRex.UI.Common.Views.Bases;
 using MileRex.ViewModels.Base;
 using System.Runtime.CompilerServices;
 using MileRex.Model.Shared.Enums;
@@ -71,6 +70,8 @@ namespace MileRex.ViewModels
             }
             _actionUiInteration = new UIInteractionClass(progress, userQuestionsHandler) { OwnerHandle = _mainViewActions.GetHandle.Invoke() };
             _actionUiInteration.ProgressInteraction.ExecutionActionOnPropertyChange = () => OnPropertyChanged(nameof(RunningAction));
+            // The run's messages reach the caller's handler, which Starter and RootViewModel read.
+            _actionUiInteration.ResultMessagesHandler.NewMessage += m => _uiInteraction.ResultMessagesHandler.HandleMessage(m.Message, m.ResultMessageType);
             // Work starts as soon as the step is built; everything it reads must be set before
             // this call.
             worker.RunWorkerAsync();
@@ -83,6 +84,13 @@ namespace MileRex.ViewModels
 
         private void RunWorkerCompleted(object	sender, RunWorkerCompletedEventArgs e)
         {
+            // A failure of the work is an error of the run, shown on the finish page.
+            if (e.Error != null)
+            {
+                _actionUiInteration.ResultMessagesHandler.HandleMessage(e.Error.Message, ResultMessageType.Error);
+                _finishDetails.ErrorList.Add(_actionUiInteration.ResultMessagesHandler.Messages.Last());
+            }
+            _executionSetupParameters.ExecutionSetupResults.Success = !_actionUiInteration.ResultMessagesHandler.ContainsErrors && !_actionUiInteration.ProgressInteraction.IsCancelled;
             // Check always moves on to its results page, whether or not it was cancelled or
             // failed.
             if (_executionSetupParameters.SetupTask == Model.Shared.SetupTaskEnum.Check)
@@ -244,6 +252,11 @@ namespace MileRex.ViewModels
             string resultStringSuccessPostfix = string.Empty;
             string resultStringErrorPostfix = string.Empty;
             string afterErrorActionTextPostfix = string.Empty;
+            // The postfixes are captured by the lambdas, so the finish page builds its texts from
+            // the values set by the task branch below, also when the work fails.
+            _finishDetails.GetResultStringSuccess = () => ViewModelLocalizer.GetValue("ResultStringSuccess" + resultStringSuccessPostfix);
+            _finishDetails.GetResultStringError = () => ViewModelLocalizer.GetValue("ResultStringError" + resultStringErrorPostfix);
+            _finishDetails.GetAfterErrorActionText = () => ViewModelLocalizer.GetValue("AfterErrorActionText" + afterErrorActionTextPostfix);
 
             // The renewal service is used only if it is not switched off, is enabled for this run,
             // and the client agrees for this task, program and directory; CreateControlStand is
@@ -451,8 +464,8 @@ namespace MileRex.ViewModels
                         }
                         else
                         {
-                            // This exception ends the worker and RunWorkerCompleted still moves to
-                            // the finish page.
+                            // This exception ends the worker; RunWorkerCompleted reports it as the
+                            // error of the run on the finish page.
                             throw new System.Exception("Distr building is not available in setup.");
                         }
                         break;
@@ -520,11 +533,6 @@ namespace MileRex.ViewModels
                     break;
             }
 
-            // The postfixes are captured by the lambdas, so the finish page builds its texts from
-            // the values set by the task branch above.
-            _finishDetails.GetResultStringSuccess = () => ViewModelLocalizer.GetValue("ResultStringSuccess" + resultStringSuccessPostfix);
-            _finishDetails.GetResultStringError = () => ViewModelLocalizer.GetValue("ResultStringError" + resultStringErrorPostfix);
-            _finishDetails.GetAfterErrorActionText = () => ViewModelLocalizer.GetValue("AfterErrorActionText" + afterErrorActionTextPostfix);
             // Only errors and warning errors are passed on to the finish page.
             _finishDetails.ErrorList = _actionUiInteration.ResultMessagesHandler.Messages
                                             .Where(m => m.ResultMessageType == ResultMessageType.Error ||
@@ -594,7 +602,7 @@ namespace MileRex.ViewModels
                     // Signal from failing the cancel.
                     if (_abortEvent != null)
                     {
-                        try { _abortEvent.Signal(); }
+                        try { _abortEvent.Set(); }
                         catch { }
                     }
                 }

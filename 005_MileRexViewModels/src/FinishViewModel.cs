@@ -1,5 +1,3 @@
-using MileRex.Helpers;
-using MileRex.LocalizedStrings;
 using MileRex.Model.Shared;
 using MileRex.Model.Shared.Helpers;
 using MileRex.Model.Shared.InstallationData;
@@ -12,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.ServiceProcess;
 using System.Threading.Tasks;
 using MessagesHandler = MileRex.Model.Shared.UIInteraction.MessagesHandler;
 
@@ -107,11 +104,6 @@ namespace MileRex.ViewModels
             ButtonVisiblePrev = false;
             ButtonVisibleCancel = true;
 
-            // Next returns to the start page, so it is hidden after Remove and Restore, and after
-            // an Install that left the program not installed.
-            ButtonVisibleNext = (programInfo.IsProgramInstalled || _executionSetupParameters.SetupTask is not SetupTaskEnum.Install) &&
-                _executionSetupParameters.SetupTask is not SetupTaskEnum.Remove && _executionSetupParameters.SetupTask is not SetupTaskEnum.Restore;
-
             // After Install or Update the program info is read again from the install folder, so
             // later pages and the main view see the new state.
             if (_executionSetupParameters.SetupTask is SetupTaskEnum.Install or SetupTaskEnum.Update)
@@ -119,6 +111,11 @@ namespace MileRex.ViewModels
                 _setupProgramInfo = new MileRex.InstallationData.InstallData(_executionSetupParameters.InstallDirectory, _executionSetupParameters.SetupDirectory).GetProgramInfo();
                 ((MainViewModel)_mainViewActions.ViewModel).UpdateProgramInfo(_setupProgramInfo);
             }
+
+            // Next returns to the start page, so it is hidden after Remove and Restore, and after
+            // an Install that left the program not installed.
+            ButtonVisibleNext = (_setupProgramInfo.IsProgramInstalled || _executionSetupParameters.SetupTask is not SetupTaskEnum.Install) &&
+                _executionSetupParameters.SetupTask is not SetupTaskEnum.Remove && _executionSetupParameters.SetupTask is not SetupTaskEnum.Restore;
 
             DoStartProgram = true;
 

@@ -1,5 +1,3 @@
-using MileRex.Helpers;
-using MileRex.LocalizedStrings;
 using MileRex.Model.Shared;
 using MileRex.Model.Shared.Helpers;
 using MileRex.Model.Shared.InstallationData;

@@ -56,6 +56,7 @@ namespace MileRex.ViewModels
         /// </summary>
         public void Prepare(SetupProgramInfo setupProgramInfo, SetupAutoRunDetails setupAutoRunDetails, UIInteractionClass uiInteraction, IMessageBox messageBoxService, IHelpService helpService)
         {
+            setupAutoRunDetails ??= new SetupAutoRunDetails();
             // Language names are sorted descending, so the selector shows them in reverse
             // alphabetical order.
             Languages = new ObservableCollection<string>(Enum.GetNames(typeof(LocalizationLanguage)).OrderByDescending(m => m));
@@ -204,9 +205,8 @@ namespace MileRex.ViewModels
         }
 
         /// <summary>
-        /// Chains to the full constructor with null auto-run details. Prepare reads
-        /// setupAutoRunDetails.SpecialTask straight away, so this path throws unless the details
-        /// are supplied.
+        /// Chains to the full constructor with null auto-run details, which Prepare takes as the
+        /// default launch options.
         /// </summary>
         public MainViewModel(SetupProgramInfo setupProgramInfo, UIInteractionClass uiInteraction, IMessageBox messageBoxService, IHelpService helpService):
             this(setupProgramInfo,null,  uiInteraction, messageBoxService, helpService)

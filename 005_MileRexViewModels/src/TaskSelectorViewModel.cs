@@ -1,6 +1,5 @@
 using MileRex.Model.Shared;
 using MileRex.Model.Shared.InstallationData;
-using MileRex.Model.Shared.Logging;
 using MileRex.Model.Shared.MessageBox;
 using MileRex.Model.Shared.UIInteraction;
 using MileRex.ViewModels.Base;

@@ -77,7 +77,7 @@ namespace MileRex.ViewModels.Controls
                 {
                     // Only this dialog reports a missing file; any other error is swallowed and
                     // nothing is shown.
-                    await _messageBoxService.ShowAsync(this, string.Format(ViewModelLocalizer.GetValue("Errors", "HelpNotFound"), "eula.pdf"), ViewModelLocalizer.GetValue("Global", "ErrorTitle"), Ralvenor.Model.Shared.Enums.MessageBoxIcon.Error, _mainWinHandle, MessageBoxButton.Yes);
+                    await _messageBoxService.ShowAsync(this, string.Format(ViewModelLocalizer.GetValue("Errors", "HelpNotFound"), "eula.pdf"), ViewModelLocalizer.GetValue("Global", "ErrorTitle"), Ralvenor.Model.Shared.Enums.MessageBoxIcon.Error, _mainWinHandle, MessageBoxButton.Ok);
                 }
             }
             catch { }

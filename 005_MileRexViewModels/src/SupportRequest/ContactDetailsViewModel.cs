@@ -1,7 +1,6 @@
 using Ralvenor.UI.Common.Abstractions;
 using MileRex.Model.Shared.Helpers;
 using MileRex.Model.Shared.InstallationData;
-using MileRex.Model.Shared.Logging;
 using MileRex.Model.Shared.MessageBox;
 using MileRex.Model.Shared.UIInteraction;
 using MileRex.ViewModels.Base;

@@ -1,5 +1,4 @@
 using MileRex.Model.Shared.InstallationData;
-using MileRex.Model.Shared.Logging;
 using MileRex.Model.Shared.UIInteraction;
 using MileRex.ViewModels.Base;
 using MileRex.ViewModels.ModelInteraction;

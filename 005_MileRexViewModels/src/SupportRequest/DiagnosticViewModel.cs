@@ -1,7 +1,6 @@
 using System.ComponentModel;
 
 using MileRex.Model.Shared.InstallationData;
-using MileRex.Model.Shared.Logging;
 using MileRex.Model.Shared.UIInteraction;
 using MileRex.Model.Shared.UIInteraction.Interfaces;
 using MileRex.Model.Shared.UIInteraction.ForAuto;
