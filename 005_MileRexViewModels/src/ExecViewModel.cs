@@ -529,6 +529,16 @@ namespace MileRex.ViewModels
                         _actionUiInteration.ProgressInteraction.ReportProgressMax();
                         break;
                     }
+                case Model.Shared.SetupTaskEnum.CreateShortcuts:
+                case Model.Shared.SetupTaskEnum.SetAutorenewService:
+                    {
+                        // Setting the auto-renew service switches auto-renew on; shortcuts keep the choice of the shortcuts page.
+                        _executionSetupParameters.AutoRenewActive |= _executionSetupParameters.SetupTask == SetupTaskEnum.SetAutorenewService;
+                        var setup = new Setup(RunMode.Interactive, _executionSetupParameters.ShortcutLevel, true, _executionSetupParameters.DoRalvenorRenewService,
+                            _executionSetupParameters.AutoRenewActive, _actionUiInteration);
+                        setup.RunChangeInstallSettings(_executionSetupParameters.InstallDirectory);
+                        break;
+                    }
                 default:
                     break;
             }

@@ -169,6 +169,17 @@ namespace MileRex.Impl
         }
 
         /// <summary>
+        /// The task selector's create-shortcuts and auto-renew-service tasks: the installed
+        /// program's shortcuts are made again at this run's level and its auto-renew choice is
+        /// recorded.
+        /// </summary>
+        public void RunChangeInstallSettings(string installDirectory)
+        {
+            Execute(installDirectory, null, Msg.Install, null, (info, progress) =>
+                Installer.ChangeInstallSettings(installDirectory, _shortcutLevel, _autoRenewActive, progress));
+        }
+
+        /// <summary>
         /// Runs one task for the program of the given folders; false when it failed or was cancelled.
         /// </summary>
         private bool Execute(string installDirectory, string setupDirectory, string title, Action<Controller.RunParameters> prepare,

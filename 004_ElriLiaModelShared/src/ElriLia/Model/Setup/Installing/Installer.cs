@@ -183,6 +183,26 @@ namespace ElriLia.Model.Setup.Installing
             return true;
         }
 
+        /// <summary>
+        /// Makes the shortcuts of an installed program again at the given level and records the
+        /// level and the auto-renew choice in its install record.
+        /// </summary>
+        public static bool ChangeInstallSettings(string installDirectory, MainFileShortcutLevel level, bool autoRenewActive, Progress progress)
+        {
+            var ini = new SetupIni(null, installDirectory);
+            if (!ini.IsInstalled)
+            {
+                progress.Error(Msg.ProgramNotInstalled(installDirectory));
+                return false;
+            }
+            DeleteShortcuts(ini);
+            ini.ShortcutDesktop = (level & MainFileShortcutLevel.Desktop) != 0;
+            ini.AutoRenewActive = autoRenewActive;
+            ini.Shortcuts = string.Join("|", MakeShortcuts(ini, installDirectory, level, progress));
+            ini.Save();
+            return true;
+        }
+
         private static bool CopyFiles(string sourceDirectory, string targetDirectory, ICollection<LstItem> items, Progress progress)
         {
             var i = 0;
