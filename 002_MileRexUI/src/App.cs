@@ -1,0 +1,34 @@
+using System;
+using System.Windows;
+using MileRex.Model.Shared;
+using MileRex.Model.Shared.InstallationData;
+using MileRex.ViewModels;
+using Ralvenor.Localization;
+using Ralvenor.UI.Common;
+using Ralvenor.UI.Wpf;
+
+namespace MileRex.UI;
+
+/// <summary>
+/// The setup program: the wizard for the distribution or the installed program in its own folder.
+/// Exits with 0 when the run left no error message, otherwise 1.
+/// </summary>
+public static class App {
+    [STAThread]
+    public static int Main() {
+        // The windows look the app-wide Window style up as they are built.
+        var application = new Application();
+        application.Resources.MergedDictionaries.Add(new ResourceDictionary {
+            Source = new Uri($"pack://application:,,,/{CommonInfo.VendorAssemblyNames.Ralvenor_UI_Wpf};component/src/Themes/CompanyResources.xaml")
+        });
+
+        Localizer.Instance.AddAssemblies(typeof(MainViewModel).Assembly, typeof(MessageBoxViewModel).Assembly);
+        Localizer.Instance.SetDefaultAssembly(typeof(MainViewModel).Assembly.GetName().Name);
+        LanguageSelectorHelper.RestoreSelectedLanguage();
+
+        var setupProgramInfo = new SetupProgramInfo(AppContext.BaseDirectory);
+        setupProgramInfo.Load();
+
+        return new Starter().Start(setupProgramInfo, null, null, IntPtr.Zero, out _) ? 0 : 1;
+    }
+}
