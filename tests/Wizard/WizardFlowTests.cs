@@ -1,0 +1,309 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading.Tasks;
+using MileRex.Impl;
+using MileRex.Model.Shared;
+using MileRex.Model.Shared.Enums;
+using MileRex.Model.Shared.Ini;
+using MileRex.Model.Shared.InstallationData;
+using MileRex.Model.Shared.UIInteraction;
+using MileRex.Model.Shared.UIInteraction.ForAuto;
+using MileRex.Model.Shared.UIInteraction.MessagesHandler;
+using MileRex.ViewModels;
+using Ralvenor.Localization;
+using Xunit;
+
+namespace Tests.Wizard;
+
+/// <summary>
+/// Each wizard flow from MainViewModel to its last page, on a distribution written into a temp folder.
+/// </summary>
+[Collection("Localizer")]
+public class WizardFlowTests : IDisposable
+{
+    readonly string _root = Path.Combine(Path.GetTempPath(), "wizard-" + Guid.NewGuid().ToString("N"));
+    readonly string _id = "W" + Guid.NewGuid().ToString("N").Substring(0, 8);
+    string SetupDir => Path.Combine(_root, "setup");
+    string InstallDir => Path.Combine(_root, "program");
+    string Desktop => Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory, Environment.SpecialFolderOption.DoNotVerify);
+
+    public WizardFlowTests()
+    {
+        Localizer.Instance.AddAssemblies(Assembly.Load("MileRex.ViewModels"));
+        Localizer.Instance.SetDefaultAssembly("MileRex.ViewModels");
+        Localizer.Instance.SelectLang(LocalizationLanguage.English);
+        WriteDistribution(SetupDir, "1.0", null, ("demo.exe", "#!/bin/sh\necho started > \"$(dirname \"$0\")/started.txt\"\n"), ("data/readme.txt", "text"));
+        File.SetUnixFileMode(Path.Combine(SetupDir, "demo.exe"), (UnixFileMode)0b111_101_101);
+    }
+
+    public void Dispose()
+    {
+        foreach (var dir in Directory.GetDirectories(_root, "*", SearchOption.AllDirectories).Append(_root))
+        {
+            foreach (var shortcut in (new SetupIni(null, dir).Shortcuts ?? string.Empty).Split('|', StringSplitOptions.RemoveEmptyEntries))
+                File.Delete(shortcut);
+        }
+        Directory.Delete(_root, true);
+    }
+
+    void WriteDistribution(string dir, string version, string versionFrom, params (string Name, string Text)[] files)
+    {
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, "Setup.ini"), $"[Program]\nId={_id}\nName=Demo {_id}\nVersion={version}\nMainFile=demo.exe\nRenewMask={_id}\nAutoRenew=1\n"
+            + (versionFrom == null ? "" : $"[Renew]\nFrom={versionFrom}\n"));
+        var lst = new StringBuilder();
+        foreach (var (name, text) in files)
+        {
+            var path = Path.Combine(dir, name);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, text);
+            lst.AppendLine($"{name}|{Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(text)))}|{(name.EndsWith(".exe") ? 1 : 0)}");
+        }
+        File.WriteAllText(Path.Combine(dir, "Setup.lst"), lst.ToString());
+    }
+
+    void WriteStationConfig() =>
+        File.WriteAllText(Path.Combine(SetupDir, "InstCfg.ini"), $"[Station]\nName=ST{_id}\nToolSettings=Tools.ini\nRoot={Path.Combine(_root, "stations")}\n");
+
+    string StationDir => Path.Combine(_root, "stations", "ST" + _id);
+
+    /// <summary>
+    /// Installs through the engine, as an earlier wizard run would have.
+    /// </summary>
+    void InstallBefore(MainFileShortcutLevel level = MainFileShortcutLevel.None)
+    {
+        var ui = new UIInteractionClass(new ProgressInteractionAuto(), new UserQuestionsHandlerAuto());
+        new Setup(RunMode.Interactive, level, true, false, false, ui).RunSetup(InstallDir, SetupDir, false, false, false, string.Empty, "Group " + _id, false);
+        Assert.False(ui.ResultMessagesHandler.ContainsErrors);
+    }
+
+    static SetupAutoRunDetails Auto(SetupTaskEnum task = SetupTaskEnum.NotSet) => new() { AutoMode = true, AutoStartType = task };
+
+    [Fact]
+    public async Task InstallFromTheStartPageThenRunTheProgram()
+    {
+        var run = new WizardRun(SetupProgramInfo.Load(null, SetupDir), Auto());
+        var start = await run.Page<StartViewModel>();
+        Assert.True(start.NextNotAvailable);
+        start.SetupInstallSettingsViewModel.SelectedFolder = InstallDir;
+        start.SetupInstallSettingsViewModel.SelectedGroup = "Group " + _id;
+        start.CheckAgreementViewModel.UserApprovedAgreement = true;
+        Assert.False(start.NextNotAvailable);
+        await start.OnClickNext();
+
+        var shortcuts = await run.Page<ShortcutsViewModel>();
+        shortcuts.IsShortcutDesktopChecked = true;
+        await shortcuts.OnClickNext();
+
+        var finish = await run.Page<FinishViewModel>();
+        Assert.False(finish.ErrorExists);
+        Assert.Equal("Setup completed successfully.", finish.ResultString);
+        Assert.True(finish.ButtonVisibleNext);
+        Assert.True(run.Vm.ExecutionSetupResults.Success);
+        var installed = Setup.GetProgramInfo(InstallDir);
+        Assert.Equal("1.0", installed.ProgramVersionInstalled);
+        Assert.Equal("Group " + _id, installed.TargetGroup);
+        Assert.True(File.Exists(Path.Combine(Desktop, $"Demo {_id}.url")));
+
+        Assert.True(finish.ShowExecCheckBox && finish.DoStartProgram);
+        await finish.OnClickCancelAsync();
+        await run.Closed();
+        var started = Path.Combine(InstallDir, "started.txt");
+        for (var i = 0; i < 200 && !File.Exists(started); i++)
+            await Task.Delay(50);
+        Assert.True(File.Exists(started));
+    }
+
+    [Fact]
+    public async Task InstallIntoAFolderOfAnotherProgramAsksFirst()
+    {
+        Directory.CreateDirectory(InstallDir);
+        File.WriteAllText(Path.Combine(InstallDir, "other.txt"), "other");
+        var run = new WizardRun(SetupProgramInfo.Load(null, SetupDir), Auto());
+        var start = await run.Page<StartViewModel>();
+        start.SetupInstallSettingsViewModel.SelectedFolder = "relative";
+        Assert.False(start.SetupInstallSettingsViewModel.IsValid);
+        start.SetupInstallSettingsViewModel.SelectedFolder = InstallDir;
+        start.SetupInstallSettingsViewModel.SelectedGroup = "Group/" + _id;
+
+        Assert.True(await start.SetupInstallSettingsViewModel.CheckIfValidTotallyAsync());
+        Assert.Contains(run.Shown, m => m.Contains("is not empty"));
+    }
+
+    [Fact]
+    public async Task StationSetup()
+    {
+        WriteStationConfig();
+        var run = new WizardRun(SetupProgramInfo.Load(null, SetupDir), Auto());
+        var station = await run.Page<StartStationViewModel>();
+        Assert.True(station.NextNotAvailable);
+        station.CheckAgreementViewModel.UserApprovedAgreement = true;
+        await station.OnClickNext();
+
+        var finish = await run.Page<FinishViewModel>();
+        Assert.False(finish.ErrorExists);
+        Assert.True(File.Exists(Path.Combine(StationDir, "data", "readme.txt")));
+        Assert.Contains($"ST{_id}", File.ReadAllText(Path.Combine(StationDir, "Tools.ini")));
+    }
+
+    [Fact]
+    public async Task UpdateFileChosenAfterTheTaskSelector()
+    {
+        InstallBefore();
+        var renewDir = Path.Combine(_root, "renew");
+        WriteDistribution(renewDir, "1.1", "1.0", ("data/readme.txt", "text 1.1"));
+        var renewFile = Path.Combine(_root, $"{_id}1_0-1_1.rnw");
+        ZipFile.CreateFromDirectory(renewDir, renewFile);
+
+        var run = new WizardRun(SetupProgramInfo.Load(InstallDir, SetupDir), Auto());
+        var selector = await run.Page<TaskSelectorViewModel>();
+        Assert.Equal(SetupTaskEnum.Install, selector.SelectedTask);
+        selector.SelectedTask = SetupTaskEnum.Renew;
+        await selector.OnClickNext();
+        var renew = await run.Page<RenewViewModel>();
+        renew.SelectedFile = renewFile;
+        await renew.OnClickNext();
+
+        var finish = await run.Page<FinishViewModel>();
+        Assert.False(finish.ErrorExists);
+        Assert.Equal("text 1.1", File.ReadAllText(Path.Combine(InstallDir, "data", "readme.txt")));
+        Assert.Equal("1.1", Setup.GetProgramInfo(InstallDir).ProgramVersionInstalled);
+    }
+
+    [Fact]
+    public async Task CheckThenRepairTheErrorsFound()
+    {
+        InstallBefore();
+        File.WriteAllText(Path.Combine(InstallDir, "data", "readme.txt"), "changed");
+
+        var run = new WizardRun(SetupProgramInfo.Load(InstallDir, SetupDir), Auto(SetupTaskEnum.Check));
+        var results = await run.Page<CheckResultsViewModel>();
+        Assert.True(results.ErrorExists);
+        Assert.Contains(results.ErrorList, m => m.Contains("data/readme.txt"));
+        await results.OnClickNext();
+
+        var finish = await run.Page<FinishViewModel>();
+        Assert.True(finish.RepairSuccess);
+        Assert.Equal("text", File.ReadAllText(Path.Combine(InstallDir, "data", "readme.txt")));
+    }
+
+    [Fact]
+    public async Task UpdateRepairsAndSetsUpTheStationAgainOnlyAfterErrors()
+    {
+        WriteStationConfig();
+        var ui = new UIInteractionClass(new ProgressInteractionAuto(), new UserQuestionsHandlerAuto());
+        new Setup(RunMode.Interactive, MainFileShortcutLevel.None, true, false, false, ui).RunStationSetup(SetupDir);
+        File.Delete(Path.Combine(StationDir, "Tools.ini"));
+        File.WriteAllText(Path.Combine(StationDir, "demo.exe"), "changed");
+
+        var run = new WizardRun(SetupProgramInfo.Load(StationDir, SetupDir), Auto(SetupTaskEnum.Update));
+        var finish = await run.Page<FinishViewModel>();
+
+        Assert.False(finish.ErrorExists);
+        Assert.True(run.Vm.ExecutionSetupResults.Success);
+        Assert.StartsWith("#!/bin/sh", File.ReadAllText(Path.Combine(StationDir, "demo.exe")));
+        Assert.True(File.Exists(Path.Combine(StationDir, "Tools.ini")));
+    }
+
+    [Fact]
+    public async Task Delete()
+    {
+        InstallBefore(MainFileShortcutLevel.Desktop);
+        var run = new WizardRun(SetupProgramInfo.Load(InstallDir, SetupDir), Auto(SetupTaskEnum.Delete));
+        var finish = await run.Page<FinishViewModel>();
+
+        Assert.False(finish.ErrorExists);
+        Assert.False(finish.ShowExecCheckBox);
+        Assert.False(Directory.Exists(InstallDir));
+        Assert.False(File.Exists(Path.Combine(Desktop, $"Demo {_id}.url")));
+    }
+
+    [Fact]
+    public async Task UnpackHandsTheUnpackedProgramBack()
+    {
+        var packed = Path.Combine(_root, "demo.zip");
+        ZipFile.CreateFromDirectory(SetupDir, packed);
+        var run = new WizardRun(SetupProgramInfo.Load(null, packed), Auto());
+        var unpack = await run.Page<UnpackViewModel>();
+        run.BrowsedFolder = Path.Combine(_root, "unpacked");
+        await unpack.BrowseFolderAsync();
+        await unpack.OnClickNext();
+
+        await run.Closed();
+        var result = run.Vm.ExecutionSetupResults;
+        Assert.True(result.Success);
+        Assert.Equal(_id, result.ResultProgramInfo.ProgramId);
+        Assert.Equal(Path.Combine(_root, "unpacked", $"UP_{_id}.1_0"), result.ResultProgramInfo.SetupDirectory);
+    }
+
+    [Fact]
+    public async Task CallersActionRunsAndItsResultGoesBack()
+    {
+        var details = Auto(SetupTaskEnum.Install);
+        UIInteractionClass actionUi = null;
+        details.RunAction = ui => actionUi = ui;
+        var run = new WizardRun(SetupProgramInfo.Load(null, SetupDir), details);
+        await run.Closed();
+        Assert.NotNull(actionUi);
+        Assert.True(run.Vm.ExecutionSetupResults.Success);
+
+        var failing = Auto(SetupTaskEnum.Install);
+        failing.RunAction = _ => throw new InvalidOperationException("action failed");
+        run = new WizardRun(SetupProgramInfo.Load(null, SetupDir), failing);
+        var finish = await run.Page<FinishViewModel>();
+        Assert.Equal(new[] { "action failed" }, finish.ErrorList);
+        Assert.Equal("Setup finished with errors.", finish.ResultString);
+        Assert.True(run.Ui.ResultMessagesHandler.ContainsErrors);
+        Assert.False(run.Vm.ExecutionSetupResults.Success);
+    }
+
+    [Fact]
+    public async Task TaskSelectorChoicesReachTheEngine()
+    {
+        InstallBefore();
+        var run = new WizardRun(SetupProgramInfo.Load(InstallDir, SetupDir), Auto());
+        var selector = await run.Page<TaskSelectorViewModel>();
+        selector.SelectedTask = SetupTaskEnum.CreateShortcuts;
+        await selector.OnClickNext();
+        var shortcuts = await run.Page<ShortcutsViewModel>();
+        shortcuts.IsShortcutDesktopChecked = true;
+        shortcuts.IsAutoRenewActiveChecked = false;
+        await shortcuts.OnClickNext();
+        Assert.False((await run.Page<FinishViewModel>()).ErrorExists);
+        Assert.True(File.Exists(Path.Combine(Desktop, $"Demo {_id}.url")));
+        Assert.False(Setup.GetProgramInfo(InstallDir).AutoRenewActive);
+
+        run = new WizardRun(SetupProgramInfo.Load(InstallDir, SetupDir), Auto());
+        selector = await run.Page<TaskSelectorViewModel>();
+        selector.SelectedTask = SetupTaskEnum.SetAutorenewService;
+        await selector.OnClickNext();
+        Assert.False((await run.Page<FinishViewModel>()).ErrorExists);
+        Assert.True(Setup.GetProgramInfo(InstallDir).AutoRenewActive);
+
+        run = new WizardRun(SetupProgramInfo.Load(InstallDir, SetupDir), Auto());
+        selector = await run.Page<TaskSelectorViewModel>();
+        selector.SelectedTask = SetupTaskEnum.CreateDistrib;
+        await selector.OnClickNext();
+        var finish = await run.Page<FinishViewModel>();
+        Assert.Equal("Building the distribution finished with errors.", finish.ResultString);
+        Assert.Contains("not available in setup", finish.ErrorList.Single());
+    }
+
+    [Fact]
+    public async Task ProgramWithoutIdGetsTheErrorPage()
+    {
+        File.WriteAllText(Path.Combine(SetupDir, "Setup.ini"), "[Program]\nName=Nameless\n");
+        var run = new WizardRun(SetupProgramInfo.Load(null, SetupDir), Auto(SetupTaskEnum.Install));
+
+        var error = await run.Page<ErrorViewModel>();
+        Assert.Equal("The program to set up could not be identified.", error.ErrorMessage);
+        Assert.False(run.Vm.IsSetupValid);
+        await error.OnClickCancelAsync();
+        await run.Closed();
+    }
+}
