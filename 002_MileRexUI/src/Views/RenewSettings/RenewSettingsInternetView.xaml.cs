@@ -1,0 +1,7 @@
+namespace MileRex.UI.Views.RenewSettings;
+
+public partial class RenewSettingsInternetView {
+    public RenewSettingsInternetView() {
+        InitializeComponent();
+    }
+}
