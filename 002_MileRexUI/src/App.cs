@@ -16,8 +16,9 @@ namespace MileRex.UI;
 public static class App {
     [STAThread]
     public static int Main() {
-        // The windows look the app-wide Window style up as they are built.
-        var application = new Application();
+        // The windows look the app-wide Window style up as they are built. The application is not
+        // run: the wizard's dialog runs its own loop, and no closed window shuts it down.
+        var application = new Application { ShutdownMode = ShutdownMode.OnExplicitShutdown };
         application.Resources.MergedDictionaries.Add(new ResourceDictionary {
             Source = new Uri($"pack://application:,,,/{CommonInfo.VendorAssemblyNames.Ralvenor_UI_Wpf};component/src/Themes/CompanyResources.xaml")
         });
