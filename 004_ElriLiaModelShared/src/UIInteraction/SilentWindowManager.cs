@@ -57,8 +57,10 @@ public class SilentWindowManager : IWindowManager
         return Task.FromResult(!mainUiInteraction.ResultMessagesHandler.ContainsErrors);
     }
 
-    // The support request, splash, about and news windows need a user; without windows they are
-    // not shown.
+    // The auto-renew settings, support request, splash, about and news windows need a user;
+    // without windows they are not shown.
+    public Task ExecAutoRenewSetupWindowAsync(UIInteractionClass mainUiInteraction, SetupProgramInfo setupProgramInfo, SpecialDataRenewSettings autoRenewIni) => Task.CompletedTask;
+
     public Task ExecSupportRequestWindowAsync(UIInteractionClass mainUiInteraction, SetupProgramInfo programInfo, SpecialDataSupportRequest specialDataSupportRequest) => Task.CompletedTask;
 
     public void ExecSupportRequestWindow(UIInteractionClass uiInteraction, SetupProgramInfo programInfo, SpecialDataSupportRequest specialDataSupportRequest)

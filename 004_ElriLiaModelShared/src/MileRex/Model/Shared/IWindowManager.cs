@@ -44,6 +44,8 @@ public interface IWindowManager
 
     Task<bool> ExecProgressWindowAsync(UIInteractionClass mainUiInteraction, Action<UIInteractionClass> action, SetupTaskEnum actionType, SetupProgramInfo setupProgramInfo);
 
+    Task ExecAutoRenewSetupWindowAsync(UIInteractionClass mainUiInteraction, SetupProgramInfo setupProgramInfo, SpecialDataRenewSettings autoRenewIni);
+
     Task ExecSupportRequestWindowAsync(UIInteractionClass mainUiInteraction, SetupProgramInfo programInfo, SpecialDataSupportRequest specialDataSupportRequest);
 
     void ExecSupportRequestWindow(UIInteractionClass uiInteraction, SetupProgramInfo programInfo, SpecialDataSupportRequest specialDataSupportRequest);
