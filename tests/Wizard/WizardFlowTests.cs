@@ -146,7 +146,7 @@ public class WizardFlowTests : IDisposable
         await station.OnClickNext();
 
         var finish = await run.Page<FinishViewModel>();
-        Assert.False(finish.ErrorExists);
+        Assert.Equal("The workstation was set up successfully.", finish.ResultString);
         Assert.True(File.Exists(Path.Combine(StationDir, "data", "readme.txt")));
         Assert.Contains($"ST{_id}", File.ReadAllText(Path.Combine(StationDir, "Tools.ini")));
     }
@@ -189,6 +189,7 @@ public class WizardFlowTests : IDisposable
 
         var finish = await run.Page<FinishViewModel>();
         Assert.True(finish.RepairSuccess);
+        Assert.Equal("Integrity errors were repaired successfully.", finish.ResultString);
         Assert.Equal("text", File.ReadAllText(Path.Combine(InstallDir, "data", "readme.txt")));
     }
 
@@ -204,7 +205,7 @@ public class WizardFlowTests : IDisposable
         var run = new WizardRun(SetupProgramInfo.Load(StationDir, SetupDir), Auto(SetupTaskEnum.Update));
         var finish = await run.Page<FinishViewModel>();
 
-        Assert.False(finish.ErrorExists);
+        Assert.Equal("The program was updated to version 1.0.", finish.ResultString);
         Assert.True(run.Vm.ExecutionSetupResults.Success);
         Assert.StartsWith("#!/bin/sh", File.ReadAllText(Path.Combine(StationDir, "demo.exe")));
         Assert.True(File.Exists(Path.Combine(StationDir, "Tools.ini")));
@@ -217,8 +218,8 @@ public class WizardFlowTests : IDisposable
         var run = new WizardRun(SetupProgramInfo.Load(InstallDir, SetupDir), Auto(SetupTaskEnum.Delete));
         var finish = await run.Page<FinishViewModel>();
 
-        Assert.False(finish.ErrorExists);
-        Assert.False(finish.ShowExecCheckBox);
+        Assert.Equal("The program was removed.", finish.ResultString);
+        Assert.False(finish.ShowExecCheckBox || finish.ButtonVisibleNext);
         Assert.False(Directory.Exists(InstallDir));
         Assert.False(File.Exists(Path.Combine(Desktop, $"Demo {_id}.url")));
     }
@@ -295,6 +296,29 @@ public class WizardFlowTests : IDisposable
     }
 
     [Fact]
+    public async Task HelpInTheLanguageIsCopiedFromANetworkPath()
+    {
+        File.WriteAllText(Path.Combine(SetupDir, "setup_Russian.chm"), "help");
+        var info = SetupProgramInfo.Load(null, SetupDir);
+        info.SetupDirectory = "/" + info.SetupDirectory; // a UNC-style path (//...), the same folder here
+        var run = new WizardRun(info, Auto());
+        await run.Page<StartViewModel>();
+        var local = Path.Combine(Directory.GetCurrentDirectory(), "setup_Russian.chm");
+        Localizer.Instance.SelectLang(LocalizationLanguage.Russian);
+        try
+        {
+            run.Vm.ShowHelp();
+        }
+        finally
+        {
+            Localizer.Instance.SelectLang(LocalizationLanguage.English);
+        }
+        Assert.Equal(local + "#start.htm", run.HelpShown);
+        Assert.Equal("help", File.ReadAllText(local));
+        File.Delete(local);
+    }
+
+    [Fact]
     public async Task ProgramWithoutIdGetsTheErrorPage()
     {
         File.WriteAllText(Path.Combine(SetupDir, "Setup.ini"), "[Program]\nName=Nameless\n");
@@ -305,5 +329,6 @@ public class WizardFlowTests : IDisposable
         Assert.False(run.Vm.IsSetupValid);
         await error.OnClickCancelAsync();
         await run.Closed();
+        Assert.Equal(new[] { "Exit the setup?" }, run.Shown);
     }
 }
