@@ -1,4 +1,4 @@
-using MileRex.Model.Shared;
+using BatchDTO;
 using MileRex.Model.Shared.VersionsStuff;
 using ElriLia.Model.Shared.ProgramInfo.FileItems;
 using System.Collections.Generic;
@@ -35,5 +35,42 @@ namespace UpdateItemOrdering
 		/// The largest item weight, for example 5 for weights 2, 5 and 3; an empty list gives 0.
 		/// </summary>
 		public int Weight => this.OrderByDescending(x => x.Weight).FirstOrDefault()?.Weight ?? default;
+
+		/// <summary>
+		/// A batch: its commands in the order they are applied (each command applies one package).
+		/// </summary>
+		public List<UpdateItemList> Files { get; set; }
+
+		public string Title { get; set; }
+
+		/// <summary>Weight of the whole batch; the lighter of two batches for the same versions is kept.</summary>
+		public int ApplyWeight { get; set; }
+
+		public int MinFilesCountInSubDir { get; set; }
+
+		public BatchUpdateInfo Update { get; set; } = new BatchUpdateInfo();
+
+		/// <summary>The packages of the batch, in the order they are applied.</summary>
+		public IEnumerable<UpdateItem> Packages => Files?.SelectMany(static c => c) ?? this;
+
+		public UpdateItemList Clone()
+		{
+			var clone = new UpdateItemList { Title = Title, ApplyWeight = ApplyWeight, MinFilesCountInSubDir = MinFilesCountInSubDir, VersionFrom = VersionFrom, VersionTo = VersionTo,
+				Files = Files == null ? null : new List<UpdateItemList>(Files),
+				Update = new BatchUpdateInfo { VersionFrom = Update?.VersionFrom, VersionTo = Update?.VersionTo, WorkingPath = Update?.WorkingPath } };
+			clone.AddRange(this);
+			return clone;
+		}
+
+		/// <summary>
+		/// Sets what applying the batch needs: its weight and the files a subfolder must keep at least.
+		/// </summary>
+		public UpdateItemList ApplyRequireFiles(int minFilesCountInSubDir, int weight)
+		{
+			MinFilesCountInSubDir = minFilesCountInSubDir;
+			ApplyWeight = weight;
+			Files ??= new List<UpdateItemList>();
+			return this;
+		}
 	}
 }

@@ -48,6 +48,13 @@ namespace ElriLia.Model.Shared.ProgramInfo.FileItems
 		}
 
 
+		public string ShortName => System.IO.Path.GetFileName(fileName);
+
+		/// <summary>
+		/// Size of the local file; 0 while it is not there.
+		/// </summary>
+		public long Length => !isRemote && System.IO.File.Exists(localFullPath) ? new System.IO.FileInfo(localFullPath).Length : 0;
+
 		/// <summary>
 		/// Serversides path
 		/// </summary>

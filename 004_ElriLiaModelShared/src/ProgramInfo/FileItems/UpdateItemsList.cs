@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using BatchDTO;
 using MileRex.Model.Shared.VersionsStuff;
 using UpdateItemList = UpdateItemOrdering.UpdateItemList;
@@ -118,7 +120,7 @@ public partial class UpdateItemsList : FileItemsListBase<UpdateItem> {
         // When the count reaches or exceeds the number of distinct versions, the build starts from
         // the minimal candidate instead.
         var versionFrom = versionFromIndex ?? MinVersionFromItem.VersionFrom;
-        return BuildUpdateBatch(versionFrom);
+        return BuildUpdateBatch(versionFrom, out _);
     }
 
     /// <summary>
@@ -260,14 +262,7 @@ public partial class UpdateItemsList : FileItemsListBase<UpdateItem> {
 
         //Перебор файлов обновления
         foreach (var updateItem in files) {
-            //Добавление файла обновления
-            batchStack.Push(updateItem);
-            // Items are pushed here and never popped. The stack empties only through Clear in the
-            // theoretical-version branch below.
-            logger.Debug($"Runtime: {versionFrom} -> {versionTo}  Level:{level} из Stack push \t {updateItem}");
-
-            //Добавление веса
-            stackWeight += updateItem.Weight;
+            logger.Debug($"Runtime: {versionFrom} -> {versionTo}  Level:{level} \t {updateItem}");
 
             //Построение подкоупов (Батч-файлов)
             logger.Debug($"\nBuildSubBatch...\n");
@@ -305,7 +300,7 @@ public partial class UpdateItemsList : FileItemsListBase<UpdateItem> {
                     // After this, the stack is cleared and the method returns, so the remaining
                     // items of this version are not visited.
                     EndOfRecursion(batchStack, batchDic);
-                    batchStack.Clear();
+                    batchStack.Pop();
                     return;
                 }
 
@@ -317,15 +312,20 @@ public partial class UpdateItemsList : FileItemsListBase<UpdateItem> {
                 batchStack.Push(file);
                 logger.Debug($"Теоретическая {s} (any) -> {versionTo}  Level:{level} из Stack push \t {file}");
                 EndOfRecursion(batchStack, batchDic);
-                batchStack.Clear();
+                batchStack.Pop();
                 return;
             }
 
             // Past the theoretical checks, VersionFrom is taken as non-null.
             var versionRecurse = file.VersionFrom!;
+            // The chain under construction holds this package while the versions below it are visited.
+            batchStack.Push(file);
+            stackWeight += file.Weight;
             VisitRecurse(versionRecurse, allFilesDic, batchStack, batchDic, batch,
                 versionFrom, versionsTo,
                 ref minWeight, ref stackWeight, level);
+            batchStack.Pop();
+            stackWeight -= file.Weight;
         }
     }
 
@@ -384,7 +384,7 @@ public partial class UpdateItemsList : FileItemsListBase<UpdateItem> {
         var batchStackFirst = batchStack.FirstOrDefault();
         // FirstOrDefault on a Stack is the most recently pushed item. An empty stack falls back to
         // the class defaults and the default temp folder.
-        var directoriesMin = batchStackFirst?.MinFilesCountInSubDir ?? UpdateItem.MinFilesCountInSubDir;
+        var directoriesMin = batchStackFirst?.MinFilesCountInSubDir ?? UpdateItem.DefaultMinFilesCountInSubDir;
         var workingPath = batchStackFirst?.Update?.WorkingPath ?? SoftwareModel.DefaultTempFolderString;
 
         var batchFromStack = new UpdateItemList {
@@ -428,7 +428,7 @@ public partial class UpdateItemsList : FileItemsListBase<UpdateItem> {
 
         // Всегда выбирается минимальная версия по содержимому
         var batchStackFirst = batchStack.FirstOrDefault();
-        var directoriesMin = batchStackFirst?.MinFilesCountInSubDir ?? UpdateItem.MinFilesCountInSubDir;
+        var directoriesMin = batchStackFirst?.MinFilesCountInSubDir ?? UpdateItem.DefaultMinFilesCountInSubDir;
         var workingPath = batchStackFirst?.Update?.WorkingPath ?? SoftwareModel.DefaultTempFolderString;
 
         //Клонирование батча...
@@ -436,7 +436,7 @@ public partial class UpdateItemsList : FileItemsListBase<UpdateItem> {
             .ApplyRequireFiles(directoriesMin, weight);
 
         // Приоритезированные коллекции вначале батча
-        currentBatch.Files.InsertRange(level == 0 ? 0 : 1, arrBatch);
+        currentBatch.Files.InsertRange(System.Math.Min(level == 0 ? 0 : 1, currentBatch.Files.Count), arrBatch);
 
         //Версия от и до при условии, что...
         //версия от - минимальная версия по дате последнего изменения
@@ -458,9 +458,8 @@ public partial class UpdateItemsList : FileItemsListBase<UpdateItem> {
         }
 
 
-        // The target comes from the first file in the whole list that has Update.VersionTo set,
-        // not from the stack.
-        versionTo = Files.FirstOrDefault(static n => n.Update?.VersionTo is not null)?.Update.VersionTo ??
+        // The target comes from the bottom of the stack: the package the chain ends with.
+        versionTo = batchStack.LastOrDefault(static n => n.Update?.VersionTo is not null)?.Update.VersionTo ??
                     UpdateItem.StartAppVersion;
 
 
@@ -481,7 +480,7 @@ public partial class UpdateItemsList : FileItemsListBase<UpdateItem> {
             batchDic.Add(pair, currentBatch);
 
         currentBatch.Update = new BatchUpdateInfo {
-            VersionFrom = new RenewFileVersion(currentBatch.Title!).ToString(),
+            VersionFrom = versionFrom.ToString(),
             VersionTo = versionTo.ToString(),
             WorkingPath = workingPath
         };
