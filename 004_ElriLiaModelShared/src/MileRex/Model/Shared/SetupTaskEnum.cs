@@ -3,7 +3,9 @@ namespace MileRex.Model.Shared;
 /// <summary>
 /// The task a setup run performs. Where callers name one task two ways, the second name is an
 /// alias of the first, so a task set under one name is read under the other; the first name is
-/// the one ToString gives (it builds the localized text keys).
+/// the one ToString gives (it builds the localized text keys). An alias stays right after its
+/// name: declared further down it would shift the values after it and change what ToString gives.
+/// Remove and Restore are the finish page's names of Delete and Repair.
 /// </summary>
 public enum SetupTaskEnum
 {
