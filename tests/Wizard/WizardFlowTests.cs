@@ -1,20 +1,26 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
+using ElriLia.Model.SupportRequest;
 using MileRex.Impl;
 using MileRex.Model.Shared;
 using MileRex.Model.Shared.Enums;
 using MileRex.Model.Shared.Ini;
 using MileRex.Model.Shared.InstallationData;
+using MileRex.Model.Shared.SpecialTaskData;
 using MileRex.Model.Shared.UIInteraction;
 using MileRex.Model.Shared.UIInteraction.ForAuto;
 using MileRex.Model.Shared.UIInteraction.MessagesHandler;
 using MileRex.ViewModels;
+using MileRex.ViewModels.SupportRequest;
+using netDumbster.smtp;
 using Ralvenor.Localization;
 using Xunit;
 
@@ -293,6 +299,68 @@ public class WizardFlowTests : IDisposable
         var finish = await run.Page<FinishViewModel>();
         Assert.Equal("Building the distribution finished with errors.", finish.ResultString);
         Assert.Contains("not available in setup", finish.ErrorList.Single());
+    }
+
+    [Fact]
+    public async Task CancelAndExitWhileWorkRuns()
+    {
+        foreach (var exit in new[] { false, true })
+        {
+            var started = new TaskCompletionSource();
+            var release = new TaskCompletionSource();
+            var details = Auto(SetupTaskEnum.Repair);
+            details.RunAction = _ => { started.SetResult(); release.Task.Wait(); };
+            var run = new WizardRun(SetupProgramInfo.Load(null, SetupDir), details);
+            var exec = await run.Page<ExecViewModel>();
+            await started.Task;
+            await (exit ? exec.OnClickExitAsync() : exec.OnClickCancelAsync());
+            release.SetResult();
+
+            await run.Closed();
+            Assert.Equal(!exit, run.Vm.SelectedViewModel is FinishViewModel);
+            Assert.False(run.Vm.ExecutionSetupResults.Success);
+        }
+    }
+
+    [Fact]
+    public async Task SupportRequestIsMailedWithTheCheckAndTheAttachment()
+    {
+        InstallBefore();
+        File.Delete(Path.Combine(InstallDir, "data", "readme.txt"));
+        var attachment = Path.Combine(_root, "log.txt");
+        File.WriteAllText(attachment, "log");
+        using var smtp = Configuration.Configure().WithAddress(IPAddress.Loopback).WithRandomPort().Build();
+        SupportRequestSender.SmtpHost = "127.0.0.1";
+        SupportRequestSender.SmtpPort = smtp.Configuration.Port;
+        var details = Auto();
+        details.SpecialTask = SpecialTaskEnum.Support;
+        details.SpecialTaskData = new SpecialDataSupportRequest { InstalledPrograms = new[] { KeyValuePair.Create($"Demo {_id}", InstallDir) }, Files = new[] { attachment } };
+
+        var run = new WizardRun(SetupProgramInfo.Load(InstallDir, SetupDir), details);
+        var select = await run.Page<SelectProgramViewModel>();
+        Assert.Equal(InstallDir, select.SelectedProgram.Value);
+        await select.OnClickNext();
+        var results = await run.Page<DiagnosticResultsViewModel>();
+        Assert.Contains(results.ErrorList, m => m.Message.Contains("data/readme.txt"));
+        await results.OnClickNext();
+        var description = await run.Page<RequestDescriptionViewModel>();
+        Assert.True(description.FilesSelected);
+        description.Description = "It fails";
+        await description.OnClickNext();
+        var contacts = await run.Page<ContactDetailsViewModel>();
+        contacts.FIO = "Ann";
+        contacts.Company = "ACME";
+        Assert.True(contacts.NextNotAvailable);
+        contacts.Email = "ann@acme.example";
+        await contacts.OnClickNext();
+
+        var finish = await run.Page<FinishRequestViewModel>();
+        Assert.Empty(run.Shown);
+        var mail = Assert.Single(smtp.ReceivedEmail);
+        Assert.Contains("It fails", mail.MessageParts[0].BodyData);
+        Assert.Contains("data/readme.txt", mail.MessageParts[0].BodyData);
+        Assert.Equal(2, mail.MessageParts.Length);
+        Assert.Contains("ACME", finish.SupportRequestParameters.BuildBody(false));
     }
 
     [Fact]
