@@ -71,6 +71,11 @@ public class ProgressTests
         Assert.Equal("Copying", ui.ProgressInteraction.ExecutionActionMessage.Message);
         Assert.Equal(1, changes);
         Assert.Equal(40, ui.ProgressInteraction.CurValue);
+
+        ui.SendData(MileRex.Model.Shared.Agents.ActionReceiverNames.NameOfActualAction, "Downloading");
+        Assert.Equal("Downloading", ui.ProgressInteraction.ExecutionActionMessage.Message);
+        ui.ClearData();
+        Assert.Equal(string.Empty, ui.ProgressInteraction.ExecutionActionMessage.Message);
     }
 
     private static IUserQuestionsHandler Answering(UserQuestionResult answer)

@@ -137,4 +137,12 @@ public class UIInteractionClass
             ProgressInteraction.SetText(value);
         }
     }
+
+    /// <summary>
+    /// Takes back the data sent: the progress text is empty again.
+    /// </summary>
+    public void ClearData()
+    {
+        ProgressInteraction.SetText(string.Empty);
+    }
 }
