@@ -91,6 +91,21 @@ namespace IlRewriting
 	{
 		private int m_value;
 
+		public Int32Variant( Int32 value )
+		{
+			m_value = value;
+		}
+
+		public override Object Value()
+		{
+			return m_value;
+		}
+
+		public override void SetValue( Object value )
+		{
+			m_value = System.Convert.ToInt32( value );
+		}
+
 		public override Boolean ToBoolean()
 		{
 			return ( uint )m_value > ( uint )0;
@@ -209,6 +224,11 @@ namespace IlRewriting
 			m_value = value;
 		}
 
+		public override void SetValue( Object value )
+		{
+			m_value = System.Convert.ToSingle( value );
+		}
+
 		public override object Value()
 		{
 			return m_value;
@@ -267,6 +287,11 @@ namespace IlRewriting
 				typecode = ( int )TypeCode.Double;
 
 			return ( TypeCode )typecode;
+		}
+
+		public override Object Value()
+		{
+			return m_value;
 		}
 
 		public override void SetValue( Object value )

@@ -24,6 +24,12 @@ public sealed class UInt16Value : Variant
 {
     ushort fValue;
 
+    public override Variant Clone() => (Variant)MemberwiseClone();
+
+    public override object Value() => fValue;
+
+    public override void SetValue(object value) => fValue = Convert.ToUInt16(value);
+
     /// <summary>
     /// Zero-extends into the 32-bit stack slot, so 65535 stays 65535.
     /// </summary>
@@ -40,6 +46,10 @@ public sealed class CharValue : Variant
 {
     char fValue;
 
+    public override Variant Clone() => (Variant)MemberwiseClone();
+
+    public override void SetValue(object value) => fValue = Convert.ToChar(value);
+
     public override object Value() => fValue;
 
     public override ScalarVariant ToStack() => new Int32Variant(ToInt32());
@@ -54,6 +64,12 @@ public sealed class SByteValue : Variant
     sbyte fValue;
 
     public SByteValue(sbyte value) => fValue = value;
+
+    public override Variant Clone() => new SByteValue(fValue);
+
+    public override object Value() => fValue;
+
+    public override void SetValue(object value) => fValue = Convert.ToSByte(value);
 
     /// <summary>
     /// Unsigned casts keep the two's-complement bits: -1 gives 255 here, 65535 for ushort and
@@ -203,6 +219,10 @@ public sealed class UInt64Value : Variant
     ulong fValue; // unsigned
 
     public UInt64Value(ulong value) => fValue = value;
+
+    public override Variant Clone() => new UInt64Value(fValue);
+
+    public override void SetValue(object value) => fValue = Convert.ToUInt64(value);
 
     public override object Value() => fValue;
 

@@ -104,7 +104,7 @@ namespace IlRewriting
         }
 
 
-        public ulong Offset { get; }
+        public unsafe ulong Offset { get { return this._obj->Offset; } }
     }
 
 
@@ -144,6 +144,16 @@ namespace IlRewriting
         private unsafe ContextHolder* _obj;
         private int _count;
 
+        /// <summary>
+        /// offset is in bytes from memory, and count is in elements.
+        /// </summary>
+        public unsafe NativeFieldList(byte* memory, ulong offset, int count)
+        {
+            this._memory = memory;
+            this._obj = (ContextHolder*)(memory + offset);
+            this._count = count;
+        }
+
         public unsafe NativeField this[int index]
         {
             get
@@ -182,6 +192,16 @@ namespace IlRewriting
         private unsafe NativeRecord* _obj;
         private string _name;
         public readonly EntryCollection Declaring;
+
+
+        public unsafe NativeMemberInfo(byte* memory, NativeRecord* obj, EntryCollection declaring)
+        {
+            this._memory = memory;
+            this._obj = obj;
+            this.Declaring = declaring;
+            // The record's place in the whole block
+            this.Offset = (ulong)((byte*)obj - memory);
+        }
 
 
         public unsafe ArchitectureKind Type
@@ -240,7 +260,7 @@ namespace IlRewriting
         }
 
 
-        public ulong Value { get; }
+        public unsafe ulong Value { get { return this._obj->Value; } }
     }
 
 

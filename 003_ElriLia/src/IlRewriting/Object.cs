@@ -10,6 +10,8 @@ public sealed class ObjectValue : ScalarVariant
     public override TypeCode CalcTypeCode() => TypeCode.Object;
 
     public override void SetValue(object value) => fValue = value;
+
+    public override object Value() => fValue;
 }
 
 public sealed class BoxedValue : ScalarVariant
@@ -26,6 +28,13 @@ public sealed class BoxedValue : ScalarVariant
     public override TypeCode CalcTypeCode() => IntPtr.Size != 4 ? TypeCode.UInt64 : TypeCode.UInt32;
 
     public override object Value() => fValue;
+
+    public override void SetValue(object value)
+    {
+        fValue = value;
+        fType = value?.GetType();
+        fVariant = CreateVariant(value);
+    }
 
     /// <summary>
     /// Numeric reads go through fVariant, not fValue, so fVariant must be set first.

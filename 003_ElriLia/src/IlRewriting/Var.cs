@@ -26,6 +26,11 @@ namespace IlRewriting
             return variable.Value();
         }
 
+        public override void SetValue(object value)
+        {
+            variable.SetValue(value);
+        }
+
         public override void SetFieldValue(FieldInfo field, object value)
         {
             variable.SetFieldValue(field, value);
@@ -99,6 +104,16 @@ namespace IlRewriting
             ElementReference clone = new ElementReference(this.variable, this.index);
             return clone;
         }
+
+        public override object Value()
+        {
+            return ((Array)this.variable.Value()).GetValue(this.index);
+        }
+
+        public override void SetValue(object value)
+        {
+            ((Array)this.variable.Value()).SetValue(value, this.index);
+        }
     }
 
     public sealed class ElementAccessor : ReferenceBase
@@ -135,6 +150,11 @@ namespace IlRewriting
         public override object Value()
         {
             return this.variable.Value();
+        }
+
+        public override void SetValue(object value)
+        {
+            this.variable.SetValue(value);
         }
     }
 
@@ -182,6 +202,11 @@ namespace IlRewriting
             // The clone shares the array, so writes through either copy land in the same slot.
             ArrayElementValue variable = new ArrayElementValue(this.array, this.index);
             return variable;
+        }
+
+        public override object Value()
+        {
+            return this.array.GetValue(this.index);
         }
 
         /// <summary>
@@ -258,6 +283,11 @@ namespace IlRewriting
         private MethodBase method;
 
 #pragma warning restore 169, 414
+
+        public override object Value()
+        {
+            return this.method;
+        }
 
         public override void SetValue(object value)
         {
@@ -339,6 +369,17 @@ namespace IlRewriting
         /// </summary>
         private UIntPtr pointer;
         private Variant underlying;
+
+        public override object Value()
+        {
+            return this.pointer;
+        }
+
+        public override void SetValue(object value)
+        {
+            this.pointer = value is UIntPtr p ? p : new UIntPtr(Convert.ToUInt64(value));
+            this.underlying = CreateVariant(this.pointer);
+        }
 
         public override TypeCode CalcTypeCode()
         {

@@ -24,4 +24,14 @@ public sealed class BooleanValue : StackValue
 	{
 		return new BooleanValue(_value);
 	}
+
+	public override object Value()
+	{
+		return _value;
+	}
+
+	public override void SetValue(object value)
+	{
+		_value = Convert.ToBoolean(value);
+	}
 }

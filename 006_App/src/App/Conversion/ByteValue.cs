@@ -7,6 +7,11 @@ public sealed class ByteValue : StackValue
 {
 	private byte _value;
 
+	public ByteValue(byte value)
+	{
+		_value = value;
+	}
+
 	public override TypeCode CalcTypeCode()
 	{
 		return TypeCode.Byte;
@@ -15,6 +20,11 @@ public sealed class ByteValue : StackValue
 	public override object Value()
 	{
 		return _value;
+	}
+
+	public override void SetValue(object value)
+	{
+		_value = Convert.ToByte(value);
 	}
 
 	public override byte ToByte()

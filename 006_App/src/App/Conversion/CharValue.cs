@@ -17,6 +17,16 @@ public sealed class CharValue : StackValue
 		return TypeCode.Char;
 	}
 
+	public override object Value()
+	{
+		return _value;
+	}
+
+	public override void SetValue(object value)
+	{
+		_value = Convert.ToChar(value);
+	}
+
 	/// <summary>
 	/// A char widens to a 32-bit integer on the stack, using its UTF-16 code unit.
 	/// </summary>

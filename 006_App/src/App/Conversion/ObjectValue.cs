@@ -18,4 +18,14 @@ public sealed class ObjectValue : TypedStackValue
 	{
 		return new ObjectValue(_value);
 	}
+
+	public override object Value()
+	{
+		return _value;
+	}
+
+	public override void SetValue(object value)
+	{
+		_value = value;
+	}
 }

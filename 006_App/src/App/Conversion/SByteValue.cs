@@ -16,6 +16,16 @@ public sealed class SByteValue : StackValue
 		return new SByteValue(_value);
 	}
 
+	public override object Value()
+	{
+		return _value;
+	}
+
+	public override void SetValue(object value)
+	{
+		_value = System.Convert.ToSByte(value);
+	}
+
 	/// <summary>
 	/// The value is sign-extended, then truncated: -1 becomes 65535 here and 4294967295 as uint.
 	/// </summary>

@@ -13,6 +13,11 @@ namespace App.Conversion
 			return this.value;
 		}
 
+		public override void SetValue(object value)
+		{
+			this.value = Convert.ToInt64(value);
+		}
+
 		public override bool ToBoolean()
 		{
 			long num = this.value;
@@ -140,9 +145,19 @@ public sealed partial class FloatNumber : TypedStackValue
 	}
 public sealed class DoubleNumber : TypedStackValue
 {
+		public DoubleNumber(double value)
+		{
+			this.value = value;
+		}
+
 	public override object Value()
 		{
 			return this.value;
+		}
+
+		public override void SetValue(object value)
+		{
+			this.value = Convert.ToDouble(value);
 		}
 
 		public override long ToInt64()
@@ -264,6 +279,11 @@ public sealed partial class StringValue : TypedStackValue
 	}
 public sealed class ShortNumber : StackValue
 {
+		public ShortNumber(short value)
+		{
+			this.value = value;
+		}
+
 	public override TypeCode CalcTypeCode()
 		{
 			return TypeCode.Int16;
@@ -272,6 +292,11 @@ public sealed class ShortNumber : StackValue
 		public override object Value()
 		{
 			return this.value;
+		}
+
+		public override void SetValue(object value)
+		{
+			this.value = Convert.ToInt16(value);
 		}
 
 		public override TypedStackValue ToStack()

@@ -7,6 +7,11 @@ public sealed class UInt16Value : StackValue
 {
 	private ushort _value;
 
+	public UInt16Value(ushort value)
+	{
+		_value = value;
+	}
+
 	public override TypeCode CalcTypeCode()
 	{
 		return TypeCode.UInt16;
@@ -15,6 +20,11 @@ public sealed class UInt16Value : StackValue
 	public override object Value()
 	{
 		return _value;
+	}
+
+	public override void SetValue(object value)
+	{
+		_value = Convert.ToUInt16(value);
 	}
 
 	/// <summary>

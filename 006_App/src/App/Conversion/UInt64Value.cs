@@ -108,7 +108,7 @@ public sealed class UInt64Value : StackValue
 		}
 		case TypeCode.Int64:
 		{
-			ulong num8 = (un ? _value : _value);
+			long num8 = checked((long)_value);
 			return num8;
 		}
 		case TypeCode.Byte:
