@@ -322,7 +322,7 @@ namespace IlRewriting
         {
             this.pointer = value;
             // Built once from the pointer so the number conversions below reuse one variant. The
-            // pointer field is assigned only here, so the two stay in step.
+            // pointer field is assigned only here and in SetValue, which rebuilds it too, so the two stay in step.
             underlying = CreateVariant(pointer);
         }
 
