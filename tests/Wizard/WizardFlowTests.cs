@@ -316,8 +316,15 @@ public class WizardFlowTests : IDisposable
             await (exit ? exec.OnClickExitAsync() : exec.OnClickCancelAsync());
             release.SetResult();
 
-            await run.Closed();
-            Assert.Equal(!exit, run.Vm.SelectedViewModel is FinishViewModel);
+            if (exit)
+            {
+                await run.Closed();
+                Assert.DoesNotContain(run.Vm.Steps, m => m is FinishViewModel);
+            }
+            else
+            {
+                await run.Page<FinishViewModel>();
+            }
             Assert.False(run.Vm.ExecutionSetupResults.Success);
         }
     }
