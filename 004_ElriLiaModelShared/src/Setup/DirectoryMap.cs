@@ -1,9 +1,7 @@
-using MileRex.Extensions.Strings;
+using System.IO;
 using MileRex.Model.Shared.Enums;
 using MileRex.Model.Shared.Ini;
 using MileRex.Model.Shared.Ini.AutoRenew;
-using ElriLia.Exceptions.Models;
-using ElriLia.Model.Shared.Enums;
 
 namespace ElriLia.Model.Shared.Setup;
 
@@ -106,9 +104,9 @@ public partial class DirectoryMap
 
     private void SetStruct1()
     {
-        // Uses a fixed backslash separator. With SaveRenewFilesDirectory "R\", version "2.1" and
-        // id "RALVENOR", the result is "R\2.1\RALVENOR" followed by ConstantPath.
-        string suffix = ProgramLastVersion + "\\" + ProgramId + ConstantPath;
+        // With SaveRenewFilesDirectory "R/", version "2.1" and id "RALVENOR", the result is
+        // "R/2.1/RALVENOR" followed by ConstantPath.
+        string suffix = ProgramLastVersion + Path.DirectorySeparatorChar + ProgramId + ConstantPath;
         SaveRenewFilesDirectoryStruct1 = SaveRenewFilesDirectory + suffix;
     }
 

@@ -1,5 +1,4 @@
 using MileRex.Model.Shared;
-using MileRex.Model.Shared.VersionsStuff;
 
 namespace ElriLia.Model.Shared.ProgramInfo.FileItems
 {

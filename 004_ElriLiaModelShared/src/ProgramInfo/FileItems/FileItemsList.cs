@@ -1,4 +1,3 @@
-using MileRex.Model.Shared;
 using System.Collections.Generic;
 
 namespace ElriLia.Model.Shared.ProgramInfo.FileItems

@@ -1,4 +1,3 @@
-using System.IO;
 using BatchDTO;
 using MileRex.Model.Shared.VersionsStuff;
 using UpdateItemList = UpdateItemOrdering.UpdateItemList;

@@ -1,5 +1,4 @@
 using MileRex.Model.Shared.VersionsStuff;
-using ElriLia.Model.Shared.ProgramInfo.FileItems;
 
 namespace ElriLia.Model.Shared.ProgramInfo.FileItems
 {

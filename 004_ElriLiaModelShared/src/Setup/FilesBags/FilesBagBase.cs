@@ -3,18 +3,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Text;
 using System.Text.RegularExpressions;
 using MileRex.Model.Shared.Ext;
-using NLog;
-using Priledor.Exceptions;
-using Priledor.Localization;
-using PriledorSetup.Model.Shared.Exceptions;
 using MileRex.Model.Shared;
 using MileRex.Model.Shared.Agents;
 using MileRex.Model.Shared.Agents.Handlers;
 using MileRex.Model.Shared.Enums;
-using MileRex.Model.Shared.Exceptions;
 using MileRex.Model.Shared.Ftp;
 using MileRex.Model.Shared.Ini;
 using MileRex.Model.Shared.Ini.AutoRenew;
@@ -38,6 +32,9 @@ namespace ElriLia.Model.Shared.Setup.FilesBags
         protected FtpDistribNavigator _distribNavigator;
         protected UIInteractionClass _uiInteraction;
         private OSRouteMode _oSRouteMode;
+        protected IAutoRenewIni _autoRenewIni;
+        protected string _programId;
+        private EventHandler<DownloadProgressEventArgs> _progressHandler;
 
         public abstract string TargetSaveDirectory { get; }
 
@@ -52,6 +49,12 @@ namespace ElriLia.Model.Shared.Setup.FilesBags
         {
 	        _directoryMap = directoryMap;
 
+	        _programId = programId;
+
+	        ProgramLastVersion = programLastVersion;
+
+	        _autoRenewIni = autoRenewIni;
+
 	        _oSRouteMode = oSRouteMode;
 
 			_uiInteraction = uiInteraction;
@@ -62,6 +65,8 @@ namespace ElriLia.Model.Shared.Setup.FilesBags
 			// that point.
 			_distribNavigator = new FtpDistribNavigator(HostDistribSource.BuildFromSource(FtpDistribSource, oSRouteMode));
 		}
+
+		public string ProgramLastVersion { get; }
 
 		public TList ExistingFiles
 		{
@@ -200,8 +205,9 @@ namespace ElriLia.Model.Shared.Setup.FilesBags
 
 			if (_distribNavigator.CurrentTransfer != null)
 			{
-				_distribNavigator.CurrentTransfer.AsyncDownloadProgressChanged -= (s, e) => funcAsyncFileDownloadProgressCallback(e.ProgressPercentage, e.FileName);
-				_distribNavigator.CurrentTransfer.AsyncDownloadProgressChanged += (s, e) => funcAsyncFileDownloadProgressCallback(e.ProgressPercentage, e.FileName);
+				_distribNavigator.CurrentTransfer.AsyncDownloadProgressChanged -= _progressHandler;
+				_progressHandler = (s, e) => funcAsyncFileDownloadProgressCallback(e.ProgressPercentage, e.FileName);
+				_distribNavigator.CurrentTransfer.AsyncDownloadProgressChanged += _progressHandler;
 			}
 
 			foreach (var file in forDownload)

@@ -6,6 +6,8 @@ namespace MileRex.Model.Shared.Agents
     public static class ActionReceiverNames
     {
         public const string NameOfActualAction = "NameOfActualAction";
+        public const string ExtendedDownloadPercentage = "ExtendedDownloadPercentage";
+        public const string CurrentDownloadedFile = "CurrentDownloadedFile";
     }
 
     public static class ActionDefinitions

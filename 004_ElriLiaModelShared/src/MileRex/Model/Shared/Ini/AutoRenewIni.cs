@@ -6,9 +6,17 @@ namespace MileRex.Model.Shared.Ini
     {
         public string CurrentProgramVersionName { get; set; }
 
+        public Ftp.FtpDistribSource DownloadSource { get; set; }
+
+        public Enums.RenewModeEnum RenewMode { get; set; }
+
+        public SoftDistributive SoftDistributive => new SoftDistributive(() => RenewMode, mode => RenewMode = mode);
+
         /// <summary>
-        /// The settings of the program in folder: its version is the installed one.
+        /// The settings of the program in folder: its version is the installed one, the download
+        /// source the one of its AutoRenew.ini.
         /// </summary>
-        public static AutoRenewIni Build(string folder) => new AutoRenewIni { CurrentProgramVersionName = new SetupIni(null, folder).LastVersion };
+        public static AutoRenewIni Build(string folder) => new AutoRenewIni { CurrentProgramVersionName = new SetupIni(null, folder).LastVersion,
+            DownloadSource = ((IAutoRenewIni)new AutoRenewIniRegistry(folder)).DownloadSource };
     }
 }

@@ -29,6 +29,7 @@ namespace MileRex.Model.Shared.Localization
         public static string FolderHoldsOtherProgram(string directory, string program) => $"В папке {directory} установлена другая программа: {program}";
         public static string ProgramNotInstalled(string directory) => $"Программа не установлена: {directory}";
         public static string RenewFileDoesNotFit(string file, string version) => $"Файл обновления {file} не подходит к установленной версии {version}.";
+        public static string RemoteFileAbsent(string file) => $"На сервере обновлений нет файла {file}.";
         public static string InitProgramVer(string version) => $"Версия программы: {version}";
     }
 }

@@ -31,6 +31,17 @@ public class AutoRenewIniRegistry : IAutoRenewIni
         set => _data[Section]["Source"] = value;
     }
 
+    /// <summary>
+    /// The FTP distribution: Server (ftp://host:port/folder, the vendor's updates site when not set),
+    /// Login and Password.
+    /// </summary>
+    Ftp.FtpDistribSource IAutoRenewIni.DownloadSource =>
+        new Ftp.FtpDistribSource(_data[Section]["Server"] is { Length: > 0 } server ? server : CommonInfo.UpdatesFtp, _data[Section]["Login"], _data[Section]["Password"]);
+
+    SoftDistributive IAutoRenewIni.SoftDistributive => new SoftDistributive(
+        () => DownloadSource == SourceLocal ? Enums.RenewModeEnum.Local : Enums.RenewModeEnum.Internet,
+        mode => DownloadSource = mode == Enums.RenewModeEnum.Local ? SourceLocal : SourceInternet);
+
     public string CurrentProgramVersionName
     {
         get => _data[Section]["CurrentVersion"];

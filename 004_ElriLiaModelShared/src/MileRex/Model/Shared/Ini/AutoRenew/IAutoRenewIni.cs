@@ -8,5 +8,10 @@ namespace MileRex.Model.Shared.Ini.AutoRenew
     {
         /// <summary>Name of the program version the renewals start from.</summary>
         string CurrentProgramVersionName { get; set; }
+
+        /// <summary>The FTP distribution the updates are downloaded from.</summary>
+        Ftp.FtpDistribSource DownloadSource { get; }
+
+        SoftDistributive SoftDistributive { get; }
     }
 }
