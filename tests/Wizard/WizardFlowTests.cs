@@ -12,13 +12,17 @@ using ElriLia.Model.SupportRequest;
 using MileRex.Impl;
 using MileRex.Model.Shared;
 using MileRex.Model.Shared.Enums;
+using MileRex.Model.Shared.Helpers;
 using MileRex.Model.Shared.Ini;
+using MileRex.Model.Shared.Ini.AutoRenew;
 using MileRex.Model.Shared.InstallationData;
 using MileRex.Model.Shared.SpecialTaskData;
 using MileRex.Model.Shared.UIInteraction;
 using MileRex.Model.Shared.UIInteraction.ForAuto;
 using MileRex.Model.Shared.UIInteraction.MessagesHandler;
 using MileRex.ViewModels;
+using MileRex.ViewModels.Enums;
+using MileRex.ViewModels.RenewSettings;
 using MileRex.ViewModels.SupportRequest;
 using netDumbster.smtp;
 using Ralvenor.Localization;
@@ -237,6 +241,7 @@ public class WizardFlowTests : IDisposable
         ZipFile.CreateFromDirectory(SetupDir, packed);
         var run = new WizardRun(SetupProgramInfo.Load(null, packed), Auto());
         var unpack = await run.Page<UnpackViewModel>();
+        Assert.Equal(Path.Combine(IOHelperShared.GetDownloadsRalvenorInstFolder(), $"UP_{_id}.1_0"), unpack.SelectedFolder);
         run.BrowsedFolder = Path.Combine(_root, "unpacked");
         await unpack.BrowseFolderAsync();
         await unpack.OnClickNext();
@@ -368,6 +373,27 @@ public class WizardFlowTests : IDisposable
         Assert.Contains("data/readme.txt", mail.MessageParts[0].BodyData);
         Assert.Equal(2, mail.MessageParts.Length);
         Assert.Contains("ACME", finish.SupportRequestParameters.BuildBody(false));
+    }
+
+    [Fact]
+    public async Task AutoRenewFromALocalFolderIsSavedAfterConfirmation()
+    {
+        InstallBefore();
+        var details = Auto();
+        details.SpecialTask = SpecialTaskEnum.Renew;
+        details.SpecialTaskData = new SpecialDataRenewSettings(new AutoRenewIniRegistryProgram(InstallDir), new InstCfgIni(SetupDir));
+        var run = new WizardRun(SetupProgramInfo.Load(InstallDir, SetupDir), details);
+        var settings = await run.Page<RenewSettingsMainViewModel>();
+        Assert.Equal(RenewSettingsTabIndexEnum.Internet, settings.SelectedTab);
+
+        settings.SelectedTab = RenewSettingsTabIndexEnum.Local;
+        ((RenewSettingsLocalViewModel)settings.LocalTab).LocalRootDir = Path.Combine(_root, "updates");
+        await settings.OnClickNext();
+
+        await run.Closed();
+        var saved = new AutoRenewIniRegistryProgram(InstallDir);
+        Assert.True(saved.IsRenewModeLocal);
+        Assert.Equal(Path.Combine(_root, "updates"), saved.LocalRootDir);
     }
 
     [Fact]
