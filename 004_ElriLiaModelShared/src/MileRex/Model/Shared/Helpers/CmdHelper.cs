@@ -12,18 +12,14 @@ public static class CmdHelper
     /// Starts the file through the shell, in the file's own folder when it has one, and returns
     /// without waiting for it.
     /// </summary>
-    public static Process RunCmd(string fileName, string arguments)
+    public static void RunCmd(string fileName, string arguments)
     {
+        // A program found on the PATH (explorer.exe) runs in the current folder.
         var startInfo = new ProcessStartInfo(fileName, arguments ?? string.Empty)
         {
             UseShellExecute = true,
-            WorkingDirectory = Path.GetDirectoryName(Path.GetFullPath(fileName)) ?? string.Empty
+            WorkingDirectory = File.Exists(fileName) ? Path.GetDirectoryName(Path.GetFullPath(fileName)) : string.Empty
         };
-        if (!File.Exists(fileName))
-        {
-            // A program found on the PATH (explorer.exe) runs in the current folder.
-            startInfo.WorkingDirectory = string.Empty;
-        }
-        return Process.Start(startInfo);
+        using var process = Process.Start(startInfo);
     }
 }
