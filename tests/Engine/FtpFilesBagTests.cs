@@ -34,7 +34,7 @@ public class FtpFilesBagTests : IDisposable
         var distrib = Directory.CreateDirectory(Path.Combine(_root, "ftp")).FullName;
         File.WriteAllText(Path.Combine(distrib, "DEMO1_0-1_1.rnw"), "package 1.1");
         File.WriteAllText(Path.Combine(distrib, "DEMO1_1-1_2.rnw"), new string('x', 300_000));
-        File.WriteAllText(Path.Combine(distrib, "Versions.ini"), "[Versions]\nLast=1.2\n");
+        File.WriteAllText(Path.Combine(distrib, "Versions.ini"), "[Versions]\nLast=1.2\n[Renew]\nProgrammSubDirectory.Internet.OSRouteModeOff=demo\n");
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         var port = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -99,6 +99,17 @@ public class FtpFilesBagTests : IDisposable
         Assert.Contains(_texts, m => m.StartsWith("Начало скачивания"));
         Assert.Contains("Загрузка файла: DEMO1_1-1_2.rnw", _texts);
         Assert.Contains("Загрузка завершена", _texts);
+    }
+
+    [Fact]
+    public void DiscoveryReadsTheVersionsListOfTheDistribution()
+    {
+        using var discovery = new VersionsIniDiscovery(_ini, Path.Combine(_root, "temp"));
+
+        discovery.Discover();
+
+        Assert.Equal("demo", discovery.VersionsIni.GetIni<RenewIniList>(VersionsIni.ConfigFileType.Renew)
+            .GetSuitableRemote(IniNameAndPathFilter.ProgrammSubDirectoryPathKey, RenewModeEnum.Internet, OSRouteMode.OSRouteModeOff));
     }
 
     [Fact]

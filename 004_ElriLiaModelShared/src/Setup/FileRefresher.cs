@@ -1,3 +1,4 @@
+using System;
 using MileRex.Model.Shared.Ftp;
 using MileRex.Model.Shared.Ini.AutoRenew;
 

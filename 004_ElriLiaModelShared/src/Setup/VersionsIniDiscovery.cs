@@ -1,9 +1,7 @@
+using System;
 using MileRex.Core.Routine;
-using MileRex.Core.Routine.NdPath.NdOsRouting.OsRouteOperators.OsNavigaeOperators.OsWrite;
 using MileRex.Model.Shared;
-using MileRex.Model.Shared.Ftp;
 using MileRex.Model.Shared.Ini.AutoRenew;
-using ElriLia.Model.Shared.Setup;
 
 namespace ElriLia.Model.Shared.Setup;
 
@@ -44,8 +42,12 @@ public class VersionsIniDiscovery : IDisposable
     {
         // Store is called before WriteFilePath is read for the refresher.
         _logJournalTempDir.Store();
-        // Only builds the refresher. No download happens until AttemptRefresh is called on it.
+        // Builds the refresher, downloads the versions list through it and reads it.
         _fileRefresher = new FileRefresher(g => g.GetListFileFullPath(), _logJournalTempDir.WriteFilePath, MileRex.Model.Shared.Ini.InstCfgIni.LogJournalRefreshTimeSpan, _autoRenewIni);
+        _fileRefresher.AttemptRefresh();
+        VersionsIni = new MileRex.Model.Shared.Ini.VersionsIni(_fileRefresher.TargetFullFileName);
+        _fileRefresher.AttemptRefresh();
+        VersionsIni = new MileRex.Model.Shared.Ini.VersionsIni(_fileRefresher.TargetFullFileName);
     }
 
     public MileRex.Model.Shared.Ini.VersionsIni VersionsIni

@@ -1,27 +1,11 @@
 using System.IO;
 using System.Runtime.CompilerServices;
-using Priledor.Exceptions;
-using PriledorImplementClasses.ApiClasses.Exceptions;
-using PriledorSetup.Model.Shared.Exceptions;
 using MileRex.Model.Shared;
-using MileRex.Model.Shared.Agents;
 using MileRex.Model.Shared.Enums;
-using MileRex.Model.Shared.Exceptions;
-using MileRex.Model.Shared.Ext;
-using MileRex.Model.Shared.Ftp;
 using MileRex.Model.Shared.Ini;
-using MileRex.Model.Shared.MMServices.RenewService.Events;
-using MileRex.Model.Shared.UIInteraction;
 using ElriLia.Model.Shared.Logger;
 using ElriLia.Model.Shared.ProgramInfo.FileItems;
 using ElriLia.Model.Shared.Setup.FilesBags;
-using ElriLia.Model.Shared.Setup.Preparation;
-using ElriLia.Model.Shared.Setup.Preparation.DirectoryMaps;
-using ElriLia.Model.Shared.Setup.Releaser;
-using ElriLia.Model.Shared.Setup.Starters.Methods;
-using ElriLia.Model.Shared.Setup.Starters.Process;
-using ElriLia.Model.Shared.Setup.Starters.Process.Assets.Interfaces;
-using ElriLia.Shared.Extensions;
 
 namespace ElriLia.Model.Shared.Setup.Starters
 {
@@ -43,6 +27,15 @@ namespace ElriLia.Model.Shared.Setup.Starters
         private readonly string _saveDistrPath;
         private DirectoryMap _directoryMap;
 
+        /// <summary>
+        /// A starter of the current run; its distribution folders lie beside the program folder.
+        /// </summary>
+        protected RemotableStarterBase()
+        {
+            _saveDistrPath = Path.GetDirectoryName(Path.GetFullPath(_programPath));
+            Init(_programPath, _saveDistrPath, new RenewIniList(), null, OSRouteMode.OSRouteModeOff);
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void Init(string programPath, string saveDistrPath, RenewIniList renewIniList, VersionsIni versionsIni, OSRouteMode oSRouteMode)
         {
@@ -51,7 +44,7 @@ namespace ElriLia.Model.Shared.Setup.Starters
 			_versionsIni = versionsIni;
             _oSRouteMode = oSRouteMode;
 
-            _versionsIniDiscovery = new VersionsIniDiscovery(Path.Combine(_programPath, "IntermediaryPath"), false);
+            _versionsIniDiscovery = new VersionsIniDiscovery(_autoRenewIni, Path.Combine(_programPath, "IntermediaryPath"));
             _renewIniList = renewIniList;
 
             // Reading DirectoryMap here builds the map on first access, with the uninstall step
@@ -79,7 +72,7 @@ namespace ElriLia.Model.Shared.Setup.Starters
 			    // setter skips that step.
 			    if (_directoryMap == null)
 			    {
-				    _directoryMap = new DirectoryMap(_autoRenewIni, _programPath, _programId);
+				    _directoryMap = new DirectoryMap(_programId, _autoRenewIni, ProgramLastVersion, _renewIniList, _oSRouteMode, _saveDistrPath);
 
 				    var existingUpdatesDir = Path.Combine(_directoryMap.TargetSaveDistrUpdateDirectory15, "Updates-Existing");
 

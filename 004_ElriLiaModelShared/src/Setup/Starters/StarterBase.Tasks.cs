@@ -25,9 +25,10 @@ namespace ElriLia.Model.Shared.Setup.Starters
     public abstract partial class StarterBase
     {
         /// <summary>
-        /// A starter for the program and interaction of the current setup run.
+        /// A starter for the program and interaction of the current setup run, with the auto-renew
+        /// settings of its program folder.
         /// </summary>
-        protected StarterBase() : this(Controller.Run.ProgramId, Controller.Run.InstallDirectory, Controller.Run.UIInteraction, Controller.Run.WindowManager)
+        protected StarterBase() : this(Controller.Run.ProgramId, Controller.Run.InstallDirectory, Controller.Run.UIInteraction, Controller.Run.WindowManager, AutoRenewIni.Build(Controller.Run.InstallDirectory))
         {
         }
 

@@ -16,6 +16,9 @@ namespace MileRex.Model.Shared.Ini;
 public class InstCfgIni
 {
     public const string DefaultFileName = "InstCfg.ini";
+
+    /// <summary>Shortest time between two downloads of a distribution's versions list.</summary>
+    public static TimeSpan LogJournalRefreshTimeSpan { get; } = TimeSpan.FromMinutes(5);
     private const string AutoRenewSection = "AutoRenew";
     private const string StationSection = "Station";
     private readonly IniData _data;
