@@ -91,9 +91,9 @@ namespace MileRex.ViewModels
                 _finishDetails.ErrorList.Add(_actionUiInteration.ResultMessagesHandler.Messages.Last());
             }
             _executionSetupParameters.ExecutionSetupResults.Success = !_actionUiInteration.ResultMessagesHandler.ContainsErrors && !_actionUiInteration.ProgressInteraction.IsCancelled;
-            // Check always moves on to its results page, whether or not it was cancelled or
-            // failed.
-            if (_executionSetupParameters.SetupTask == Model.Shared.SetupTaskEnum.Check)
+            // Check moves on to its results page, also when it was cancelled; a failed check
+            // goes to the finish page with its error.
+            if (_executionSetupParameters.SetupTask == Model.Shared.SetupTaskEnum.Check && e.Error == null)
             {
                 _mainViewActions.OnNext?.Invoke(new CheckResultsViewModel(_mainViewActions,
                     _setupProgramInfo,

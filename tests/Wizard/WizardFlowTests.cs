@@ -264,7 +264,7 @@ public class WizardFlowTests : IDisposable
         Assert.NotNull(actionUi);
         Assert.True(run.Vm.ExecutionSetupResults.Success);
 
-        var failing = Auto(SetupTaskEnum.Install);
+        var failing = Auto(SetupTaskEnum.Check);
         failing.RunAction = _ => throw new InvalidOperationException("action failed");
         run = new WizardRun(SetupProgramInfo.Load(null, SetupDir), failing);
         var finish = await run.Page<FinishViewModel>();
