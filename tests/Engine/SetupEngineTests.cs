@@ -69,6 +69,23 @@ public class SetupEngineTests : IDisposable
         Assert.Empty(NewSetup().RunCheck(InstallDir, SetupDir));
     }
 
+    [Fact]
+    public void InstallGoesThroughItsStarter()
+    {
+        var texts = new System.Collections.Generic.List<string>();
+        _ui.ProgressInteraction.ExecutionActionOnPropertyChange = () => texts.Add(_ui.ProgressInteraction.ExecutionActionMessage.Message);
+        var setupDir = Path.Combine(_root, "twins");
+        WriteDistribution(setupDir, "2.0", null, ("demo.exe", "exe 2"), ("a.txt", "same"), ("b.txt", "same"));
+
+        Install(setupDir);
+
+        // The starter names the version it installs and tells of files listed with the same content.
+        Assert.Contains("Версия программы: 2.0", texts);
+        Assert.Contains(_ui.ResultMessagesHandler.Messages, m => m.ResultMessageType == MileRex.Model.Shared.UIInteraction.MessagesHandler.ResultMessageType.Warning && m.Message.Contains("a.txt, b.txt"));
+        Assert.False(_ui.ResultMessagesHandler.ContainsErrors);
+        Assert.Equal("2.0", Setup.GetProgramInfo(InstallDir).ProgramVersionInstalled);
+    }
+
     [Theory]
     [InlineData(true)]
     [InlineData(false)]

@@ -42,6 +42,11 @@ namespace ElriLia.Model.Shared.Setup
             public bool SaveUserFiles { get; set; }
             public bool AutoRenewActive { get; set; }
             public MainFileShortcutLevel ShortcutLevel { get; set; }
+            /// <summary>The task the starters run; an install runs Full.</summary>
+            public SetupTaskEnum SetupTask { get; set; } = SetupTaskEnum.Full;
+            public bool GrantUserAccess { get; set; }
+            /// <summary>Where the task installs; a station setup sets Station.</summary>
+            public Destinations Destination { get; set; }
             /// <summary>Files an earlier check named; a repair restores only these.</summary>
             public IEnumerable<ICheckVerError> CheckVerErrors { get; set; }
             public UIInteractionClass UIInteraction { get; set; }

@@ -50,8 +50,12 @@ namespace MileRex.Impl
             {
                 run.SaveUserFiles = saveUserFiles;
                 run.TargetGroup = string.IsNullOrEmpty(targetGroup) ? null : targetGroup;
-            }, (info, progress) => ((IInstaller)new Installer()).InstalInSetup(SetupTaskEnum.Install, null, grantUserAccess, setupDirectory, info,
-                progress, new ProgressBar(), SetupTaskEnum.Full, installDirectory, mileRexPath, _shortcutLevel));
+                run.GrantUserAccess = grantUserAccess;
+            }, (info, progress) =>
+            {
+                using var starter = new InstallStarter();
+                return starter.Start().GetAwaiter().GetResult() == 0;
+            });
         }
 
         public IEnumerable<ICheckVerError> RunCheck(string installDirectory, string setupDirectory)

@@ -55,6 +55,38 @@ namespace MileRex.Lst
 
         public static string Normalize(string relativePath) => relativePath.Replace('\\', '/').TrimStart('/');
 
+        /// <summary>The folder part of FullName; empty for a file at the root.</summary>
+        public string PathOnly => FullName.Contains('/') ? FullName.Substring(0, FullName.LastIndexOf('/')) : string.Empty;
+
+        public string FileNameOnly => FullName.Substring(FullName.LastIndexOf('/') + 1);
+
         public string PathIn(string dir) => Path.Combine(dir, FullName.Replace('/', Path.DirectorySeparatorChar));
+    }
+
+    /// <summary>
+    /// The file list of a distribution as the starters use it.
+    /// </summary>
+    public class InstallableLst
+    {
+        public List<LstItem> LstList { get; private set; }
+
+        /// <summary>
+        /// Reads the list; a list without files counts as read only with forceOpen.
+        /// </summary>
+        public bool LoadLstBag(string lstFileName, string dir, bool forceOpen = false)
+        {
+            var file = new InstallableLstFile();
+            if (!file.LoadLst(lstFileName, dir) || (!forceOpen && file.ItemsDict.Count == 0))
+                return false;
+            LstList = file.ItemsDict.Values.ToList();
+            return true;
+        }
+
+        /// <summary>The list of the setup directory; null when it has none.</summary>
+        public static InstallableLst Load(string dir)
+        {
+            var lst = new InstallableLst();
+            return lst.LoadLstBag(InstallableLstFile.LstBagFileName, dir, forceOpen: true) ? lst : null;
+        }
     }
 }

@@ -1,10 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using MileRex;
 using MileRex.CheckVersion.ErrorResults;
+using MileRex.Lst;
+using MileRex.Model.Setup.Helpers;
+using MileRex.Model.Setup.UpdDb;
 using MileRex.Model.Setup.Setup;
 using MileRex.Model.Shared;
+using MileRex.Model.Shared.Enums;
 using MileRex.Model.Shared.Exceptions;
 using MileRex.Model.Shared.Ini;
 using MileRex.Model.Shared.InstallationData;
@@ -51,6 +56,7 @@ namespace ElriLia.Model.Shared.Setup.Starters
             Progress = new Progress(UI);
             installDirectory = _programPath;
             ProgramInfo = SetupProgramInfo.Load(_programPath, Controller.Run.SetupDirectory);
+            StarterFile = InstallableLst.Load(Controller.Run.SetupDirectory);
         }
 
         /// <summary>
@@ -103,6 +109,72 @@ namespace ElriLia.Model.Shared.Setup.Starters
         protected bool MainInstallAction(SetupTaskEnum setupTask, UIInteractionClass uiInteraction) =>
             ((IInstaller)new Installer()).InstalInSetup(setupTask, null, null, Controller.Run.SetupDirectory, ProgramInfo,
                 new Progress(uiInteraction), ProgressBar, SetupTaskEnum.Full, installDirectory, null, Controller.Run.ShortcutLevel);
+
+        protected Destinations Destination => Controller.Run.Destination;
+
+        /// <summary>The files the install takes from the distribution.</summary>
+        protected List<LstItem> installFiles = new List<LstItem>();
+
+        /// <summary>A distribution downloaded for this task; null when it installs from the setup directory.</summary>
+        protected InstallDistribData installDistribData;
+
+        /// <summary>The file list of the distribution; null when it has none.</summary>
+        protected InstallableLst StarterFile;
+
+        /// <summary>Whether the task (re)builds the distribution files.</summary>
+        protected bool DistribFiles { get; set; }
+
+        protected string RepositoryDirect => Controller.Run.SetupDirectory;
+
+        protected bool Access => Controller.Run.GrantUserAccess;
+
+        protected InstallFilesUpdateChecker InstallFilesUpdateChecker { get; set; }
+
+        protected HashCheckerProcesser HashCheckerProcesser => new HashCheckerProcesser(StarterFile, Progress);
+
+        /// <summary>
+        /// Takes the version of the distribution as the version being installed.
+        /// </summary>
+        protected void UpdatingAppVer(LogJournalItem task)
+        {
+            LastRemoteVer = ProgramInfo.DistribVersion;
+            task.Write($"version {LastRemoteVer}");
+            Progress.ChangeDescription(Msg.InitProgramVer(LastRemoteVer));
+        }
+
+        /// <summary>
+        /// Runs the task of the starter (its ExecuteSetup) for the run's folders and choices. The
+        /// backpack time stamp marks the install as under way until it ends well.
+        /// </summary>
+        protected void InstallTask(LogJournalItem task)
+        {
+            File.WriteAllText(LogJournalItem.BackPackTimeStampFile, DateTime.Now.ToString("o"));
+            var run = Controller.Run;
+            ExecuteSetup(false, run.SetupTask, null, string.Empty, run.AutoRenewActive, run.GrantUserAccess, run.SetupDirectory, installDirectory, UI,
+                string.Empty, run.ShortcutLevel);
+            task.Write($"{run.SetupTask} {installDirectory}");
+        }
+
+        /// <summary>
+        /// After a failed install into a folder that holds no install, removes the distribution's files it copied there.
+        /// </summary>
+        protected void Clear()
+        {
+            if (StarterFile?.LstList == null || string.IsNullOrEmpty(installDirectory) || new SetupIni(null, installDirectory).IsInstalled)
+                return;
+            foreach (var file in StarterFile.LstList.Select(m => m.PathIn(installDirectory)).Where(File.Exists))
+                File.Delete(file);
+        }
+
+        /// <summary>
+        /// Reads the program info again from the install record, keeping the files the update checker found.
+        /// </summary>
+        protected void ResetInstallDb()
+        {
+            var updateFiles = ProgramInfo.UpdateFilesList;
+            ProgramInfo = SetupProgramInfo.Load(installDirectory, Controller.Run.SetupDirectory);
+            ProgramInfo.UpdateFilesList = updateFiles;
+        }
 
         protected void SetAllDescriptions(string text) => Progress.ChangeDescription(text);
 

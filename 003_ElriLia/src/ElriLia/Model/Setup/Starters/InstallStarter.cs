@@ -1,4 +1,3 @@
-using MileRex.Model.Setup.CMT;
 using MileRex.Model.Setup.Setup;
 using MileRex.Model.Setup.UpdDb;
 using MileRex.Model.Shared.Enums;
@@ -9,16 +8,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using ElriLia.Model.Setup.Installing;
 using ElriLia.Model.Shared.Setup.Starters;
 using MileRex.Lst;
 using MileRex.Model.Setup.Helpers;
-using MileRex.Model.Shared.UIInteraction.MessagesHandler;
-using MileRex.Model.Shared.Setup.Compress;
-using MileRex.Model.Setup.Compress;
 using MileRex.Model.Shared.InstallationData;
 using MileRex.Model.Shared.Setup.SetupFilters;
 using MileRex.Model.Shared.LogJournals;
+using MileRex.Model.Shared.Localization;
 
 namespace ElriLia.Model.Setup.Starters;
 
@@ -68,7 +64,8 @@ public sealed class InstallStarter : InstallStarterBase
     {
         get
         {
-            return ProgramInfo.DistribVersion;
+            // Read while the starter is built too, before InitStart has loaded the program info.
+            return ProgramInfo?.DistribVersion;
         }
     }
 
@@ -84,18 +81,14 @@ public sealed class InstallStarter : InstallStarterBase
         });
     }
 
-    private void DownloadAndInstall(UIInteractionClass actionInteraction)
+    private void DownloadAndInstall(Action<UIInteractionCmd, MessageEventArgs> actionInteraction)
     {
 
-        // UI and Progress.UI are both routed to the given callback before the distribution is
-        // reloaded.
-        UI = new UIInteractionClass(
-            reportError: (m) => actionInteraction(UIInteractionCmd.ReportError, m),
-            getResultMimicYesNo: (m) => actionInteraction(UIInteractionCmd.GetResultMimicYesNo, m));
+        // UI and Progress.UI both report on the starter's interaction, as actionInteraction does,
+        // before the distribution is reloaded.
+        UI = new UIInteractionClass(UI);
 
-        Progress.UI = new UIInteractionClass(
-            reportError: (m) => actionInteraction(UIInteractionCmd.ReportError, m),
-            getResultMimicYesNo: (m) => actionInteraction(UIInteractionCmd.GetResultMimicYesNo, m));
+        Progress.UI = UI;
         ReloadingDistrib();
         var installDistribStarter = new InstallDistribStarter();
         installDistribStarter.SetupInitValues(false);
@@ -227,7 +220,7 @@ public sealed class InstallStarter : InstallStarterBase
             DistribFiles = true;
             // On failure, Clear runs before SetError. The backpack timestamp file is deleted only
             // on success.
-            if (!MainInstallAction(setupTask, UIActionSilent))
+            if (!MainInstallAction(setupTask, UI))
             {
                 Clear();
                 SetError(Msg.InstallNotComplete);

@@ -32,6 +32,8 @@ namespace MileRex.Model.Shared.InstallationData
         public string ProgramVersion { get; set; }
         public string ProgramVersionInstalled { get; set; }
         public string DistribVersion => ProgramVersion;
+        /// <summary>Installed files that differ from the install's list, as the last install found them.</summary>
+        public System.Collections.Generic.List<string> UpdateFilesList = new System.Collections.Generic.List<string>();
         public string MainFile { get; set; }
         public string RenewMask { get; set; }
         public string SetupDirectory { get; set; }

@@ -29,6 +29,12 @@ namespace MileRex.Model.Shared.Localization
         public static string FolderHoldsOtherProgram(string directory, string program) => $"В папке {directory} установлена другая программа: {program}";
         public static string ProgramNotInstalled(string directory) => $"Программа не установлена: {directory}";
         public static string RenewFileDoesNotFit(string file, string version) => $"Файл обновления {file} не подходит к установленной версии {version}.";
+        public const string LogTitle = "Подготовка установки";
+        public const string IniFileUpdateError = "Не удалось прочитать список файлов дистрибутива.";
+        public const string OffAcces = "В списке файлов дистрибутива нет ни одного файла.";
+        public static string ConfirmReinstall(string installed, string distrib) => $"Установлена версия {installed}. Установить версию {distrib}?";
+        public static string SameContentFiles(string files) => $"Файлы с одинаковым содержимым: {files}";
+        public static string ServerNotAnswering(string version) => $"Сервер обновлений не ответил (версия {version}).";
         public static string RemoteFileAbsent(string file) => $"На сервере обновлений нет файла {file}.";
         public static string InitProgramVer(string version) => $"Версия программы: {version}";
     }

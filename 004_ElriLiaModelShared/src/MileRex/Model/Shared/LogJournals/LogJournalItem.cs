@@ -16,6 +16,9 @@ namespace MileRex.Model.Shared.LogJournals
     {
         private static readonly Logger logger = LogManager.GetCurrentClassLogger();
 
+        /// <summary>Marks an install under way; it stays behind when the install did not end well.</summary>
+        public static string BackPackTimeStampFile => System.IO.Path.Combine(System.IO.Path.GetTempPath(), "MileRex.backpack");
+
         public TaskType TaskType { get; set; }
         public string Title { get; set; }
 
