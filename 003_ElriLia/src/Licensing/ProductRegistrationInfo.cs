@@ -71,9 +71,9 @@ internal class ProductRegistrationInfo
                                     string productId,
                                     string productVersion,
                                     IWindowManager windowManager,
-                                    out ProgramStatistic.RunInfoList runInfos )
+                                    out ElriLia.Model.Shared.ProgramStatistic.RunInfoList runInfos )
     {
-        runInfos = new ProgramStatistic.RunInfoList();
+        runInfos = new ElriLia.Model.Shared.ProgramStatistic.RunInfoList();
 
         Source = source;
         ElriLiaVersion = ProgramVersion.ElriLiaVersion;
@@ -84,6 +84,11 @@ internal class ProductRegistrationInfo
         VendorId = vendorId;
         LocalIpAddress = Net.GetLocalIP();
         MACAddress = Net.GetMACAddress();
+
+        var registrations = new RegistrationReader();
+        registrations.Read( true );
+        ComputerCode = registrations.ComputerCode;
+        CompInfo = registrations.ComputerInfo;
 
 
         // Windows-only facts. On other systems these properties keep their defaults: null strings

@@ -1,8 +1,3 @@
-using Priledor.Model.CheckVersion;
-using Priledor.Model.Shared;
-using Priledor.Model.WPF.TaskScheduler;
-using Priledor.StandardTools.Ini;
-using Priledor.StandardTools.WindowsJobSample;
 using FenmeBex.WpfMessageBox;
 using MileRex.CheckVersion.ErrorResults;
 using MileRex.Model.Shared;
@@ -13,7 +8,6 @@ using ElriLia.Model.Shared;
 using ElriLia.Model.Shared.ProgramInfo;
 using ElriLia.Model.Shared.ProgramStatistic;
 using ElriLia.Model.Shared.Setup;
-using Distrib.Model.Common;
 using Microsoft.Win32;
 using NLog;
 using System;
@@ -26,8 +20,6 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading.Tasks;
-using Priledor.Exceptions;
-using Priledor.Localization;
 
 namespace FenmeBex.Model
 {
@@ -61,6 +53,7 @@ namespace FenmeBex.Model
 
             _windowsManager = windowsManager;
             uiInteractionClass = new MileRex.Model.Shared.UIInteraction.UIInteractionClass(windowsManager, true);
+            SplashHelper.Instance.WindowManager = SupportHelper.WindowManager = windowsManager;
 
 #if !WPF_APP
             if (SupportHelper.LoggerConfigurationGetCurrentFileName("") == null || doLoggerInit)
@@ -299,8 +292,8 @@ namespace FenmeBex.Model
                 }
 
                 result = await TaskLib.ExecuteAsync(
-                    Path.Combine(programPath, this.SetupIni.ProgrammInstallFile),
                     @programPath,
+                    Path.Combine(programPath, this.SetupIni.ProgrammInstallFile),
                     $"/W:{nl},\"{programPath.TrimEnd('\\')}\"",
                     Path.Combine(programPath, this.SetupIni.ProgrammInstallFile),
                     true);
@@ -338,8 +331,8 @@ namespace FenmeBex.Model
                     false);
 #else
                 result = await TaskLib.ExecuteAsync(
-                    Path.Combine(programPath, updateItem.Property),
                     programPath,
+                    Path.Combine(programPath, updateItem.Property),
                     "/W" + updateItem.Guid,
                     Path.Combine(programPath, updateItem.Property),
                     true);
@@ -453,7 +446,7 @@ namespace FenmeBex.Model
                 // renew.exe was called in Setup only mode - inconsistency is detected, one or more files need to be replaced
                 // we need read errors list now (programPath.PrgErrorIni)
                 var _setupIniErrors = new SetupIniErrors();
-                _setupIniErrors.ReadFile(programPath + this.SetupIni.ProgrammErrorsIni);
+                _setupIniErrors.ReadFile(Path.Combine(programPath, this.SetupIni.ProgrammErrorsIni));
                 errorInfo = _setupIniErrors.Errors;
             }
 
@@ -528,7 +521,7 @@ namespace FenmeBex.Model
             else
             {
                 // Attempt to default/old method ...
-                fileName = programPath + this.SetupIni.ProgrammInstallFile; // example: "Renew.exe";// or "Setup.exe"
+                fileName = Path.Combine(programPath, this.SetupIni.ProgrammInstallFile); // example: "Renew.exe";// or "Setup.exe"
             }
 
             using var deleteProgramBackup = MenuStorageManager.Current.StartDelProg(programPath, ProgramId);
@@ -1524,7 +1517,7 @@ namespace FenmeBex.Model
             if (!Directory.Exists(targetFolder))
                 Directory.CreateDirectory(targetFolder);
 
-            var targetFilename = $"{targetFolder}\\{filename}";
+            var targetFilename = Path.Combine(targetFolder, filename);
             Log.Info($"[Doing BuildDistrib FileCopy][sLocal:{templateFilename}, sRemote:{targetFilename}]");
             File.Copy(templateFilename, targetFilename, true);
 
@@ -1533,7 +1526,7 @@ namespace FenmeBex.Model
                 sw.BaseStream.Seek(sw.BaseStream.Length, SeekOrigin.Begin);
                 using (var sri = new StreamReader(progInfo.SetupIni.FilePath, Encoding.Default))
                 {
-                    sw.Write(sri.ReadToEnd().Replace("\t", ""));
+                    sw.Write(Encoding.Default.GetBytes(sri.ReadToEnd().Replace("\t", "")));
                 }
 
                 sw.BaseStream.Flush();
@@ -1555,7 +1548,7 @@ namespace FenmeBex.Model
             string szProgIdName = "";
             int progNr;
 
-            var res = SupportHelper.FindProgram(programPath, ref szProgId, (int)(PathFlags.C_SFATH_INI));
+            var res = SupportHelper.FindProgram(programPath, out szProgId, (int)(PathFlags.C_SFATH_INI));
             if (!res)
             {
                 res = SupportHelper.FindProgram(programPath, ref szProgId, ref szProgIdName, (int)(PathFlags.C_SFATH_INI | PathFlags.C_SFATH_CT_SETUP));
@@ -1578,10 +1571,12 @@ namespace FenmeBex.Model
         /// <returns></returns>
         public async Task AuditProgramStart(string programPath = "")
         {
+            await AuditAsync("Start", programPath);
         }
 
         public async Task AuditProgramEnd(string programPath = "")
         {
+            await AuditAsync("End", programPath);
         }
 
         private void RunAuditProgramStartEnd(string programId, Action<RunInfoList> runFix)
@@ -1592,6 +1587,8 @@ namespace FenmeBex.Model
             // program info
             var programInfo = new RunProgramInfo();
             programInfo.Id = programId;
+            if (SupportHelper.FindProgram(programId, out var programDir, (int)PathFlags.C_SFATH_INI))
+                programInfo.ProgramDisk = Path.Combine(programDir, SetupIni.DefaultFileName);
 
             var progPath = Path.GetDirectoryName(programInfo.ProgramDisk);
             programInfo.ProgramSize = (long)SupportHelper.GetDirectorySize(progPath);

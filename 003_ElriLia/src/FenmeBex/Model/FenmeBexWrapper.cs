@@ -28,7 +28,6 @@ public class FenmeBexWrapper : IElriLiaWrapper, IDisposable
 	/// <summary>
 	/// Call the specified number of external windows from the instance.
 	/// </summary>
-	[Obfuscation(Exclude = true, ApplyToMembers = true)]
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	public FenmeBexWrapper(IWindowManager windowManager)
 	{
@@ -57,7 +56,7 @@ public class FenmeBexWrapper : IElriLiaWrapper, IDisposable
 		// synchronization context and could end the process, so every exception is caught.
 		try
 		{
-			await _fenmeBexMain.AboutBox(aProgramName, aProgramVersion, aDevelopYears, aSupportEMail, aDevelopers, AboutBoxColor);
+			await _fenmeBexMain.AboutBoxAsync(aProgramName, aProgramVersion, aDevelopYears, aSupportEMail, aDevelopers, AboutBoxColor);
 		}
 		catch (Exception ex)
 		{
@@ -86,7 +85,7 @@ public class FenmeBexWrapper : IElriLiaWrapper, IDisposable
 			// anything, it does not try to resume on the caller's UI synchronization context, so
 			// the blocking wait cannot deadlock there. GetAwaiter().GetResult() rethrows the
 			// original exception rather than an AggregateException.
-			return Task.Run(() => _fenmeBexMain.AutoRenewEx(programPath, flags)).GetAwaiter().GetResult();
+			return Task.Run(() => _fenmeBexMain.AutoRenewAsync(programPath, flags)).GetAwaiter().GetResult();
 		}
 		catch (Exception ex)
 		{
@@ -111,7 +110,7 @@ public class FenmeBexWrapper : IElriLiaWrapper, IDisposable
 		// returns, and errors are only logged.
 		try
 		{
-			await _fenmeBexMain.NewsShow(fileName, caption, aOemToAnsi);
+			await _fenmeBexMain.NewsShowAsync(fileName, caption, aOemToAnsi, IntPtr.Zero);
 		}
 		catch (Exception ex)
 		{
@@ -158,7 +157,7 @@ public class FenmeBexWrapper : IElriLiaWrapper, IDisposable
 		// this may run before the window exists.
 		try
 		{
-			await _fenmeBexMain.SplashShowAsync(programName, showMiliseconds, showStatusPanel);
+			await _fenmeBexMain.SplashShowAsync(programName, "", showMiliseconds, showStatusPanel);
 		}
 		catch (Exception ex)
 		{
@@ -176,7 +175,7 @@ public class FenmeBexWrapper : IElriLiaWrapper, IDisposable
 	{
 		try
 		{
-			await _fenmeBexMain.SplashStatus(status);
+			await _fenmeBexMain.SplashStatusAsync(status);
 		}
 		catch (Exception ex)
 		{
@@ -205,7 +204,7 @@ public class FenmeBexWrapper : IElriLiaWrapper, IDisposable
 		// never reach the caller.
 		try
 		{
-			await _fenmeBexMain.SupportRequest(programPath, files, color);
+			await _fenmeBexMain.SupportRequestAsync(programPath, files, color);
 		}
 		catch (Exception ex)
 		{
@@ -258,7 +257,7 @@ public class FenmeBexWrapper : IElriLiaWrapper, IDisposable
 	[Obfuscation(Exclude = true, ApplyToMembers = true)]
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	public void SplashShow(string programName, int showMiliseconds, bool showStatusPanel) =>
-		_fenmeBexMain.SplashShow(programName, showMiliseconds, showStatusPanel);
+		_fenmeBexMain.SplashShow(programName, "", showMiliseconds, showStatusPanel);
 
 	/// <summary>
 	/// The synchronous pass-throughs have no try/catch, so exceptions from the engine reach the

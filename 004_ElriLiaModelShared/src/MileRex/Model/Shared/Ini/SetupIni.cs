@@ -43,6 +43,28 @@ namespace MileRex.Model.Shared.Ini
         public bool AutoRenewSupport { get => Get(ProgramSection, "AutoRenew") == "1"; set => Set(ProgramSection, "AutoRenew", value ? "1" : "0"); }
         public bool HideExecCheckBox { get => Get(ProgramSection, "HideExec") == "1"; set => Set(ProgramSection, "HideExec", value ? "1" : "0"); }
 
+        /// <summary>The installer program of the folder and the files it leaves (tools library).</summary>
+        public string ProgrammInstallFile { get => Get(ProgramSection, "InstallFile"); set => Set(ProgramSection, "InstallFile", value); }
+        public string ProgrammErrorsIni { get => Get(ProgramSection, "ErrorsIni"); set => Set(ProgramSection, "ErrorsIni", value); }
+        /// <summary>"2": an uninstall program of its own (ProgrammUninstallFile, else "un" + ProgrammInstallFile) removes the program.</summary>
+        public string ProgramMethodUninstall { get => Get(ProgramSection, "UninstallMethod"); set => Set(ProgramSection, "UninstallMethod", value); }
+        public string ProgrammUninstallFile { get => Get(ProgramSection, "UninstallFile") ?? string.Empty; set => Set(ProgramSection, "UninstallFile", value); }
+        /// <summary>The language code of the program (0 default, 1 English).</summary>
+        public string Language { get => Get(ProgramSection, "Language"); set => Set(ProgramSection, "Language", value); }
+        public DateTime MaintenanceEndDate => GetDate(ProgramSection, "MaintenanceEnd");
+        public DateTime LastDateEdition => GetDate(ProgramSection, "LastEdition");
+        public DateTime PersonalCertificateStartDate => GetDate(ProgramSection, "CertificateStart");
+        public DateTime PersonalCertificateEndDate => GetDate(ProgramSection, "CertificateEnd");
+        public StandardToolsSection ProgramStandardTools => new StandardToolsSection(Get("StandardTools", "Broker") ?? string.Empty);
+
+        public class StandardToolsSection
+        {
+            public StandardToolsSection(string broker) => Broker = broker;
+
+            /// <summary>The package broker; a name with a dot is a server, one without names the package by program id.</summary>
+            public string Broker { get; }
+        }
+
         /// <summary>In an update file: the installed version the update applies to.</summary>
         public string VersionFrom { get => Get(RenewSection, "From"); set => Set(RenewSection, "From", value); }
 
@@ -73,11 +95,14 @@ namespace MileRex.Model.Shared.Ini
 
         public void Save(string filePath) => new FileIniDataParser().WriteFile(filePath, _data, Encoding.UTF8);
 
-        private string Get(string section, string key)
+        protected string Get(string section, string key)
         {
             var value = _data.Sections.GetSectionData(section)?.Keys[key];
             return string.IsNullOrEmpty(value) ? null : value;
         }
+
+        private DateTime GetDate(string section, string key) =>
+            DateTime.TryParse(Get(section, key), CultureInfo.InvariantCulture, DateTimeStyles.None, out var d) ? d : default;
 
         private bool? GetBool(string section, string key)
         {

@@ -116,7 +116,7 @@ public class UIInteractionClass
     /// </summary>
     public void HandleMessage(ExecActionMessage message)
     {
-        if (message.Action == ExecAction.Progress)
+        if (message.Action == UIInteraction.ExecAction.Progress)
         {
             ProgressInteraction.Next(int.Parse(message.Message) - ProgressInteraction.CurValue);
         }
@@ -125,6 +125,30 @@ public class UIInteractionClass
             ProgressInteraction.ExecutionActionMessage = message;
         }
     }
+
+    /// <summary>
+    /// An action message of the tools library's subscriptions (progress or status), handled here.
+    /// </summary>
+    public void ExecAction(ExecActionMessage message) => HandleMessage(message);
+
+    /// <summary>
+    /// Keeps the owner window and the current action message while a dialog of the tools library
+    /// runs on this interaction; UIRestoreMessageParameters puts them back.
+    /// </summary>
+    public void UISaveMessageParameters()
+    {
+        _savedOwnerHandle = OwnerHandle;
+        _savedActionMessage = ProgressInteraction.ExecutionActionMessage;
+    }
+
+    public void UIRestoreMessageParameters()
+    {
+        OwnerHandle = _savedOwnerHandle;
+        ProgressInteraction.ExecutionActionMessage = _savedActionMessage;
+    }
+
+    private IntPtr _savedOwnerHandle;
+    private ExecActionMessage _savedActionMessage;
 
     /// <summary>
     /// Data a starter sends to the interaction; the name of the current action becomes the
