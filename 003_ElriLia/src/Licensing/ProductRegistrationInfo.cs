@@ -64,6 +64,12 @@ internal class ProductRegistrationInfo
     public string PixelDensity { get; set; }
 
     /// <summary>
+    /// For the serializer, which cannot describe the out parameter of the other constructor.
+    /// </summary>
+    [JsonConstructor]
+    private ProductRegistrationInfo() { }
+
+    /// <summary>
     /// All facts are gathered once, here. runInfos is always returned as a new, empty list.
     /// </summary>
     public ProductRegistrationInfo( string source,
