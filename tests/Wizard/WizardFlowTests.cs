@@ -34,7 +34,7 @@ namespace Tests.Wizard;
 /// Each wizard flow from MainViewModel to its last page, on a distribution written into a temp folder.
 /// </summary>
 [Collection("Localizer")]
-public class WizardFlowTests : IDisposable
+public partial class WizardFlowTests : IDisposable
 {
     readonly string _root = Path.Combine(Path.GetTempPath(), "wizard-" + Guid.NewGuid().ToString("N"));
     readonly string _id = "W" + Guid.NewGuid().ToString("N").Substring(0, 8);
