@@ -211,4 +211,13 @@ public class SetupEngineTests : IDisposable
         Assert.Contains("Name = ST1", File.ReadAllText(Path.Combine(station, "Tools.ini")));
         Assert.True(Setup.GetProgramInfo(station).IsProgramInstalled);
     }
+
+    [Fact]
+    public void StationSetupWithoutInstCfgEndsInAnErrorMessage()
+    {
+        NewSetup().RunStationSetup(SetupDir);
+
+        Assert.Contains(_ui.ResultMessagesHandler.Messages, m => m.Message.Contains("InstCfg.ini"));
+        Assert.True(_ui.ResultMessagesHandler.ContainsErrors);
+    }
 }

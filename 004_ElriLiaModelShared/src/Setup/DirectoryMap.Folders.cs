@@ -16,6 +16,9 @@ public partial class DirectoryMap
     private static readonly string ConstantPath = Path.DirectorySeparatorChar + "Setup";
     private readonly HashSet<string> _deletedFiles = new HashSet<string>(System.StringComparer.OrdinalIgnoreCase);
 
+    /// <summary>The distribution the current run installs from.</summary>
+    public static string ExistingSaveDistrPath => Controller.Run.SetupDirectory;
+
     public string CurrentProgramVersionName => _autoRenewIni.CurrentProgramVersionName;
 
     public string TargetSaveDistrMainDirectory => Path.Combine(_baseDistribDirectory, DefaultMainFileDistribDirectoryName);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using MileRex.CheckVersion.ErrorResults;
-using MileRex.Model.Setup.InstallVecr.Station;
 using MileRex.Model.Setup.Setup;
 using MileRex.Model.Shared;
 using MileRex.Model.Shared.Enums;
@@ -154,20 +153,15 @@ namespace MileRex.Impl
         /// </summary>
         public void RunStationSetup(string setupDirectory)
         {
-            Execute(null, setupDirectory, Msg.StationSetup, run => run.SaveUserFiles = true, (info, progress) =>
+            Execute(null, setupDirectory, Msg.StationSetup, run =>
             {
-                var instCfg = new InstCfgIni(setupDirectory);
-                if (!instCfg.Exists() || string.IsNullOrEmpty(instCfg.StationName))
-                {
-                    progress.Error(instCfg.Exists() ? Msg.StationNameEmpty : Msg.StationCfgNotFound(setupDirectory));
-                    return false;
-                }
-                var installer = new Installer();
-                if (Directory.Exists(Path.Combine(installer.StationRootDirectory, instCfg.StationName)))
-                    progress.Warning(Msg.OldFilesLeave);
-                if (!installer.InstalInStation(1, setupDirectory, info, progress, new ProgressBar(), SetupTaskEnum.Full, instCfg.StationName))
-                    return false;
-                new StationVecrInstaller().CreateStationToolSettingsFile(instCfg.StationName, false);
+                run.SaveUserFiles = true;
+                run.Destination = Destinations.Station;
+                run.InstallDirectory = setupDirectory;
+            }, (info, progress) =>
+            {
+                using var starter = new StationInstallStarter();
+                starter.Run(SetupTaskEnum.Full, Msg.StationSetup);
                 return true;
             });
         }

@@ -156,6 +156,33 @@ namespace ElriLia.Model.Shared.Setup.Starters
         }
 
         /// <summary>
+        /// Runs the starter's task (its ExecuteSetup) for the current run, from the run's setup
+        /// directory into the starter's folder, as the progress view shows it.
+        /// </summary>
+        public void Run(SetupTaskEnum task, string status)
+        {
+            InitStart();
+            DoExecution(task, null, Controller.Run.SetupDirectory, _programPath, status, UI);
+        }
+
+        /// <summary>
+        /// Reads the file list the distribution was installed with; true when the task was cancelled
+        /// meanwhile and stops here.
+        /// </summary>
+        protected bool AfterInit(string lstFilePath, out InstallableLst starterFile)
+        {
+            starterFile = InstallableLst.Load(Path.GetDirectoryName(lstFilePath));
+            return UI.ProgressInteraction.IsCancelled;
+        }
+
+        /// <summary>
+        /// The main action of the task: the install into the starter's folder, or for a station the
+        /// check that the distribution is one (has InstCfg.ini).
+        /// </summary>
+        protected bool Action(SetupTaskEnum setupTask) =>
+            Destination == Destinations.Station ? ProgramInfo.InstCfgSetupExists : MainInstallAction(setupTask, UI);
+
+        /// <summary>
         /// After a failed install into a folder that holds no install, removes the distribution's files it copied there.
         /// </summary>
         protected void Clear()

@@ -1,23 +1,14 @@
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
-using System.Security.Permissions;
 using System.Threading;
 using System.Threading.Tasks;
-using Priledor.Exceptions;
-using MileRex.Model.Shared;
 using MileRex.Model.Shared.Agents;
-using MileRex.Model.Shared.Enums;
 using MileRex.Model.Shared.Exceptions;
-using MileRex.Model.Shared.Ext;
 using MileRex.Model.Shared.FileServices;
 using MileRex.Model.Shared.Ini;
-using MileRex.Model.Shared.MMServices.RenewService.Events;
 using MileRex.Model.Shared.UIInteraction;
-using ElriLia.Model.Shared.Automation;
-using ElriLia.Model.Shared.Setup.Starters.Process.Http;
 using ElriLia.Model.Shared.Setup.Starters.Runner;
-using ElriLia.Shared.Extensions;
 
 namespace ElriLia.Model.Shared.Setup.Starters
 {
@@ -27,7 +18,7 @@ namespace ElriLia.Model.Shared.Setup.Starters
 	/// </summary>
 	public abstract class StationInstallStarterBase : StarterBase
 	{
-		private string _tempDirectory;
+		private string _tempDirectory = Path.GetTempPath();
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override async Task<int> Start()

@@ -1,35 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using MileRex.Model.Setup.InstallVecr;
 
-using MileRex.Model.Setup.Station;
-using MileRex.Model.Setup.Station.CMT;
-using MileRex.Model.Setup.ToolIni;
-using ElriLia.Model.Setup;
-using ElriLia.Model.Setup.AutoRenew;
-using MileRex.Model.Setup.CheckVersion;
-using MileRex.Model.Setup.Checking;
-using MileRex.Model.Setup.CommonStarter;
-using MileRex.Model.Setup.CommonStarter.CheckingAppVersion;
-using MileRex.Model.Setup.Dependence;
-using MileRex.Model.Setup.DistribChecker;
-using MileRex.Model.Setup.LogJournals;
 using MileRex.Model.Setup.Setup;
-using MileRex.Model.Setup.Settings;
-using MileRex.Model.Shared.Enums;
+using MileRex.Model.Shared.LogJournals;
 using MileRex.Model.Shared.UIInteraction;
-using MileRex.Model.Setup.Managers;
 using ElriLia.Model.Setup.Installing;
 using ElriLia.Model.Shared.Setup.Starters;
 using MileRex.Model.Shared;
 using MileRex.Model.Shared.Localization;
-using MileRex.Lst.Compress;
 using MileRex.Lst;
-using MileRex.Model.Setup.Helpers;
 using MileRex.Model.Setup.InstallVecr.Station;
-using MileRex.Model.Setup.InstallVecr.Standard;
-using MileRex.Model.Setup.Station.ToolIni;
 using MileRex.Model.Setup.StationNameManag;
 
 namespace ElriLia.Model.Setup.Starters
@@ -103,8 +84,8 @@ namespace ElriLia.Model.Setup.Starters
             var nc = new NameChecker();
             nc.CheckName(new MessageEventArgs(), UIActionSilent, out newStationName);
 
-            // The station path is the installer's station root plus the name the user gave.
-            nc.CheckStationExist(((IInstaller)new Installer()).StationRootDirectory + "\\" + newStationName, (a, r) =>
+            // The station path is the installer's station root plus the station's name.
+            nc.CheckStationExist(Path.Combine(((IInstaller)new Installer()).StationRootDirectory, newStationName), (a, r) =>
             {
                 if (r != Results.Yes) { SetError(Msg.InstallNotComplete);  return; }
                     UIAction(UIInteractionCmd.ReportWarning,

@@ -35,6 +35,7 @@ namespace MileRex.Model.Shared.Localization
         public static string ConfirmReinstall(string installed, string distrib) => $"Установлена версия {installed}. Установить версию {distrib}?";
         public static string SameContentFiles(string files) => $"Файлы с одинаковым содержимым: {files}";
         public static string ServerNotAnswering(string version) => $"Сервер обновлений не ответил (версия {version}).";
+        public static string StationExists(string directory) => $"Рабочее место {directory} уже есть. Установить в него?";
         public static string RemoteFileAbsent(string file) => $"На сервере обновлений нет файла {file}.";
         public static string InitProgramVer(string version) => $"Версия программы: {version}";
     }
