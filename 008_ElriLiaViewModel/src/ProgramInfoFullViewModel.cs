@@ -1,3 +1,8 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using Ralvenor.Model.Shared.Enums;
@@ -271,7 +276,7 @@ public class ProgramInfoFullViewModel : ViewModelExt
 
     public async void NewsAsync()
     {
-        await this.BuildToolsMain().NewsShowForProgramAsync(this.InstalledPath, "Тестовый заголовок новостей");
+        await this.BuildToolsMain().NewsShowForProgramAsync(this.InstalledPath, "Тестовый заголовок новостей", false, IntPtr.Zero);
     }
 
     public async void ShowSplashAsync()
@@ -296,7 +301,7 @@ public class ProgramInfoFullViewModel : ViewModelExt
     {
         FenmeBexMain priledor = this.BuildToolsMain();
         priledor.SetApplicationHandle(_windowHandle);
-        await priledor.AboutBox2Async(this.ProgramName, this.ProgramId, this.InstalledVersion, "2022-2026", "support@vendor.example");
+        await priledor.AboutBox2Async(this.ProgramName, this.ProgramId, this.InstalledVersion, "2022-2026", "support@vendor.example", "", 0);
     }
 
     /// <summary>

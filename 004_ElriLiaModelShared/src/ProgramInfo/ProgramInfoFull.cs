@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ElriLia.Model.Shared.ProgramInfo.FileItems;
+using MileRex.Model.Shared.Ini;
 
 namespace ElriLia.Model.Shared.ProgramInfo;
 
@@ -16,12 +17,14 @@ public class ProgramInfoFull
         ProgramPath = programPath;
     }
 
-    public string ProgramId { get; set; }
+    /// <summary>The id in the program folder's Setup.ini unless set.</summary>
+    public string ProgramId { get => _programId ??= new SetupIni(null, ProgramPath).ProgramId; set => _programId = value; }
     public string Name { get; set; }
     public string CurVersion { get; set; }
     public string ProgramPath { get; set; }
     public string ProgrammMask { get; set; }
-    public string DefaultInstallPath { get; set; }
+    /// <summary>The program's folder unless set.</summary>
+    public string DefaultInstallPath { get => _defaultInstallPath ?? ProgramPath; set => _defaultInstallPath = value; }
     public DateTime MaintenanceEndDate { get; set; }
     public DateTime LastDateEdition { get; set; }
     public DateTime PersonalCertificateEndDate { get; set; }
@@ -36,7 +39,7 @@ public class ProgramInfoFull
     /// <summary>The version the last update in the list leads to; the installed one without updates.</summary>
     public string LatestAvailableVersion
     {
-        get => _latestAvailableVersion ?? UpdatesList?.LastVersionToItem?.VersionTo?.ToString() ?? CurVersion;
+        get => _latestAvailableVersion ?? (UpdatesList == null || UpdatesList.Count == 0 ? CurVersion : UpdatesList.LastVersionToItem.VersionTo.ToString());
         set => _latestAvailableVersion = value;
     }
 
@@ -45,4 +48,6 @@ public class ProgramInfoFull
     public bool IsProgramInstalled => !string.IsNullOrEmpty(CurVersion);
 
     private string _latestAvailableVersion;
+    private string _programId;
+    private string _defaultInstallPath;
 }

@@ -439,7 +439,7 @@ namespace FenmeBex.Model
             using var _ = new PerformanceLogger(Log, nameof(CheckProgramAsync));
 
             int result = await TaskLib.ExecuteAsync(null, Path.Combine(programPath, this.SetupIni.ProgrammInstallFile), "/C /S", "renew.exe", true);
-            ICheckVerError[] errorInfo = null;
+            ICheckVerError[] errorInfo = Array.Empty<ICheckVerError>();
 
             if (result == (uint)PROGRAM_INSTALL.RENEW_EXIT_INCONSISTENT)
             {

@@ -12,10 +12,15 @@ namespace MileRex.Model.Shared.VersionsStuff
         public RenewFileVersion(string text)
         {
             Text = (text ?? string.Empty).Trim().Replace('_', '.');
-            Version.TryParse(Text, out _version);
+            System.Version.TryParse(Text, out _version);
         }
 
         public string Text { get; }
+
+        /// <summary>The version as dotted text, and as the mask of update file names ('_' for '.').</summary>
+        public string Version => Text;
+
+        public string Mask => VersionMaskHelper.ConvertVersionToRenewMask(Text);
 
         public static implicit operator RenewFileVersion(string text) => string.IsNullOrEmpty(text) ? null : new RenewFileVersion(text);
 
