@@ -102,6 +102,19 @@ public class FtpFilesBagTests : IDisposable
     }
 
     [Fact]
+    public void TheAutoRenewBagKeepsTheLatestDownloadedUpdateOfAProgram()
+    {
+        var map = new DirectoryMap("DEMO", _ini, "1.0", new RenewIniList(), OSRouteMode.OSRouteModeOff, Path.Combine(_root, "base"));
+        using var bag = new AutoRenewFilesBag("DEMO", "1.0", map, _ini, new RenewIniList(), _ui, OSRouteMode.OSRouteModeOff);
+
+        bag.ReadRemoteFilesList(out _);
+        bag.DownloadRemoteFiles(_ui);
+        bag.ReadExistingFilesList();
+
+        Assert.Equal("DEMO1_1-1_2.rnw", Assert.Single(bag.ExistingFiles).ShortName);
+    }
+
+    [Fact]
     public void DiscoveryReadsTheVersionsListOfTheDistribution()
     {
         using var discovery = new VersionsIniDiscovery(_ini, Path.Combine(_root, "temp"));

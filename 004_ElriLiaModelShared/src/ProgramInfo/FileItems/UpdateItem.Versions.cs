@@ -31,6 +31,8 @@ namespace ElriLia.Model.Shared.ProgramInfo.FileItems
             _renewFileNameInfoBase = info;
         }
 
+        public UpdateItemInfo UpdateItemInfo => new UpdateItemInfo(_renewFileNameInfoBase);
+
         public RenewFileVersion VersionFrom => _renewFileNameInfoBase.VersionFrom;
 
         public RenewFileVersion VersionTo => _renewFileNameInfoBase.VersionTo;

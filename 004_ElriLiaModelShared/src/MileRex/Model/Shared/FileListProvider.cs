@@ -34,5 +34,11 @@ namespace MileRex.Model.Shared
 
         /// <summary>The package that updates the updater itself; its progress is shown by file.</summary>
         public const string RalvenorUpdaterPackageFileName = "updater";
+
+        /// <summary>The list of what an update brings, kept beside the update files.</summary>
+        public const string ManifestFileName = "Manifest.ini";
+
+        /// <summary>The update files that make up the structure of a master version.</summary>
+        public static readonly (string ShortenName, string Version) StructureUpdateMasterVersion = ("Structure", null);
     }
 }

@@ -10,6 +10,10 @@ namespace MileRex.Model.Shared.Ini
 
         public Enums.RenewModeEnum RenewMode { get; set; }
 
+        public string ProgramName { get; set; }
+
+        public string ProgramPath24 { get; set; }
+
         public SoftDistributive SoftDistributive => new SoftDistributive(() => RenewMode, mode => RenewMode = mode);
 
         /// <summary>
@@ -17,6 +21,7 @@ namespace MileRex.Model.Shared.Ini
         /// source the one of its AutoRenew.ini.
         /// </summary>
         public static AutoRenewIni Build(string folder) => new AutoRenewIni { CurrentProgramVersionName = new SetupIni(null, folder).LastVersion,
+            ProgramName = new SetupIni(null, folder).RenewMask, ProgramPath24 = folder,
             DownloadSource = ((IAutoRenewIni)new AutoRenewIniRegistry(folder)).DownloadSource };
     }
 }

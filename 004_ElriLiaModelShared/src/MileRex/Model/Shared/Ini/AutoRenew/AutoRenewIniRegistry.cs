@@ -42,6 +42,10 @@ public class AutoRenewIniRegistry : IAutoRenewIni
         () => DownloadSource == SourceLocal ? Enums.RenewModeEnum.Local : Enums.RenewModeEnum.Internet,
         mode => DownloadSource = mode == Enums.RenewModeEnum.Local ? SourceLocal : SourceInternet);
 
+    string IAutoRenewIni.ProgramName => new SetupIni(null, Path.GetDirectoryName(FilePath)).RenewMask;
+
+    string IAutoRenewIni.ProgramPath24 => Path.GetDirectoryName(FilePath);
+
     public string CurrentProgramVersionName
     {
         get => _data[Section]["CurrentVersion"];

@@ -13,5 +13,11 @@ namespace MileRex.Model.Shared.Ini.AutoRenew
         Ftp.FtpDistribSource DownloadSource { get; }
 
         SoftDistributive SoftDistributive { get; }
+
+        /// <summary>The renew mask of the program's update files.</summary>
+        string ProgramName { get; }
+
+        /// <summary>The program folder.</summary>
+        string ProgramPath24 { get; }
     }
 }
