@@ -41,9 +41,15 @@ public partial class ProgramInfoLight
     public Task LoadLightAtClIniByProgramIdAsync() => Task.Run(LoadLightAtClIniByProgramId);
 
     /// <summary>
-    /// The program of the support channel (its id), or every program when no channel is set.
+    /// The program of the support channel (its id); every program when no channel is set or its
+    /// program is not installed.
     /// </summary>
-    public Task LoadSupportChannelAsync() => Task.Run(() => LoadLight(string.IsNullOrEmpty(_supportChannel) ? null : new[] { _supportChannel }));
+    public Task LoadSupportChannelAsync() => Task.Run(() =>
+    {
+        LoadLight(string.IsNullOrEmpty(_supportChannel) ? null : new[] { _supportChannel });
+        if (ListProgramInfo.Count == 0)
+            LoadLight(null);
+    });
 
     /// <summary>
     /// The update lists of the programs loaded.

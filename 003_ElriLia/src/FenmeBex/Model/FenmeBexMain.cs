@@ -162,6 +162,8 @@ namespace FenmeBex.Model
         /// </summary>
         public void ToolsStartup()
         {
+            Directory.CreateDirectory(PathManager.Current.ProgramsDirectory);
+            Directory.CreateDirectory(Path.Combine(SupportHelper.GetExecutablePath(), "Logs"));
         }
 
         /// <summary>

@@ -5,12 +5,14 @@ using System.Linq;
 using System.Threading.Tasks;
 using ElriLia.Model.Shared;
 using ElriLia.Model.Shared.ProgramInfo;
+using ElriLia.Model.Shared.Setup;
 using ElriLia.Model.SupportRequest;
 using IniParser;
 using MileRex.Impl;
 using MileRex.Model.Shared;
 using MileRex.Model.Shared.Enums;
 using MileRex.Model.Shared.Ini;
+using MileRex.Model.Shared.Ini.AutoRenew;
 using MileRex.Model.Shared.InstallationData;
 using MileRex.Model.Shared.SpecialTaskData;
 using MileRex.Model.Shared.UIInteraction;
@@ -124,16 +126,21 @@ namespace FenmeBex.Model
         });
 
         /// <summary>
-        /// Copies the versions info file from the template directory into the library's folder;
-        /// 1 when the template has none.
+        /// Downloads the versions list of the template program's distribution (the server its
+        /// AutoRenew.ini names) into fileName; 1 when it cannot be had.
         /// </summary>
         public static Task<int> SyncVersionsIni(string fileName) => Task.Run(() =>
         {
-            var source = Path.Combine(PathManager.Current.TemplatePath, Path.GetFileName(fileName));
-            if (!File.Exists(source))
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(fileName)));
+            try
+            {
+                return new FileRefresher(n => n.GetListFileFullPath(), fileName, TimeSpan.Zero, new AutoRenewIniRegistry(PathManager.Current.TemplatePath)).AttemptRefresh();
+            }
+            catch (Exception exc)
+            {
+                LogManager.GetCurrentClassLogger().Warn(exc, $"SyncVersionsIni {fileName}");
                 return 1;
-            File.Copy(source, Path.Combine(GetExecutablePath(), Path.GetFileName(fileName)), true);
-            return 0;
+            }
         });
 
         /// <summary>
