@@ -61,6 +61,12 @@ namespace ElriLia.Model.Shared.ProgramInfo.FileItems
             }
         }
 
+        /// <summary>
+        /// Tells the interaction of the current run which update file it is at.
+        /// </summary>
+        public void SendAutomationData() =>
+            ElriLia.Model.Shared.Setup.Controller.Run.UIInteraction?.SendData(MileRex.Model.Shared.Agents.ActionReceiverNames.CurrentDownloadedFile, FileName);
+
         public override string ToString() => $"{FileName} ({VersionFrom}->{VersionTo})";
     }
 }

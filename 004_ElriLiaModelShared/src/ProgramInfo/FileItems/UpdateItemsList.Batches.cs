@@ -13,6 +13,9 @@ public partial class UpdateItemsList
 
     public IEnumerable<UpdateItem> AllFiles => EnumerateAllFiles();
 
+    /// <summary>The version the updates of the list lead to.</summary>
+    public string ComputedRemoteUpdateMasterVersion => LastVersionToItem.VersionTo?.ToString();
+
     private static bool IsMinVersionFromCandidate(UpdateItem m) => m.VersionFrom is not null and not RenewFileVersion.NeedRenewFileVersion;
 
     private static bool IsLastVersionFromCandidate(UpdateItem m) => m.Weight != 0;

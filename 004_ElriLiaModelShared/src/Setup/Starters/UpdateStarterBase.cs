@@ -3,22 +3,15 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using Priledor.Exceptions;
-using PriledorImplementClasses.ApiClasses.Exceptions;
-using PriledorSetup.Model.Shared.Exceptions;
 using MileRex.Model.Shared;
 using MileRex.Model.Shared.Agents;
 using MileRex.Model.Shared.Enums;
 using MileRex.Model.Shared.Exceptions;
-using MileRex.Model.Shared.Ext;
 using MileRex.Model.Shared.Ftp;
-using MileRex.Model.Shared.Ini;
-using MileRex.Model.Shared.Registry;
 using MileRex.Model.Shared.UIInteraction;
 using ElriLia.Model.Shared.Automation;
 using ElriLia.Model.Shared.ProgramInfo.FileItems;
 using ElriLia.Model.Shared.Setup.FilesBags;
-using ElriLia.Model.Shared.Setup.Preparation;
 using ElriLia.Model.Shared.Setup.Starters.Runner;
 using ElriLia.Shared.Extensions;
 
@@ -77,61 +70,61 @@ namespace ElriLia.Model.Shared.Setup.Starters
 			}
 			catch (ApiRetryConnectException exc)
 			{
-				_updateItem.SendAutomationData();
+				_updateItem?.SendAutomationData();
 
 				throw;
 			}
 			catch (ApiConnectException exc)
 			{
-				_updateItem.SendAutomationData();
+				_updateItem?.SendAutomationData();
 
 				throw;
 			}
 			catch (ConnectException exc)
 			{
-				_updateItem.SendAutomationData();
+				_updateItem?.SendAutomationData();
 
 				throw;
 			}
 			catch (ProgramCloseException exc)
             {
-				_updateItem.SendAutomationData();
+				_updateItem?.SendAutomationData();
 
 				throw;
 			}
 			catch (RenewOriginException exc)
 			{
-				_updateItem.SendAutomationData();
+				_updateItem?.SendAutomationData();
 
 				throw;
 			}
 			catch (NotEnoughDiskSpaceOnExecutableDriveException exc)
 			{
-				_updateItem.SendAutomationData();
+				_updateItem?.SendAutomationData();
 
 				throw;
 			}
 			catch (NotEnoughDiskSpaceException exc)
 			{
-				_updateItem.SendAutomationData();
+				_updateItem?.SendAutomationData();
 
 				throw;
 			}
 			catch (DownloadException exc)
 			{
-				_updateItem.SendAutomationData();
+				_updateItem?.SendAutomationData();
 
 				throw;
 			}
 			catch (SetupParamException exc)
 			{
-				_updateItem.SendAutomationData();
+				_updateItem?.SendAutomationData();
 
 				throw;
 			}
 			catch (Exception exc)
             {
-	            _updateItem.SendAutomationData();
+	            _updateItem?.SendAutomationData();
 
 				throw new SomeErrorsException(exc);
             }
@@ -147,6 +140,8 @@ namespace ElriLia.Model.Shared.Setup.Starters
 	        // false or an exception ends the loop.
 	        while (true)
 	        {
+		        _filesBag.ReadRemoteFilesList(out _);
+
 		        _filesBag.DownloadRemoteFiles(actionInteraction);
 
 		        var isNextRenew = _autoRenewIni.RenewNext; // Признак, что это цикл обновления, а не просто загрузки.

@@ -35,6 +35,14 @@ namespace MileRex.Model.Shared
         /// <summary>The package that updates the updater itself; its progress is shown by file.</summary>
         public const string RalvenorUpdaterPackageFileName = "updater";
 
+        /// <summary>The updates list of a new install version, as the auto-renew settings name it.</summary>
+        public const string NewUpdatesFileName = "updates.ini";
+
+        /// <summary>The updates list of the versions installed before.</summary>
+        public const string HistoryUpdateFileName = "history.ini";
+
+        public const string UpdateFormName = "UpdateForm";
+
         /// <summary>The list of what an update brings, kept beside the update files.</summary>
         public const string ManifestFileName = "Manifest.ini";
 

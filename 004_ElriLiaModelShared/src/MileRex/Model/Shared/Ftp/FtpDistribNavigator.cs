@@ -65,6 +65,22 @@ namespace MileRex.Model.Shared.Ftp
             }
         }
 
+        /// <summary>The folders named name in the folder source.</summary>
+        public IEnumerable<string> GetDirectoriesNamesIn(string source, string name) =>
+            GetDirectoriesInfosIn(source).Where(m => m.FileName == name).Select(m => m.FullPath).ToList();
+
+        /// <summary>The folders in the folder.</summary>
+        public IEnumerable<FtpDirectoryItem> GetDirectoriesInfosIn(string folder)
+        {
+            Connect(CancellationToken.None);
+            return _client.GetListing(folder).GetAwaiter().GetResult().Where(m => m.Type == FtpObjectType.Directory)
+                .Select(m => new FtpDirectoryItem(m.Name, m.FullName, m.Modified == DateTime.MinValue ? null : m.Modified)).ToList();
+        }
+
+        /// <summary>The count folders in the folder changed last, the latest first.</summary>
+        public IEnumerable<FtpDirectoryItem> GetLastDirectoriesPathsWithModifyDatesAsync(string folder, int count) =>
+            GetDirectoriesInfosIn(folder).OrderByDescending(m => m.ModifyDate).Take(count).ToList();
+
         /// <summary>
         /// The files on the server for the item, relative to the folder; with mustExist a missing one
         /// is a DownloadException.
@@ -140,6 +156,8 @@ namespace MileRex.Model.Shared.Ftp
             public void Report(FtpProgress value) => _report(value);
         }
     }
+
+    public record FtpDirectoryItem(string FileName, string FullPath, DateTime? ModifyDate);
 
     /// <summary>
     /// The download under way: its progress in percent (100 done, -1 cancelled) by file name.

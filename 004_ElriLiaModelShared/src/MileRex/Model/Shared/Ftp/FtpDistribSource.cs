@@ -23,6 +23,24 @@ namespace MileRex.Model.Shared.Ftp
     }
 
     /// <summary>
+    /// A distribution source named by the server path of the vendor's distributions.
+    /// </summary>
+    public class FtpDistribSourceExtended : FtpDistribSource
+    {
+        public FtpDistribSourceExtended(string path, string login, string password) : base(path, login, password)
+        {
+        }
+    }
+
+    public class RemoteFtpClientProducer
+    {
+        public static RemoteFtpClientProducer Default { get; } = new RemoteFtpClientProducer();
+
+        public FtpDistribNavigator BuildDistribFtpNavigator(FtpDistribSource source, OSRouteMode oSRouteMode) =>
+            new FtpDistribNavigator(HostDistribSource.BuildFromSource(source, oSRouteMode));
+    }
+
+    /// <summary>
     /// The server, port and folder of a distribution source. With the OS route on, the folder of the
     /// running system ("windows" or "linux") under the source's folder is used.
     /// </summary>

@@ -14,14 +14,47 @@ namespace MileRex.Model.Shared.Ini
 
         public string ProgramPath24 { get; set; }
 
+        public bool UseRenewService { get; set; }
+
+        public bool RenewNext { get; set; }
+
+        public string OriginUpdatesFileName { get; set; }
+
+        public string RootLocation { get; set; }
+
+        /// <summary>
+        /// Follows another updates list; the settings file of the program folder keeps it.
+        /// </summary>
+        public void RewriteNextIni(string updatesFileName)
+        {
+            ((IAutoRenewIni)new AutoRenewIniRegistry(ProgramPath24)).RewriteNextIni(updatesFileName);
+            ReLoad();
+        }
+
+        public void ReLoad()
+        {
+            var loaded = Build(ProgramPath24);
+            CurrentProgramVersionName = loaded.CurrentProgramVersionName;
+            DownloadSource = loaded.DownloadSource;
+            UseRenewService = loaded.UseRenewService;
+            RenewNext = loaded.RenewNext;
+            OriginUpdatesFileName = loaded.OriginUpdatesFileName;
+            RootLocation = loaded.RootLocation;
+        }
+
         public SoftDistributive SoftDistributive => new SoftDistributive(() => RenewMode, mode => RenewMode = mode);
 
         /// <summary>
-        /// The settings of the program in folder: its version is the installed one, the download
-        /// source the one of its AutoRenew.ini.
+        /// The settings of the program in folder: its version is the installed one, the rest as its
+        /// AutoRenew.ini gives them.
         /// </summary>
-        public static AutoRenewIni Build(string folder) => new AutoRenewIni { CurrentProgramVersionName = new SetupIni(null, folder).LastVersion,
-            ProgramName = new SetupIni(null, folder).RenewMask, ProgramPath24 = folder,
-            DownloadSource = ((IAutoRenewIni)new AutoRenewIniRegistry(folder)).DownloadSource };
+        public static AutoRenewIni Build(string folder)
+        {
+            IAutoRenewIni settings = new AutoRenewIniRegistry(folder);
+            var setupIni = new SetupIni(null, folder);
+            return new AutoRenewIni { CurrentProgramVersionName = setupIni.LastVersion, ProgramName = setupIni.RenewMask, ProgramPath24 = folder,
+                DownloadSource = settings.DownloadSource, UseRenewService = settings.UseRenewService, RenewNext = settings.RenewNext,
+                OriginUpdatesFileName = settings.OriginUpdatesFileName, RootLocation = settings.RootLocation };
+        }
     }
 }

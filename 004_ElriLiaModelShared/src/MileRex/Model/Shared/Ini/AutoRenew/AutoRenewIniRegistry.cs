@@ -46,6 +46,23 @@ public class AutoRenewIniRegistry : IAutoRenewIni
 
     string IAutoRenewIni.ProgramPath24 => Path.GetDirectoryName(FilePath);
 
+    bool IAutoRenewIni.UseRenewService => _data[Section]["UseRenewService"] == "1";
+
+    bool IAutoRenewIni.RenewNext => _data[Section]["RenewNext"] == "1";
+
+    string IAutoRenewIni.OriginUpdatesFileName => _data[Section]["UpdatesFile"] is { Length: > 0 } file ? file.ToLowerInvariant() : ProgramInformation.NewUpdatesFileName;
+
+    string IAutoRenewIni.RootLocation => _data[Section]["RootLocation"] is { Length: > 0 } root ? root : Path.GetDirectoryName(Path.GetFullPath(FilePath));
+
+    void IAutoRenewIni.RewriteNextIni(string updatesFileName)
+    {
+        _data[Section]["UpdatesFile"] = updatesFileName;
+        _data[Section]["RenewNext"] = "1";
+        Write(false);
+    }
+
+    void IAutoRenewIni.ReLoad() => _data = File.Exists(FilePath) ? new FileIniDataParser().ReadFile(FilePath, Encoding.UTF8) : new IniData();
+
     public string CurrentProgramVersionName
     {
         get => _data[Section]["CurrentVersion"];

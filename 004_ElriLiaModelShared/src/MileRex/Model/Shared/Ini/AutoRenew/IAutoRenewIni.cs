@@ -19,5 +19,23 @@ namespace MileRex.Model.Shared.Ini.AutoRenew
 
         /// <summary>The program folder.</summary>
         string ProgramPath24 { get; }
+
+        /// <summary>Whether the renew service runs the updates.</summary>
+        bool UseRenewService { get; }
+
+        /// <summary>Whether another renew pass follows the download.</summary>
+        bool RenewNext { get; }
+
+        /// <summary>The updates list the settings follow (ProgramInformation.NewUpdatesFileName or HistoryUpdateFileName).</summary>
+        string OriginUpdatesFileName { get; }
+
+        /// <summary>The folder the renew tools are under.</summary>
+        string RootLocation { get; }
+
+        /// <summary>Follows another updates list from the next pass on.</summary>
+        void RewriteNextIni(string updatesFileName);
+
+        /// <summary>Reads the settings again.</summary>
+        void ReLoad();
     }
 }
