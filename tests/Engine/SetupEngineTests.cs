@@ -163,10 +163,7 @@ public class SetupEngineTests : IDisposable
     public void UpdateFileMovesToTheNewVersionAndAWrongOneIsRefused()
     {
         Install(SetupDir);
-        var update = Path.Combine(_root, "update");
-        WriteDistribution(update, "1.1", "1.0", ("demo.exe", "exe 2"), ("new.txt", "added"));
-        var renewFile = Path.Combine(_root, $"{_id}1_0-1_1.rnw");
-        ZipFile.CreateFromDirectory(update, renewFile);
+        var renewFile = WriteRenewFile();
 
         NewSetup().RunRenew(InstallDir, renewFile);
 
@@ -179,6 +176,30 @@ public class SetupEngineTests : IDisposable
         NewSetup().RunRenew(InstallDir, renewFile);
 
         Assert.True(_ui.ResultMessagesHandler.ContainsErrors);
+        Assert.Equal("1.1", Setup.GetProgramInfo(InstallDir).ProgramVersionInstalled);
+    }
+
+    private string WriteRenewFile()
+    {
+        var update = Path.Combine(_root, "update");
+        WriteDistribution(update, "1.1", "1.0", ("demo.exe", "exe 2"), ("new.txt", "added"));
+        var renewFile = Path.Combine(_root, $"{_id}1_0-1_1.rnw");
+        ZipFile.CreateFromDirectory(update, renewFile);
+        return renewFile;
+    }
+
+    [Fact]
+    public void AnUpdateTakesOverTheQueueOfAnUnfinishedOneAndRemovesLeftovers()
+    {
+        Install(SetupDir);
+        File.WriteAllText(Path.Combine(InstallDir, "UpdQueue.lst"), "data/readme.txt\n");
+        File.WriteAllText(Path.Combine(InstallDir, "~00000001.lst"), "left");
+
+        NewSetup().RunRenew(InstallDir, WriteRenewFile());
+
+        Assert.Contains(_ui.ResultMessagesHandler.Messages, m => m.Message.Contains("data/readme.txt"));
+        Assert.False(File.Exists(Path.Combine(InstallDir, "UpdQueue.lst")));
+        Assert.False(File.Exists(Path.Combine(InstallDir, "~00000001.lst")));
         Assert.Equal("1.1", Setup.GetProgramInfo(InstallDir).ProgramVersionInstalled);
     }
 

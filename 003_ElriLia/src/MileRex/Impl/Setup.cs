@@ -96,7 +96,8 @@ namespace MileRex.Impl
 
         /// <summary>
         /// Applies an update file: a zip of the changed files with their Setup.lst and a Setup.ini
-        /// whose [Renew] From is the installed version, named "{RenewMask}{version mask}*.rn?".
+        /// whose [Renew] From is the installed version, named "{RenewMask}{version mask}*.rn?". A file
+        /// that fits is handed on to UpdateStarter, which installs it.
         /// </summary>
         public void RunRenew(string installDirectory, string renewFileName)
         {
@@ -119,8 +120,11 @@ namespace MileRex.Impl
                         progress.Error(Msg.RenewFileDoesNotFit(name, info.ProgramVersionInstalled));
                         return false;
                     }
-                    return ((IInstaller)new Installer()).InstalInSetup(SetupTaskEnum.Renew, null, _grantUserAccess, renewDirectory, info,
-                        progress, new ProgressBar(), SetupTaskEnum.Renew, installDirectory, null, MainFileShortcutLevel.None);
+                    Controller.Run.SetupDirectory = renewDirectory;
+                    Controller.Run.GrantUserAccess = _grantUserAccess;
+                    using var starter = new UpdateStarter();
+                    starter.Run(SetupTaskEnum.Renew, Msg.Renew);
+                    return true;
                 }
                 finally
                 {

@@ -11,6 +11,7 @@ using MileRex.Model.Setup.Setup;
 using MileRex.Model.Shared;
 using MileRex.Model.Shared.Enums;
 using MileRex.Model.Shared.Exceptions;
+using MileRex.Model.Shared.Setup.SetupFilters;
 using MileRex.Model.Shared.Ini;
 using MileRex.Model.Shared.InstallationData;
 using MileRex.Model.Shared.Localization;
@@ -57,6 +58,7 @@ namespace ElriLia.Model.Shared.Setup.Starters
             installDirectory = _programPath;
             ProgramInfo = SetupProgramInfo.Load(_programPath, Controller.Run.SetupDirectory);
             StarterFile = InstallableLst.Load(Controller.Run.SetupDirectory);
+            DistribFiles = !string.IsNullOrEmpty(Controller.Run.SetupDirectory);
         }
 
         /// <summary>
@@ -121,7 +123,7 @@ namespace ElriLia.Model.Shared.Setup.Starters
         /// <summary>The file list of the distribution; null when it has none.</summary>
         protected InstallableLst StarterFile;
 
-        /// <summary>Whether the task (re)builds the distribution files.</summary>
+        /// <summary>Whether the task has distribution files (the run's setup directory) or builds them from the program folder.</summary>
         protected bool DistribFiles { get; set; }
 
         protected string RepositoryDirect => Controller.Run.SetupDirectory;
@@ -153,6 +155,62 @@ namespace ElriLia.Model.Shared.Setup.Starters
             ExecuteSetup(false, run.SetupTask, null, string.Empty, run.AutoRenewActive, run.GrantUserAccess, run.SetupDirectory, installDirectory, UI,
                 string.Empty, run.ShortcutLevel);
             task.Write($"{run.SetupTask} {installDirectory}");
+        }
+
+        protected bool OneOrSeveralZipsWhileReinstall { get; set; }
+
+        /// <summary>Whether a distribution built from disk takes its files from the program's list.</summary>
+        protected bool UsePackagesInfoLst { get; set; } = true;
+
+        /// <summary>What is said when no distribution can be had.</summary>
+        protected string NoDistribErrorMsg { get; set; } = string.Empty;
+
+        protected UpdateQueue UpdateQueue { get; private set; }
+
+        /// <summary>Whether the update queue's file stays in the program folder after the update.</summary>
+        protected bool NotDeleteUpdateQueue { get; set; }
+
+        /// <summary>
+        /// The distribution's files are the program folder's own listed files; with setupOnly only the
+        /// program's own files, no update files.
+        /// </summary>
+        protected void DistribFilters(bool setupOnly, bool distribFiles, bool fromDisk)
+        {
+            var lst = InstallableLst.Load(fromDisk ? installDirectory : Controller.Run.SetupDirectory);
+            installFiles = (lst?.LstList ?? new List<LstItem>()).Where(m => !setupOnly || SetupFilters.BaseNameFilter.IfFit(m.FileNameOnly)).ToList();
+            DistribFiles = distribFiles;
+        }
+
+        /// <summary>
+        /// Without the program's list, every file of the program folder belongs to the distribution.
+        /// </summary>
+        protected void DistribFilesOf(bool fromPackagesInfoLst, bool distribFiles)
+        {
+            if (!fromPackagesInfoLst)
+                installFiles = Directory.GetFiles(installDirectory, "*", SearchOption.AllDirectories)
+                    .Select(m => new LstItem { FullName = LstItem.Normalize(Path.GetRelativePath(installDirectory, m)), Hash = InstallableLstFile.FileHash(m), Exe = "0" }).ToList();
+            DistribFiles = distribFiles;
+        }
+
+        /// <summary>
+        /// The queue of this update: the files of the run's distribution.
+        /// </summary>
+        protected void ResetNewQueue() =>
+            UpdateQueue = new UpdateQueue(installDirectory, (StarterFile?.LstList ?? new List<LstItem>()).Select(m => m.FullName));
+
+        /// <summary>
+        /// A queue file left by an update that did not end: its files join this queue, and the user is told.
+        /// </summary>
+        protected void CheckCorruptedUpdateQueue()
+        {
+            var path = UpdateQueue.FilePath(UpdateQueue.UpdQueueFileName);
+            if (!File.Exists(path))
+                return;
+            var left = File.ReadAllLines(path).Where(m => m.Length > 0 && !UpdateQueue.FullList.Contains(m)).ToList();
+            UpdateQueue.FullList.AddRange(left);
+            File.Delete(path);
+            if (left.Any())
+                Progress.Warning(Msg.UnfinishedUpdate(string.Join(", ", left)));
         }
 
         /// <summary>

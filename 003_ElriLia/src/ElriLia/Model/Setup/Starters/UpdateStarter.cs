@@ -1,5 +1,3 @@
-using MileRex.Model.Setup.CMT;
-using MileRex.Model.Setup.Setup;
 using MileRex.Model.Shared.Enums;
 using MileRex.Model.Shared;
 using ElriLia.Model.Setup.Installing;
@@ -8,14 +6,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using MileRex.Model.Setup.Checking;
 using NLog;
-using MileRex.Lst;
-using MileRex.Lst.Compress;
 using MileRex.Model.Setup.Helpers;
 using MileRex.Model.Setup.Settings;
-using MileRex.Model.Setup.Setup.CMTx;
 using MileRex.Model.Shared.UIInteraction;
+using MileRex.Model.Shared.Localization;
 
 namespace ElriLia.Model.Setup.Starters;
 
@@ -53,7 +48,7 @@ public class UpdateStarter : UpdateStarterBase
         if (!DistribFiles)
         {
             DistribFilters(Destination == Destinations.Setup, DistribFiles, !DistribFiles);
-            DistribFiles(!UsePackagesInfoLst, DistribFiles);
+            DistribFilesOf(!UsePackagesInfoLst, DistribFiles);
             Globals.Logger.Info($"Создание дистрибутива не с диска { StackTraceTool.Trace(Globals.StackChecker)}");
             UI.ReportWarning(Msg.BuildDistribFromDisk);
             NoDistribErrorMsg = NoDistribErrorMsg + Msg.CantBuildDistribFromDsk;

@@ -36,6 +36,9 @@ namespace MileRex.Model.Shared.Localization
         public static string SameContentFiles(string files) => $"Файлы с одинаковым содержимым: {files}";
         public static string ServerNotAnswering(string version) => $"Сервер обновлений не ответил (версия {version}).";
         public static string StationExists(string directory) => $"Рабочее место {directory} уже есть. Установить в него?";
+        public const string BuildDistribFromDisk = "Дистрибутив собирается из файлов программы.";
+        public const string CantBuildDistribFromDsk = " Собрать дистрибутив из файлов программы не удалось.";
+        public static string UnfinishedUpdate(string files) => $"Предыдущее обновление не завершено, его файлы устанавливаются снова: {files}";
         public static string RemoteFileAbsent(string file) => $"На сервере обновлений нет файла {file}.";
         public static string InitProgramVer(string version) => $"Версия программы: {version}";
     }

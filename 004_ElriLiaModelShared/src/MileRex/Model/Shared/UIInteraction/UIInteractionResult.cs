@@ -7,4 +7,10 @@ public static class UIInteractionResult
     /// </summary>
     public static Results Result(this UIInteractionClass uiInteraction, string question) =>
         uiInteraction.UserQuestionsHandler.AskUser(question, UserQuestionResult.Yes | UserQuestionResult.No, false, uiInteraction.OwnerHandle) == UserQuestionResult.Yes ? Results.Yes : Results.No;
+
+    /// <summary>
+    /// Reports a warning among the result messages.
+    /// </summary>
+    public static void ReportWarning(this UIInteractionClass uiInteraction, string text) =>
+        uiInteraction.ResultMessagesHandler.HandleMessage(text, MessagesHandler.ResultMessageType.Warning);
 }

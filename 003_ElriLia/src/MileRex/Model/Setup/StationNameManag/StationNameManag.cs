@@ -1,0 +1,13 @@
+using System.IO;
+
+namespace MileRex.Model.Setup.StationNameManag
+{
+    public class StationNameManag
+    {
+        /// <summary>
+        /// The name of the station installed in the folder: a station lies in the folder of its name.
+        /// </summary>
+        public static string ReadSAtationName(string stationDirectory) =>
+            Path.GetFileName(Path.GetFullPath(stationDirectory).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
+    }
+}
