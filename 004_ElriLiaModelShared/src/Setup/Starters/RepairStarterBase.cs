@@ -1,16 +1,10 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using Priledor.Exceptions;
-using PriledorSetup.Model.Shared.Exceptions;
-using MileRex.Model.Shared;
 using MileRex.Model.Shared.Agents;
 using MileRex.Model.Shared.Exceptions;
-using MileRex.Model.Shared.Ext;
-using MileRex.Model.Shared.MMServices.RenewService.Events;
 using MileRex.Model.Shared.UIInteraction;
 using ElriLia.Model.Shared.Setup.Starters.Runner;
-using ElriLia.Shared.Extensions;
 
 namespace ElriLia.Model.Shared.Setup.Starters
 {
