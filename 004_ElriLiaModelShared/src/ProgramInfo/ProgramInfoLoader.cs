@@ -1,15 +1,13 @@
 using MileRex.Model.Shared;
 using MileRex.Model.Shared.Ftp;
-using MileRex.Model.Shared.PackedIniFile;
 using MileRex.Model.Shared.PackedIniFile.Classes;
 using MileRex.Model.Shared.UIInteraction;
 using MileRex.Model.Shared.UIInteraction.Interfaces;
 using MileRex.Model.Shared.VersionsStuff;
-using ElriLia.Common.Localization;
-using ElriLia.Common.Logger;
+using Ralvenor.Localization;
+using ElriLia.Model.Shared.Logger;
 using ElriLia.Model.Shared.Setup;
 using MileRex.Model.Shared.Ini;
-using MileRex.Model.Shared.Install;
 using MileRex.Model.Shared.Ini.AutoRenew;
 using MileRex.Model.Shared.VdSettings;
 using NLog;
@@ -17,7 +15,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using MileRexIniInfo;
 using System.Threading.Tasks;
 using ElriLia.Model.Shared.ProgramInfo.FileItems;
 
@@ -29,7 +26,7 @@ namespace ElriLia.Model.Shared.ProgramInfo
 	/// </summary>
 	public class ProgramInfoLoader : IDisposable
 	{
-		private readonly Logger logger = LogManager.GetCurrentClassLogger();
+		private readonly NLog.Logger logger = LogManager.GetCurrentClassLogger();
 		protected readonly TempIOEntityTimedGrouped _logJournalTempDir;
 		readonly UIInteractionClass _uiInteraction;
 		readonly IAutoRenewIni _autoRenewIni;
@@ -53,6 +50,8 @@ namespace ElriLia.Model.Shared.ProgramInfo
 				versionsIni = new MileRex.Model.Shared.Ini.VersionsIni("~");
 			_uiInteraction = uIInteraction;
 			_versionsIni = versionsIni;
+			_versionsIniFileName = Path.GetFileName(versionsIni.FilePath);
+			_logJournalTempDir = new TempIOEntityTimedGrouped(SimpleLogger.Default.LogDir);
 		}
 
 		/// <summary>
@@ -102,7 +101,7 @@ namespace ElriLia.Model.Shared.ProgramInfo
 
 			MileRex.Model.Shared.Ini.VersionsIni versionsIni = _versionsIni;
 			string error = null;
-			progress?.SetText(Localizer.LocalizerClass.LocalizedString(MainStringConstant.GettingLocalVersions));
+			progress?.SetText(Localizer.Instance[MainStringConstant.GettingLocalVersions]);
 			var vis = _versionsIni.Load();
 			var cubeIni = new GlobalIniList();
 			var cubeCfg = new GlobalIniList();
@@ -110,7 +109,7 @@ namespace ElriLia.Model.Shared.ProgramInfo
 			if (_versionsIni.VersionExists)
 			{
 				var ds = _versionsIni.Ds;
-				if (!_versionsIni.TryGetCubeCfg(null, ds, out string cubeDir, ralvenorTempDirEx))
+				if (_versionsIni.TryGetCubeCfg(null, ds, out string cubeDir, ralvenorTempDirEx))
 				{
 					cubeCfg = _versionsIni.GetCubeCfg(cubeDir);
 				}
@@ -186,7 +185,7 @@ namespace ElriLia.Model.Shared.ProgramInfo
 
 			var packedProductsIniPath = _autoRenewIni.PackedProductsIni;
 			var netWorker = _autoRenewIni.NetWorker;
-			progress?.SetText(Localizer.LocalizerClass.LocalizedString(PIConst.GettingProgramsFromServer));
+			progress?.SetText(Localizer.Instance[PIConst.GettingProgramsFromServer]);
 
 			_renewIniList = versionsIni.GetIni<RenewIniList>(MileRex.Model.Shared.Ini.VersionsIni.ConfigFileType.Renew);
 

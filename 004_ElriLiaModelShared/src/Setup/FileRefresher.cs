@@ -8,7 +8,7 @@ namespace ElriLia.Model.Shared.Setup;
 /// Fetches a remote file through a fresh navigator and writes it to a local target, at most once
 /// per refresh interval.
 /// </summary>
-public class FileRefresher
+public partial class FileRefresher
 {
     private readonly TimeSpan _refreshTimeSpan;
     private DateTime _lastDateTime;

@@ -7,7 +7,7 @@ namespace MileRex.Model.Shared
     /// A temp folder whose files are grouped by the time they were stored: each Store makes a new
     /// group folder and names the file to write there.
     /// </summary>
-    public class TempIOEntityTimedGrouped
+    public class TempIOEntityTimedGrouped : IDisposable
     {
         private readonly string _root;
         private string _group;
@@ -27,11 +27,20 @@ namespace MileRex.Model.Shared
             WriteFilePath = Path.Combine(_group, "data");
         }
 
+        /// <summary>A new group folder, as Store makes it.</summary>
+        public string DateTimeUniqueCreateIfNotExist()
+        {
+            Store();
+            return _group;
+        }
+
         /// <summary>Removes the group of the last Store.</summary>
         public void Clear()
         {
             if (_group != null && Directory.Exists(_group))
                 Directory.Delete(_group, true);
         }
+
+        public void Dispose() => Clear();
     }
 }

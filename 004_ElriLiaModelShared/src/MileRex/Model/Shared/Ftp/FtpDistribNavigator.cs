@@ -42,6 +42,9 @@ namespace MileRex.Model.Shared.Ftp
             _client = new AsyncFtpClient(host.Host, host.Login, host.Password, host.Port);
         }
 
+        /// <summary>Drops the connection; the next call connects again.</summary>
+        public void ReloadConnection() => SwitchToHost(DistribHost);
+
         /// <summary>
         /// Paths of all files under the folder, relative to it. isTimeout tells that the server did not
         /// answer in time; the list is then empty.

@@ -42,6 +42,13 @@ namespace MileRex.Model.Shared.Ini
             RootLocation = loaded.RootLocation;
         }
 
+        public string PackedProductsIni { get; set; }
+
+        /// <summary>None without a download source.</summary>
+        public Ftp.FtpDistribNavigator NetWorker => DownloadSource == null ? null : _netWorker ??= new Ftp.FtpDistribNavigator(this);
+
+        private Ftp.FtpDistribNavigator _netWorker;
+
         public SoftDistributive SoftDistributive => new SoftDistributive(() => RenewMode, mode => RenewMode = mode);
 
         /// <summary>

@@ -11,14 +11,20 @@ namespace MileRex.Model.Shared.Ini
     /// The versions list of an FTP distribution (Versions.ini). Its [Renew] section names the
     /// distribution's folders: "Key.RenewMode.OSRouteMode=path", e.g. ProgrammSubDirectory.Internet.OSRouteModeOff=demo.
     /// </summary>
-    public class VersionsIni
+    public partial class VersionsIni
     {
-        private readonly IniData _data;
+        private IniData _data;
 
+        /// <summary>"~" is the versions list of the template program (in its folder).</summary>
         public VersionsIni(string filePath)
         {
-            _data = File.Exists(filePath) ? new FileIniDataParser().ReadFile(filePath, Encoding.UTF8) : new IniData();
+            FilePath = filePath == "~" ? Path.Combine(ElriLia.Model.Shared.PathManager.Current.TemplatePath, Ftp.FtpDistribNavigator.ListFileName) : filePath;
+            Reload();
         }
+
+        public string FilePath { get; }
+
+        public void Reload() => _data = File.Exists(FilePath) ? new FileIniDataParser().ReadFile(FilePath, Encoding.UTF8) : new IniData();
 
         public enum ConfigFileType
         {

@@ -63,6 +63,13 @@ public class AutoRenewIniRegistry : IAutoRenewIni
 
     void IAutoRenewIni.ReLoad() => _data = File.Exists(FilePath) ? new FileIniDataParser().ReadFile(FilePath, Encoding.UTF8) : new IniData();
 
+    /// <summary>PackedProductsIni: a local packed product catalogue.</summary>
+    string IAutoRenewIni.PackedProductsIni => _data.Sections.GetSectionData(Section)?.Keys["PackedProductsIni"];
+
+    Ftp.FtpDistribNavigator IAutoRenewIni.NetWorker => _netWorker ??= new Ftp.FtpDistribNavigator(this);
+
+    private Ftp.FtpDistribNavigator _netWorker;
+
     public string CurrentProgramVersionName
     {
         get => _data[Section]["CurrentVersion"];

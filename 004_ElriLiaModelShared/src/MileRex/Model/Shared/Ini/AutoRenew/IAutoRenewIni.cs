@@ -37,5 +37,11 @@ namespace MileRex.Model.Shared.Ini.AutoRenew
 
         /// <summary>Reads the settings again.</summary>
         void ReLoad();
+
+        /// <summary>A local packed product catalogue; when not set it is downloaded from the distribution.</summary>
+        string PackedProductsIni { get; }
+
+        /// <summary>The connection to the FTP distribution.</summary>
+        Ftp.FtpDistribNavigator NetWorker { get; }
     }
 }
