@@ -44,8 +44,9 @@ namespace MileRex.Model.Shared.Ini
 
         public string PackedProductsIni { get; set; }
 
-        /// <summary>None without a download source.</summary>
-        public Ftp.FtpDistribNavigator NetWorker => DownloadSource == null ? null : _netWorker ??= new Ftp.FtpDistribNavigator(this);
+        /// <summary>The vendor's updates site without a download source.</summary>
+        public Ftp.FtpDistribNavigator NetWorker => _netWorker ??= new Ftp.FtpDistribNavigator(Ftp.HostDistribSource.BuildFromSource(
+            DownloadSource ?? new Ftp.FtpDistribSource(CommonInfo.UpdatesFtp, null, null), Enums.OSRouteMode.OSRouteModeOff));
 
         private Ftp.FtpDistribNavigator _netWorker;
 
