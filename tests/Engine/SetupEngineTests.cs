@@ -120,6 +120,20 @@ public class SetupEngineTests : IDisposable
     }
 
     [Fact]
+    public void RepairRebuildsTheDistributionFromTheProgramWhenItsSettingsAskForIt()
+    {
+        Install(SetupDir);
+        File.Delete(Path.Combine(SetupDir, "data", "readme.txt"));
+        File.WriteAllText(Path.Combine(InstallDir, "ProgramSettings.ini"), "[Distrib]\nPackagingMethod=2\n");
+
+        NewSetup().RunRepair(InstallDir, SetupDir);
+
+        Assert.False(_ui.ResultMessagesHandler.ContainsErrors, string.Join("; ", _ui.ResultMessagesHandler.Messages));
+        Assert.Equal("text", File.ReadAllText(Path.Combine(SetupDir, "data", "readme.txt")));
+        Assert.DoesNotContain("[Installed]", File.ReadAllText(Path.Combine(SetupDir, "Setup.ini")));
+    }
+
+    [Fact]
     public void ACancelledCheckEndsInItsCancelMarker()
     {
         Install(SetupDir);

@@ -31,6 +31,9 @@ namespace MileRex
 
         public ProgressTimer Timer { get; } = new ProgressTimer();
 
+        /// <summary>Span in percent of one closing step of a task.</summary>
+        public int PercStep { get; set; } = 10;
+
         /// <summary>Moves the bar to the given percent of the current range.</summary>
         public int BasePerc
         {
@@ -60,6 +63,9 @@ namespace MileRex
         /// </summary>
         public void StartPartialPerc(int start, int end = 100)
         {
+            // A negative start counts back from the end: the last -start percent.
+            if (start < 0)
+                start += 100;
             var (s, e) = _ranges.Peek();
             _ranges.Push((s + (e - s) * start / 100, s + (e - s) * end / 100));
             Report(0, 1);
@@ -103,6 +109,11 @@ namespace MileRex
             public int TimeLimit { get; private set; }
 
             public void ChangeTimeLimit(int milliseconds) => TimeLimit = milliseconds;
+
+            /// <summary>When each event of the task happened (Environment.TickCount), by event number.</summary>
+            public Dictionary<int, int> Events { get; } = new Dictionary<int, int>();
+
+            public void Elapsed(int eventNumber) => Events[eventNumber] = Environment.TickCount;
         }
     }
 }

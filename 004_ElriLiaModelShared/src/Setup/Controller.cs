@@ -45,6 +45,12 @@ namespace ElriLia.Model.Shared.Setup
             /// <summary>The task the starters run; an install runs Full.</summary>
             public SetupTaskEnum SetupTask { get; set; } = SetupTaskEnum.Full;
             public bool GrantUserAccess { get; set; }
+            /// <summary>A distribution built from disk keeps its main file as it is.</summary>
+            public bool SkipMainFileSetup { get; set; }
+            /// <summary>A distribution built from disk keeps its version instead of taking the installed one.</summary>
+            public bool SkipSetOldVer { get; set; }
+            /// <summary>Whether a distribution built from disk supports auto-renew; null keeps it.</summary>
+            public bool? AutoRenewCheckOn { get; set; }
             /// <summary>Where the task installs; a station setup sets Station.</summary>
             public Destinations Destination { get; set; }
             /// <summary>Files an earlier check named; a repair restores only these.</summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using MileRex.CheckVersion.ErrorResults;
-using MileRex.Model.Setup.Setup;
 using MileRex.Model.Shared;
 using MileRex.Model.Shared.Enums;
 using MileRex.Model.Shared.Ini;
@@ -72,12 +71,17 @@ namespace MileRex.Impl
         }
 
         /// <summary>
-        /// Restores the files the errors of an earlier check name.
+        /// Restores the files the errors of an earlier check name, through RepairStarter (which then
+        /// rebuilds the distribution from the program folder when the program's settings ask for it).
         /// </summary>
         public void RunRepair(string installDirectory, IEnumerable<ICheckVerError> errors, string setupDirectory)
         {
-            Execute(installDirectory, setupDirectory, Msg.Repair, run => run.CheckVerErrors = errors,
-                (info, progress) => new Installer().InstalInSetup(info, progress, new ProgressBar(), SetupTaskEnum.Repair));
+            Execute(installDirectory, setupDirectory, Msg.Repair, run => run.CheckVerErrors = errors, (info, progress) =>
+            {
+                using var starter = new RepairStarter();
+                starter.Run(SetupTaskEnum.Repair, Msg.Repair);
+                return true;
+            });
         }
 
         /// <summary>

@@ -5,6 +5,7 @@ using System.Linq;
 using MileRex;
 using MileRex.CheckVersion.ErrorResults;
 using MileRex.Lst;
+using MileRex.Model.Setup.CMT;
 using MileRex.Model.Setup.Helpers;
 using MileRex.Model.Setup.UpdDb;
 using MileRex.Model.Setup.Setup;
@@ -159,6 +160,12 @@ namespace ElriLia.Model.Shared.Setup.Starters
 
         protected bool OneOrSeveralZipsWhileReinstall { get; set; }
 
+        /// <summary>The station the task works on.</summary>
+        protected string StationName { get; set; }
+
+        /// <summary>Whether the files of the distribution's zips are listed beside them.</summary>
+        protected bool CalculateZipFilesNames => CumulativeManager.ReadCmt().Any();
+
         /// <summary>Whether a distribution built from disk takes its files from the program's list.</summary>
         protected bool UsePackagesInfoLst { get; set; } = true;
 
@@ -171,26 +178,73 @@ namespace ElriLia.Model.Shared.Setup.Starters
         protected bool NotDeleteUpdateQueue { get; set; }
 
         /// <summary>
-        /// The distribution's files are the program folder's own listed files; with setupOnly only the
-        /// program's own files, no update files.
+        /// The distribution's files are the program folder's own listed files (fromDisk) or the run's
+        /// distribution's; with setupOnly only the program's own files, no update files.
         /// </summary>
-        protected void DistribFilters(bool setupOnly, bool distribFiles, bool fromDisk)
+        public void DistribFilters(bool setupOnly, bool distribFiles, bool fromDisk)
         {
-            var lst = InstallableLst.Load(fromDisk ? installDirectory : Controller.Run.SetupDirectory);
+            var lst = InstallableLst.Load(fromDisk ? _programPath : Controller.Run.SetupDirectory);
             installFiles = (lst?.LstList ?? new List<LstItem>()).Where(m => !setupOnly || SetupFilters.BaseNameFilter.IfFit(m.FileNameOnly)).ToList();
             DistribFiles = distribFiles;
         }
 
         /// <summary>
-        /// Without the program's list, every file of the program folder belongs to the distribution.
+        /// Unless they come from a packages list, the distribution's files take the contents they have
+        /// in the program folder.
         /// </summary>
-        protected void DistribFilesOf(bool fromPackagesInfoLst, bool distribFiles)
+        public void DistribFilesOf(bool fromPackagesInfoLst, bool distribFiles)
         {
             if (!fromPackagesInfoLst)
-                installFiles = Directory.GetFiles(installDirectory, "*", SearchOption.AllDirectories)
-                    .Select(m => new LstItem { FullName = LstItem.Normalize(Path.GetRelativePath(installDirectory, m)), Hash = InstallableLstFile.FileHash(m), Exe = "0" }).ToList();
+                installFiles.Where(m => File.Exists(m.PathIn(_programPath))).ToList().ForEach(m => m.Hash = InstallableLstFile.FileHash(m.PathIn(_programPath)));
             DistribFiles = distribFiles;
         }
+
+        #region Distribution build
+
+        private ArchiveProcesser _archiveProcesser;
+
+        /// <summary>Whether the build leaves out the packed distribution.</summary>
+        protected bool IsSkipCompress { get; private set; }
+
+        /// <summary>Whether the packed distribution holds the distribution's files for a reinstall.</summary>
+        protected bool DistribFilesInArchive => OneOrSeveralZipsWhileReinstall;
+
+        /// <summary>False once the task was cancelled.</summary>
+        protected bool ContinueStep => !UI.ProgressInteraction.IsCancelled;
+
+        protected ArchiveProcesser ArchiveProcesser => IsSkipCompress ? null : _archiveProcesser ??= new ArchiveProcesser(installDirectory, RepositoryDirect);
+
+        public void SkipCompress() => IsSkipCompress = true;
+
+        public void SkipMainFileSetup() => Controller.Run.SkipMainFileSetup = true;
+
+        public void SkipSetOldVer() => Controller.Run.SkipSetOldVer = true;
+
+        /// <param name="autoRenewCheckOn">Whether the built distribution supports auto-renew; null keeps it.</param>
+        public void SetupInitValues(bool? autoRenewCheckOn = null) => Controller.Run.AutoRenewCheckOn = autoRenewCheckOn;
+
+        /// <summary>
+        /// Writes the distribution's file list from the files taken from disk, so the build takes them.
+        /// </summary>
+        public void CreateFolderBagFromDisk()
+        {
+            var lst = new InstallableLstFile();
+            foreach (var item in installFiles)
+                lst.ItemsDict[item.FullName] = item;
+            Directory.CreateDirectory(RepositoryDirect);
+            lst.Save(Path.Combine(RepositoryDirect, InstallableLstFile.LstBagFileName));
+        }
+
+        /// <summary>
+        /// The named files of the bag take the contents they have on disk.
+        /// </summary>
+        protected void InitFilesBag(List<string> conflict)
+        {
+            foreach (var item in installFiles.Where(m => conflict.Contains(m.FullName)))
+                item.Hash = InstallableLstFile.FileHash(item.PathIn(installDirectory));
+        }
+
+        #endregion
 
         /// <summary>
         /// The queue of this update: the files of the run's distribution.

@@ -1,20 +1,17 @@
-using MileRex.Model.Setup.Checking;
 using MileRex.Model.Shared;
-using MileRex.Lst.Compress;
 using System;
 using System.Threading.Tasks;
 using MileRex.Model.Setup.CMT;
 using MileRex.Model.Shared.Enums;
 using MileRex.Model.Setup.AutoRenew.FileLoader;
 using MileRex.Model.Setup.Helpers;
-using MileRex.Model.Setup.LogJournals;
 using MileRex.Model.Shared.InstallationData;
 using ElriLia.Model.Shared.Setup.Starters;
 using MileRex.Model.Shared.UIInteraction;
 using MileRex.Lst;
 using MileRex.Model.Setup.Setup;
 using MileRex.Model.Shared.LogJournals;
-using MileRex.Lst.Structures;
+using MileRex.Model.Shared.Localization;
 
 namespace ElriLia.Model.Setup.Starters;
 
@@ -66,13 +63,10 @@ public class BuildDistribStarter : StarterBase
         });
     }
 
-    private void BuildDistr(UIInteractionClass actionUIInteraction, InstallableLstFile lst, LogJournalItem logJournalItem)
+    private void BuildDistr(Action<UIInteractionCmd, MessageEventArgs> actionUIInteraction, InstallableLstFile lst, LogJournalItem logJournalItem)
     {
-        // From here on, error reports and yes/no prompts from Progress go to the given callback.
-        Progress.UI = new UIInteractionClass(
-            reportError: (m) => actionUIInteraction(UIInteractionCmd.ReportError, m),
-        getResultMimicYesNo: (m) => actionUIInteraction(UIInteractionCmd.GetResultMimicYesNo, m)
-        );
+        // From here on, Progress reports on the starter's interaction, as the given callback does.
+        Progress.UI = new UIInteractionClass(UI);
 
         var fileLoaderManager = new FileLoaderManager(actionUIInteraction, logJournalItem, Progress);
 

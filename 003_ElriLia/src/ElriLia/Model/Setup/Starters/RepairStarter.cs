@@ -1,5 +1,5 @@
-using MileRex.Model.Setup.InstallVecr;
 using MileRex.Model.Setup.Settings;
+using MileRex.Model.Setup.StationNameManag;
 using MileRex.Model.Setup.Setup;
 using MileRex.Model.Shared.Enums;
 using MileRex.Model.Shared.UIInteraction;
@@ -7,11 +7,8 @@ using MileRex.Model.Shared;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MileRex.Model.Setup.Managers;
 using ElriLia.Model.Setup.Installing;
 using ElriLia.Model.Shared.Setup.Starters;
-using MileRex.Lst.Structures;
-using MileRex.Lst.Compress;
 using MileRex.Model.Setup.CMT;
 using MileRex.Model.Shared.Localization;
 
@@ -41,7 +38,7 @@ public class RepairStarter : RepairStarterBase
         bool hideForm = false,
         bool backupFiles = false)
     {
-        Progress.CancelByUser();
+        MileRex.Progress.CancelByUser();
         ActionOfRecovery(abortEventName, baseProgressStatus, numberedStatusesDic, hideForm);
         var progrSettings = (new ProgramSettingsManager(installDirectory)).ReadProgramSettingsFile();
         // Any packaging method other than 1 rebuilds the distribution from disk after the repair.
@@ -71,7 +68,7 @@ public class RepairStarter : RepairStarterBase
             var buildDistribStarter = StarterBase.CreateDistribBuilder();
             buildDistribStarter.SetupInitValues(autoRenewCheckOn: false);
             buildDistribStarter.DistribFilters(false, false, true);
-            buildDistribStarter.DistribFiles(false, true);
+            buildDistribStarter.DistribFilesOf(false, true);
             buildDistribStarter.SkipCompress();
             buildDistribStarter.SkipMainFileSetup();
             buildDistribStarter.SkipSetOldVer();

@@ -4,6 +4,15 @@ namespace MileRex.Model.Setup.StationNameManag
 {
     public class StationNameManag
     {
+        private readonly string _stationDirectory;
+
+        public StationNameManag(string stationDirectory)
+        {
+            _stationDirectory = stationDirectory;
+        }
+
+        public string ReadStationName() => ReadSAtationName(_stationDirectory);
+
         /// <summary>
         /// The name of the station installed in the folder: a station lies in the folder of its name.
         /// </summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -47,8 +48,21 @@ namespace MileRex.Model.Setup.Helpers
         public List<List<string>> Repeated { get; }
     }
 
-    public static class CheckingRepeatedHashs
+    public class CheckingRepeatedHashs
     {
+        /// <summary>
+        /// Fills the bag, then hands the run's installed files whose content is no longer the listed
+        /// one to onConflict.
+        /// </summary>
+        public void CheckWithCallback(Action initBag, Action<List<string>> onConflict)
+        {
+            initBag();
+            var errors = ElriLia.Model.Setup.Installing.Installer.Check(Controller.Run.InstallDirectory, new Progress(Controller.Run.UIInteraction))
+                .OfType<MileRex.CheckVersion.ErrorResults.FileChangedError>().Select(m => m.FileName).ToList();
+            if (errors.Any())
+                onConflict(errors);
+        }
+
         /// <summary>
         /// Files listed twice with the same content are installed each; the user is told which they are.
         /// </summary>

@@ -7,7 +7,9 @@ namespace MileRex.Model.Setup.Settings
 {
     /// <summary>
     /// The distribution settings a program keeps in ProgramSettings.ini in its folder, [Distrib]:
-    /// OneOrSeveralZips=1 when a reinstall packs its distribution into one or several zips.
+    /// OneOrSeveralZips=1 when a reinstall packs its distribution into one or several zips;
+    /// PackagingMethod=1 (when not set) keeps the distribution as it was installed from, any other
+    /// value rebuilds it from the program folder after a repair.
     /// </summary>
     public class ProgramSettingsManager
     {
@@ -22,12 +24,25 @@ namespace MileRex.Model.Setup.Settings
         public ProgramSettings ReadProgramSettingsFile()
         {
             var data = File.Exists(_filePath) ? new FileIniDataParser().ReadFile(_filePath, Encoding.UTF8) : new IniData();
-            return new ProgramSettings { OneOrSeveralZipsWhileReinstall = data["Distrib"]["OneOrSeveralZips"] == "1" };
+            return new ProgramSettings
+            {
+                OneOrSeveralZipsWhileReinstall = data["Distrib"]["OneOrSeveralZips"] == "1",
+                DistribPackagingMethod = int.TryParse(data["Distrib"]["PackagingMethod"], out var method) ? method : 1
+            };
+        }
+
+        public void RecordOneOrSeveralZipsWhileReinstall(bool value)
+        {
+            var data = File.Exists(_filePath) ? new FileIniDataParser().ReadFile(_filePath, Encoding.UTF8) : new IniData();
+            data["Distrib"]["OneOrSeveralZips"] = value ? "1" : "0";
+            new FileIniDataParser().WriteFile(_filePath, data, Encoding.UTF8);
         }
     }
 
     public class ProgramSettings
     {
         public bool OneOrSeveralZipsWhileReinstall { get; set; }
+
+        public int DistribPackagingMethod { get; set; }
     }
 }

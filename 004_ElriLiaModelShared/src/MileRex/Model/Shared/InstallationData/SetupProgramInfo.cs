@@ -45,6 +45,20 @@ namespace MileRex.Model.Shared.InstallationData
         public bool AutoRenewSupport { get; set; }
         public bool HideExecCheckBox { get; set; }
         public bool InstCfgSetupExists => !string.IsNullOrEmpty(SetupDirectory) && File.Exists(Path.Combine(SetupDirectory, InstCfgFileName));
+        /// <summary>The file list a distribution is built from.</summary>
+        public ProgrInstData ProgrInstData { get; set; } = new ProgrInstData();
+
+        public ProgrSettings ProgrSettings => new ProgrSettings { ProgramInstallState = IsProgramInstalled ? ProgramInstallState.Installed : ProgramInstallState.NoBuild };
+
+        /// <summary>
+        /// Whether a distribution can be built from the installed program: it must be installed and
+        /// its list must name a file.
+        /// </summary>
+        public BuildDistribCondition CanBuildDistrib() =>
+            !IsProgramInstalled ? BuildDistribCondition.NotInstalled
+            : ProgrInstData.InstalableLstFile.ItemsDict.Count == 0 ? BuildDistribCondition.TooShort
+            : BuildDistribCondition.CanBuild;
+
         public bool IsProgramInstalled => !string.IsNullOrEmpty(InstallDirectory) && !string.IsNullOrEmpty(ProgramVersionInstalled);
 
         /// <summary>
@@ -131,5 +145,28 @@ namespace MileRex.Model.Shared.InstallationData
                 Directory.Delete(tempDir, true);
             }
         }
+    }
+
+    public class ProgrInstData
+    {
+        public MileRex.Lst.InstallableLstFile InstalableLstFile { get; set; } = new MileRex.Lst.InstallableLstFile();
+    }
+
+    public class ProgrSettings
+    {
+        public ProgramInstallState ProgramInstallState { get; set; }
+    }
+
+    public enum ProgramInstallState
+    {
+        NoBuild,
+        Installed
+    }
+
+    public enum BuildDistribCondition
+    {
+        CanBuild,
+        TooShort,
+        NotInstalled
     }
 }

@@ -39,6 +39,9 @@ namespace MileRex.Model.Shared.Localization
         public const string BuildDistribFromDisk = "Дистрибутив собирается из файлов программы.";
         public const string CantBuildDistribFromDsk = " Собрать дистрибутив из файлов программы не удалось.";
         public static string UnfinishedUpdate(string files) => $"Предыдущее обновление не завершено, его файлы устанавливаются снова: {files}";
+        public const string UpdgeDistrib = "Обновление дистрибутива";
+        public const string BuildDistrTooShortErr = "В списке файлов программы нет ни одного файла, дистрибутив не собран.";
+        public const string SetupToolIncorrect = "Восстановить можно только установленную программу или рабочее место.";
         public static string RemoteFileAbsent(string file) => $"На сервере обновлений нет файла {file}.";
         public static string InitProgramVer(string version) => $"Версия программы: {version}";
     }

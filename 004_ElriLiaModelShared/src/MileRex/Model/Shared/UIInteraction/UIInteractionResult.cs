@@ -13,4 +13,15 @@ public static class UIInteractionResult
     /// </summary>
     public static void ReportWarning(this UIInteractionClass uiInteraction, string text) =>
         uiInteraction.ResultMessagesHandler.HandleMessage(text, MessagesHandler.ResultMessageType.Warning);
+
+    /// <summary>
+    /// Reports among the result messages as its message type says.
+    /// </summary>
+    public static void ReportError(this UIInteractionClass uiInteraction, MessageEventArgs args) =>
+        uiInteraction.ResultMessagesHandler.HandleMessage(args.Message, args.MessageType switch
+        {
+            MessageType.Error => MessagesHandler.ResultMessageType.Error,
+            MessageType.Warning => MessagesHandler.ResultMessageType.Warning,
+            _ => MessagesHandler.ResultMessageType.Information
+        });
 }
