@@ -248,6 +248,22 @@ public class SetupEngineTests : IDisposable
     }
 
     [Fact]
+    public void StationSetupLeavesAnExistingStationAloneWhenTheUserSaysNo()
+    {
+        var stations = Path.Combine(_root, "stations");
+        File.WriteAllText(Path.Combine(SetupDir, "InstCfg.ini"), $"[Station]\nName=ST1\nToolSettings=Tools.ini\nRoot={stations}\n");
+        Directory.CreateDirectory(Path.Combine(stations, "ST1"));
+        var no = DispatchProxy.Create<IUserQuestionsHandler, ProgressTests.AnswerProxy>();
+        ((ProgressTests.AnswerProxy)(object)no).Answer = UserQuestionResult.No;
+        var ui = new UIInteractionClass(new ProgressInteractionAuto(), no);
+
+        new Setup(RunMode.Interactive, MainFileShortcutLevel.None, true, false, true, ui).RunStationSetup(SetupDir);
+
+        Assert.True(ui.ResultMessagesHandler.ContainsErrors);
+        Assert.False(File.Exists(Path.Combine(stations, "ST1", "demo.exe")));
+    }
+
+    [Fact]
     public void StationSetupWithoutInstCfgEndsInAnErrorMessage()
     {
         NewSetup().RunStationSetup(SetupDir);

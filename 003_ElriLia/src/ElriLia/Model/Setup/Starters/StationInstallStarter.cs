@@ -85,12 +85,16 @@ namespace ElriLia.Model.Setup.Starters
             nc.CheckName(new MessageEventArgs(), UIActionSilent, out newStationName);
 
             // The station path is the installer's station root plus the station's name.
+            var declined = false;
             nc.CheckStationExist(Path.Combine(((IInstaller)new Installer()).StationRootDirectory, newStationName), (a, r) =>
             {
-                if (r != Results.Yes) { SetError(Msg.InstallNotComplete);  return; }
+                if (r != Results.Yes) { SetError(Msg.InstallNotComplete); declined = true; return; }
                     UIAction(UIInteractionCmd.ReportWarning,
                     new MessageEventArgs(Msg.OldFilesLeave) { MessageType = MessageType.Warning });
             });
+            // A user who does not want the existing station installed into stops the setup here.
+            if (declined)
+                return;
 
             // Always index 1 and a Full task, whatever setupTask was passed.
             new Installer().InstalInStation(1, curInstallDirectory, ProgramInfo,
