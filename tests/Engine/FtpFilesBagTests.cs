@@ -59,7 +59,7 @@ public class FtpFilesBagTests : IDisposable
         Directory.Delete(_root, true);
     }
 
-    private static void WaitForPort(int port)
+    internal static void WaitForPort(int port)
     {
         for (var i = 0; i < 100; i++)
         {

@@ -14,7 +14,7 @@ namespace ElriLia.Model.Shared.Setup
     /// The setup run of the current flow of control: what the setup door was asked to do. The
     /// starters, which are built without arguments, and the installer read it.
     /// </summary>
-    public static class Controller
+    public static partial class Controller
     {
         private static readonly AsyncLocal<RunParameters> _run = new AsyncLocal<RunParameters>();
 
@@ -57,6 +57,15 @@ namespace ElriLia.Model.Shared.Setup
             public IEnumerable<ICheckVerError> CheckVerErrors { get; set; }
             public UIInteractionClass UIInteraction { get; set; }
             public IWindowManager WindowManager { get; set; }
+            /// <summary>What an auto renewal does; its other settings as the renew tools give them.</summary>
+            public ElriLia.Model.Shared.Enums.RenewOptionsEnum RenewOptions { get; set; }
+            public bool DebugEmulation { get; set; }
+            /// <summary>How long a closed program is waited for, in milliseconds.</summary>
+            public int RenewWaitTimeout { get; set; } = 5000;
+            /// <summary>The programs closed with each program: "ID:app1:app2;ID2:app3", or "!ALL_OTHERS".</summary>
+            public string CloseLinkedApps { get; set; } = "AUTO";
+            /// <summary>Held while a renewal runs, so that no second one starts beside it.</summary>
+            internal System.IO.FileStream RenewLock { get; set; }
         }
     }
 }

@@ -1,6 +1,7 @@
 using BatchDTO;
 using MileRex.Model.Shared.VersionsStuff;
 using ElriLia.Model.Shared.ProgramInfo.FileItems;
+using ElriLia.Model.Shared.Requests;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -52,6 +53,13 @@ namespace UpdateItemOrdering
 
 		/// <summary>The packages of the batch, in the order they are applied.</summary>
 		public IEnumerable<UpdateItem> Packages => Files?.SelectMany(static c => c) ?? this;
+
+		public RenewFile[] RenewFiles => Packages.Select(static p => new RenewFile { FileName = p.FileName, RemotePath = p.FullPath }).ToArray();
+
+		public RenewCommand[] RenewCommands => Packages.Select(static p => new RenewCommand { FileName = p.FileName, VersionFrom = p.VersionFrom?.ToString(), VersionTo = p.VersionTo?.ToString() }).ToArray();
+
+		/// <summary>The version the batch leads to.</summary>
+		public string FileVersion => Update?.VersionTo;
 
 		public UpdateItemList Clone()
 		{

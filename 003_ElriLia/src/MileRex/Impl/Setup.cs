@@ -139,6 +139,19 @@ namespace MileRex.Impl
         }
 
         /// <summary>
+        /// Auto renewal of an installed program: the update packages of its distribution (AutoRenew.ini)
+        /// from the installed version to the latest are downloaded and applied in order.
+        /// </summary>
+        public void RunAutoRenew(string installDirectory)
+        {
+            Execute(installDirectory, null, Msg.Renew, null, (info, progress) =>
+            {
+                using var starter = new AutoRenewStarter();
+                return starter.Start().GetAwaiter().GetResult() == 0;
+            });
+        }
+
+        /// <summary>
         /// Extracts a packed distribution (a zip of a setup directory) into targetDirectory and
         /// returns the info of the distribution there.
         /// </summary>

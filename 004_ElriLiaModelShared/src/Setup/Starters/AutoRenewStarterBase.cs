@@ -1,19 +1,16 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 using MileRex.Core.Routine;
 using MileRex.Model.Shared;
-using MileRex.Model.Shared.ApiInvoke;
 using MileRex.Model.Shared.Ini;
 using MileRex.Model.Shared.MessageBox;
-using MileRex.Model.Shared.NLog;
-using MileRex.Model.Shared.Starters;
 using MileRex.Model.Shared.VersionsStuff;
-using ElriLia.Code.Model.Shared.ProgramInfo.FileItems;
-using ElriLia.Code.Model.Shared.Setup.FilesBags;
 using ElriLia.Model.Shared.Enums;
 using ElriLia.Model.Shared.ProgramInfo.FileItems;
 using ElriLia.Model.Shared.Requests;
 using ElriLia.Model.Shared.Setup.FilesBags;
-using Ini;
-using Pages.Ini;
 using System.Diagnostics;
 using System.Runtime.Versioning;
 

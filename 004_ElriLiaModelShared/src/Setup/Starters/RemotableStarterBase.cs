@@ -19,13 +19,13 @@ namespace ElriLia.Model.Shared.Setup.Starters
         where TFileItemsList : FileItemsListBase<TFileItem>, new()
     {
 	    protected TempIOEntityTimedGrouped _logJournalTempDir;
-	    private VersionsIniDiscovery _versionsIniDiscovery;
+	    protected VersionsIniDiscovery _versionsIniDiscovery;
         private VersionsIni _versionsIni;
         protected OSRouteMode _oSRouteMode;
         protected RenewIniList _renewIniList;
         protected T _filesBag;
         private readonly string _saveDistrPath;
-        private DirectoryMap _directoryMap;
+        protected DirectoryMap _directoryMap;
 
         /// <summary>
         /// A starter of the current run; its distribution folders lie beside the program folder.

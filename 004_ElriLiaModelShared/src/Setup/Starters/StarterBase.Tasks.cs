@@ -41,6 +41,8 @@ namespace ElriLia.Model.Shared.Setup.Starters
 
         protected string installDirectory;
 
+        protected string ProgramId => _programId;
+
         protected Progress Progress { get; private set; }
 
         protected ProgressBar ProgressBar { get; } = new ProgressBar();

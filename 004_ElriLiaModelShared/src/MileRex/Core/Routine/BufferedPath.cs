@@ -15,6 +15,9 @@ namespace MileRex.Core.Routine
             _route = route;
         }
 
+        /// <summary>The path of sub under this one.</summary>
+        public BufferedPath SetSubroutes(string sub) => new BufferedPath(Path.Combine(_route, sub ?? string.Empty));
+
         public string ExpandedRoute => Path.GetFullPath(_route.Replace("$Here$", AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar, '/')));
     }
 }

@@ -87,6 +87,16 @@ namespace MileRex.Model.Shared.Ini
         public bool IsInstalled => !string.IsNullOrEmpty(LastVersion);
 
         /// <summary>
+        /// The setup ini of the program the current setup run works on; the id stands when its folder names none.
+        /// </summary>
+        public static SetupIni Load(string programId) => new SetupIni(programId, ElriLia.Model.Shared.Setup.Controller.Run.InstallDirectory);
+
+        /// <summary>The install record; null when the folder holds no install.</summary>
+        public SetupIni InstallIni => IsInstalled ? this : null;
+
+        public string GetProgramPath() => ProgramPath;
+
+        /// <summary>
         /// Drops the install record, leaving the distribution description.
         /// </summary>
         public void ClearInstalled() => _data.Sections.RemoveSection(InstalledSection);

@@ -43,6 +43,8 @@ namespace MileRex.Model.Shared.Localization
         public const string BuildDistrTooShortErr = "В списке файлов программы нет ни одного файла, дистрибутив не собран.";
         public const string SetupToolIncorrect = "Восстановить можно только установленную программу или рабочее место.";
         public static string RemoteFileAbsent(string file) => $"На сервере обновлений нет файла {file}.";
+        public const string RenewByService = "Обновление через службу обновления";
+        public static string RenewFilesNotDeleted(string files) => $"После обновления не удалось удалить файлы: {files}";
         public static string InitProgramVer(string version) => $"Версия программы: {version}";
     }
 }

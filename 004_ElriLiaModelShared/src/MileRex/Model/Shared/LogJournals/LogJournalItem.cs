@@ -22,6 +22,10 @@ namespace MileRex.Model.Shared.LogJournals
         public TaskType TaskType { get; set; }
         public string Title { get; set; }
 
+        /// <summary>A request the task carried out, and its lines.</summary>
+        public string RequestName { get; set; }
+        public System.Collections.Generic.IEnumerable<string> Request { get; set; }
+
         public void Write(string text) => logger.Info($"{TaskType} {Title}: {text}");
     }
 

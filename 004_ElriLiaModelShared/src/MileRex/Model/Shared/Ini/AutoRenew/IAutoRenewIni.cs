@@ -43,5 +43,11 @@ namespace MileRex.Model.Shared.Ini.AutoRenew
 
         /// <summary>The connection to the FTP distribution.</summary>
         Ftp.FtpDistribNavigator NetWorker { get; }
+
+        /// <summary>How the renewal runs on each system.</summary>
+        RenewOperation RenewOperation => new RenewOperation(this);
+
+        /// <summary>The files the renewal keeps in the program folder.</summary>
+        SaveDirectories SaveDirectories => new SaveDirectories(ProgramPath24);
     }
 }

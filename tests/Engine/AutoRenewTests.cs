@@ -1,0 +1,94 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.IO.Compression;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using MileRex.Impl;
+using MileRex.Model.Shared.Enums;
+using MileRex.Model.Shared.UIInteraction;
+using MileRex.Model.Shared.UIInteraction.ForAuto;
+using Xunit;
+
+namespace Tests.Engine;
+
+/// <summary>
+/// Auto renewal of an installed 1.0 program from the update packages 1.0-1.1 and 1.1-1.2 on an FTP
+/// distribution served by pyftpdlib on 127.0.0.1.
+/// </summary>
+public class AutoRenewTests : IDisposable
+{
+    private const string Id = "ARDEMO";
+    private readonly string _root = Path.Combine(Path.GetTempPath(), "autorenew-" + Guid.NewGuid().ToString("N"));
+    private readonly UIInteractionClass _ui = new UIInteractionClass(new ProgressInteractionAuto(), new UserQuestionsHandlerAuto());
+    private readonly Process _server;
+
+    private string InstallDir => Path.Combine(_root, "program");
+
+    public AutoRenewTests()
+    {
+        var ftp = Directory.CreateDirectory(Path.Combine(_root, "ftp")).FullName;
+        Package(ftp, "1.0", "1.1", ("demo.exe", "exe 1.1"));
+        Package(ftp, "1.1", "1.2", ("demo.exe", "exe 1.2"), ("new.txt", "added"));
+        File.WriteAllText(Path.Combine(ftp, "Versions.ini"), "[Versions]\nLast=1.2\n");
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        _server = Process.Start(new ProcessStartInfo("timeout", $"120 /usr/bin/python3 -m pyftpdlib -i 127.0.0.1 -p {port} -d {ftp}") { RedirectStandardError = true });
+        _server.ErrorDataReceived += (s, e) => { };
+        _server.BeginErrorReadLine();
+        FtpFilesBagTests.WaitForPort(port);
+
+        var setup = Path.Combine(_root, "setup");
+        WriteDistribution(setup, "1.0", null, ("demo.exe", "exe 1.0"), ("data/readme.txt", "text"));
+        NewSetup().RunSetup(InstallDir, setup, false, false, false, string.Empty, null, false);
+        File.WriteAllText(Path.Combine(InstallDir, "AutoRenew.ini"), $"[AutoRenew]\nServer=ftp://127.0.0.1:{port}/\n");
+    }
+
+    public void Dispose()
+    {
+        if (!_server.HasExited)
+            _server.Kill(true);
+        _server.Dispose();
+        Directory.Delete(_root, true);
+    }
+
+    private Setup NewSetup() => new Setup(RunMode.Interactive, MainFileShortcutLevel.None, true, false, true, _ui);
+
+    private void Package(string ftp, string from, string to, params (string Name, string Text)[] files)
+    {
+        var dir = Path.Combine(_root, "pkg" + to);
+        WriteDistribution(dir, to, from, files);
+        ZipFile.CreateFromDirectory(dir, Path.Combine(ftp, $"{Id}{from.Replace('.', '_')}-{to.Replace('.', '_')}.rnw"));
+    }
+
+    private static void WriteDistribution(string dir, string version, string versionFrom, params (string Name, string Text)[] files)
+    {
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, "Setup.ini"), $"[Program]\nId={Id}\nName=Demo\nVersion={version}\nMainFile=demo.exe\nRenewMask={Id}\n"
+            + (versionFrom == null ? "" : $"[Renew]\nFrom={versionFrom}\n"));
+        var lst = new StringBuilder();
+        foreach (var (name, text) in files)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(dir, name)));
+            File.WriteAllText(Path.Combine(dir, name), text);
+            lst.AppendLine($"{name}|{Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(text)))}|{(name.EndsWith(".exe") ? 1 : 0)}");
+        }
+        File.WriteAllText(Path.Combine(dir, "Setup.lst"), lst.ToString());
+    }
+
+    [Fact]
+    public void TheInstalledProgramIsRenewedThroughEveryPackageToTheLatestVersion()
+    {
+        NewSetup().RunAutoRenew(InstallDir);
+
+        Assert.False(_ui.ResultMessagesHandler.ContainsErrors, string.Join("; ", _ui.ResultMessagesHandler.Messages));
+        Assert.Equal("1.2", Setup.GetProgramInfo(InstallDir).ProgramVersionInstalled);
+        Assert.Equal("exe 1.2", File.ReadAllText(Path.Combine(InstallDir, "demo.exe")));
+        Assert.Equal("added", File.ReadAllText(Path.Combine(InstallDir, "new.txt")));
+        Assert.False(File.Exists(Path.Combine(InstallDir, "Renew.lst.locked")));
+    }
+}
