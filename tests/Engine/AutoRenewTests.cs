@@ -91,4 +91,21 @@ public class AutoRenewTests : IDisposable
         Assert.Equal("added", File.ReadAllText(Path.Combine(InstallDir, "new.txt")));
         Assert.False(File.Exists(Path.Combine(InstallDir, "Renew.lst.locked")));
     }
+
+    [Fact]
+    public void WithCheckADamagedFileIsRestoredAndTheProgramRenewed()
+    {
+        File.WriteAllText(Path.Combine(InstallDir, "data", "readme.txt"), "damaged");
+
+        NewSetup().RunAutoRenew(InstallDir, withCheck: true);
+
+        Assert.False(_ui.ResultMessagesHandler.ContainsErrors, string.Join("; ", _ui.ResultMessagesHandler.Messages));
+        Assert.Equal("text", File.ReadAllText(Path.Combine(InstallDir, "data", "readme.txt")));
+        Assert.Equal("1.2", Setup.GetProgramInfo(InstallDir).ProgramVersionInstalled);
+        Assert.Equal("exe 1.2", File.ReadAllText(Path.Combine(InstallDir, "demo.exe")));
+        Assert.Empty(NewSetup().RunCheck(InstallDir, null));
+        Assert.False(File.Exists(Path.Combine(InstallDir, "Changes.lst.counted")));
+        // The distribution the program was installed from is rebuilt from the renewed program.
+        Assert.Contains("Version = 1.2", File.ReadAllText(Path.Combine(_root, "setup", "Setup.ini")));
+    }
 }

@@ -14,6 +14,7 @@ using MileRex.Model.Shared.VersionsStuff;
 using ElriLia.Model.Setup.Installing;
 using ElriLia.Model.Setup.Starters;
 using ElriLia.Model.Shared.Setup;
+using ElriLia.Model.Shared.Setup.Starters;
 using ElriLia.Model.Shared.UIInteraction;
 using Ralvenor.Exceptions.MileRex.Model.Shared;
 
@@ -140,13 +141,15 @@ namespace MileRex.Impl
 
         /// <summary>
         /// Auto renewal of an installed program: the update packages of its distribution (AutoRenew.ini)
-        /// from the installed version to the latest are downloaded and applied in order.
+        /// from the installed version to the latest are downloaded and applied in order. With check,
+        /// the program's files are then checked, those found damaged restored, and the program renewed
+        /// from its distribution, which is first rebuilt from the program's files.
         /// </summary>
-        public void RunAutoRenew(string installDirectory)
+        public void RunAutoRenew(string installDirectory, bool withCheck = false)
         {
             Execute(installDirectory, null, Msg.Renew, null, (info, progress) =>
             {
-                using var starter = new AutoRenewStarter();
+                using AutoRenewStarterBase starter = withCheck ? new AutoRenewStarterWithCheck() : new AutoRenewStarter();
                 return starter.Start().GetAwaiter().GetResult() == 0;
             });
         }

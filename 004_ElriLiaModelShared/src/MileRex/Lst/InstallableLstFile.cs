@@ -33,6 +33,16 @@ namespace MileRex.Lst
             return true;
         }
 
+        /// <summary>The list of name in dir; without a name it stays empty.</summary>
+        public void LoadLstSimpleList(string lstFileName, string dir)
+        {
+            if (lstFileName != null)
+                LoadLst(lstFileName, dir);
+        }
+
+        /// <summary>An empty backpack: no file of the old distribution is kept.</summary>
+        public static InstallableLstFile BackPackEmpty => new InstallableLstFile();
+
         public void Save(string path)
         {
             File.WriteAllLines(path, ItemsDict.Values.Select(m => $"{m.FullName}|{m.Hash}|{m.Exe}"));

@@ -86,7 +86,7 @@ public class AutoRenewStarterWithCheck : AutoRenewStarterWithCheckBase
             var buildDistribStarter = new BuildDistribStarter();
             buildDistribStarter.SetupInitValues(autoRenewCheckOn: false);
             buildDistribStarter.DistribFilters(false, false, true);
-            buildDistribStarter.DistribFiles(false, true);
+            buildDistribStarter.DistribFilesOf(false, true);
             buildDistribStarter.SkipCompress();
             // The copy compares paths ignoring case. It throws if two names differ only by case.
             buildDistribStarter.OldInstHashDic = new Dictionary<string, string>(instHashDic, StringComparer.OrdinalIgnoreCase);
@@ -125,7 +125,7 @@ public class AutoRenewStarterWithCheck : AutoRenewStarterWithCheckBase
     protected override IEnumerable<string> GetExeFilesFromLst(string programPath, string lstFileName)
     {
         var installableLstFile = new InstallableLstFile();
-        installableLstFile.LoadLst(lstFileName + ".lst", programPath, autoRenewCheck: false);
+        installableLstFile.LoadLst(lstFileName + ".lst", programPath);
         return (from m in installableLstFile.ItemsDict
                 where m.Value.Exe.Equals("1")
                 select m.Value.FullName.ToUpper()).ToHashSet();

@@ -100,7 +100,8 @@ public class BuildDistribStarter : StarterBase
             cmtBuilder.StartCreateProgramInfoFile();
             Progress.EndPartialPerc();
             cmtTimerController.InitChangeTimerController(true);
-            UI.ReportError(new MessageEventArgs(Msg.DistribConstructing) { MessageType = MessageType.Messaging });
+            if (!IsOmitWarnAboutBackingSetupFile)
+                UI.ReportError(new MessageEventArgs(Msg.DistribConstructing) { MessageType = MessageType.Messaging });
             ArchiveProcesser?.AddToCompressManager(DistribFilesInArchive ? Msg.DistribConstructing : null);
             Progress.Timer?.Elapsed((int)TimerEvents.CmtComplete);
             ArchiveProcesser?.ArchiveAll(actionUIInteraction, logJournalItem);

@@ -1,22 +1,8 @@
-using MileRex.Exceptions.Models.Shared;
-using MileRex.Model.Shared;
-using MileRex.Model.Shared.ApiInvoke;
-using MileRex.Model.Shared.Ftp;
+using System;
+using System.Threading.Tasks;
 using MileRex.Model.Shared.Ini;
-using MileRex.Model.Shared.NLog;
-using MileRex.Model.Shared.Starters;
-using ElriLia.Code.Model.Shared.ProgramInfo.FileItems;
-using ElriLia.Code.Model.Shared.Setup.FilesBags;
-using ElriLia.Model.Setup.Starters.Models;
-using ElriLia.Model.Shared;
 using ElriLia.Model.Shared.Enums;
-using ElriLia.Model.Shared.ProgramInfo.FileItems;
-using ElriLia.Model.Shared.Requests;
-using ElriLia.Model.Shared.Setup;
-using ElriLia.Model.Shared.Setup.FilesBags;
 using ElriLia.Model.Shared.Setup.Starters;
-using Pages.Ini;
-using System.IO.Compression;
 using System.Runtime.Versioning;
 
 namespace ElriLia.Model.Setup.Starters;

@@ -44,7 +44,7 @@ namespace MileRex.Model.Setup.Setup
         }
     }
 
-    public static class FirstPackageSettings
+    public class FirstPackageSettings
     {
         /// <summary>Whether a network the Internet may be reached through is up.</summary>
         public static bool InternetAccessPossibility => NetworkInterface.GetIsNetworkAvailable();

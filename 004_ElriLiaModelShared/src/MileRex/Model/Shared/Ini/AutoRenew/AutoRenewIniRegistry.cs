@@ -82,6 +82,10 @@ public class AutoRenewIniRegistry : IAutoRenewIni
         set => _data[Section]["LocalRootDir"] = value;
     }
 
+    /// <summary>Days from the last update after which an auto renewal checks the program again; 0 checks every time.</summary>
+    public double DaysAfterUpdateCheck =>
+        double.TryParse(_data[Section]["DaysAfterUpdateCheck"], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var days) ? days : 0;
+
     public bool Exists() => File.Exists(FilePath);
 
     /// <summary>
