@@ -216,21 +216,22 @@ namespace ElriLia.ViewModel {
             _viewManager.ShowModalAsync(vm).ConfigureAwait(false).GetAwaiter().GetResult();
         }
 
-        public async Task<UIInteractionClass> ExecSplashWindowAsync(UIInteractionClass uiInteraction,string programId,string programName,string status,int showMiliseconds,bool showStatusPanel) {
+        public Task<UIInteractionClass> ExecSplashWindowAsync(UIInteractionClass uiInteraction,string programId,string programName,string status,int showMiliseconds,bool showStatusPanel) {
             SplashViewModel mvm = _viewModelFactory.Create<SplashViewModel>(
                 m=>m.Prepare(uiInteraction, programId, programName, status, showMiliseconds, showStatusPanel));
 
-            await _viewManager.ShowModalAsync(mvm);
-            // The splash interaction is read only after the window has closed.
-            return mvm.SplashInteraction;
+            // The splash stays open while the caller reports through its interaction, so the
+            // window is not waited for.
+            _ = Task.Run(() => _viewManager.ShowModalAsync(mvm));
+            return Task.FromResult(mvm.SplashInteraction);
         }
 
         public UIInteractionClass ExecSplashWindow(UIInteractionClass uiInteraction,string programId,string programName,string status,int showMiliseconds,bool showStatusPanel) {
             SplashViewModel mvm = _viewModelFactory.Create<SplashViewModel>(
                 m=>m.Prepare(uiInteraction,programId,programName,status,showMiliseconds,showStatusPanel));
 
-            // Blocks the caller until the splash window closes.
-            _viewManager.ShowModalAsync(mvm).ConfigureAwait(false).GetAwaiter().GetResult();
+            // As above: the splash window is not waited for.
+            _ = Task.Run(() => _viewManager.ShowModalAsync(mvm));
             return mvm.SplashInteraction;
         }
         public async Task ExecAboutBoxWindowAsync(UIInteractionClass uiInteraction,string programId,string programName,string programVersion, string developYears,string supportEmail) {

@@ -40,11 +40,16 @@ sealed class WizardRun : IMessageBox, IHelpService
     /// <summary>
     /// Waits until the wizard shows a page of type T.
     /// </summary>
-    public async Task<T> Page<T>() where T : class, ISetupStepViewModel
+    public Task<T> Page<T>() where T : class, ISetupStepViewModel => Page<T>(Vm);
+
+    /// <summary>
+    /// The same for a wizard another host opened (the window manager).
+    /// </summary>
+    public static async Task<T> Page<T>(MainViewModel vm) where T : class, ISetupStepViewModel
     {
         var shown = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
-        PropertyChangedEventHandler handler = (_, _) => { if (Vm.SelectedViewModel is T page) shown.TrySetResult(page); };
-        Vm.PropertyChanged += handler;
+        PropertyChangedEventHandler handler = (_, _) => { if (vm.SelectedViewModel is T page) shown.TrySetResult(page); };
+        vm.PropertyChanged += handler;
         handler(null, null);
         try
         {
@@ -52,7 +57,7 @@ sealed class WizardRun : IMessageBox, IHelpService
         }
         finally
         {
-            Vm.PropertyChanged -= handler;
+            vm.PropertyChanged -= handler;
         }
     }
 

@@ -1446,10 +1446,14 @@ namespace FenmeBex.Model
 
             var errorList = string.Join("\n", from grp in grpList
                              where grp.StartsWith("Lang.") && !grp.StartsWith("Lang.MUI.")
-                             select currentUool.GetValueString(grp, "En", SupportHelper.GetResultsIniFile()));
+                             let text = currentUool.GetValueString(grp, "En", SupportHelper.GetResultsIniFile())
+                             where text != ""
+                             select text);
             var errorList2 = string.Join("\n", from grp in grpList
                               where grp.StartsWith("Editor")
-                              select currentUool.GetValueString(grp, "En", SupportHelper.GetResultsIniFile()));
+                              let text = currentUool.GetValueString(grp, "En", SupportHelper.GetResultsIniFile())
+                              where text != ""
+                              select text);
 
             if (!string.IsNullOrEmpty(errorList))
             {

@@ -25,7 +25,7 @@ namespace FenmeBex.Model
 
     /// <summary>
     /// Checks the prerequisites and writes each group whose file is missing, with its text, into
-    /// the results ini.
+    /// the results ini, in place of the results of the groups' last check.
     /// </summary>
     public class chkPreq
     {
@@ -42,12 +42,14 @@ namespace FenmeBex.Model
             if (!File.Exists(IniGeneralRoot.FilePath))
                 return true;
             var languages = (LanguageMUI ?? "").Split(' ');
-            var missing = new FileIniDataParser().ReadFile(IniGeneralRoot.FilePath, Encoding.UTF8).Sections
+            var groups = new FileIniDataParser().ReadFile(IniGeneralRoot.FilePath, Encoding.UTF8).Sections
                 .Where(s => !s.SectionName.StartsWith("Lang.MUI.") || languages.Contains(s.SectionName.Substring(9).ToLower()))
-                .Where(s => !File.Exists(Path.Combine(AdditinalFilesPath, s.Keys["File"] ?? "")))
                 .ToList();
+            var missing = groups.Where(s => !File.Exists(Path.Combine(AdditinalFilesPath, s.Keys["File"] ?? ""))).ToList();
             var resultsFile = SupportHelper.GetResultsIniFile();
             var results = File.Exists(resultsFile) ? new FileIniDataParser().ReadFile(resultsFile, Encoding.UTF8) : new IniData();
+            foreach (var section in groups)
+                results.Sections.RemoveSection(section.SectionName);
             foreach (var section in missing)
                 results[section.SectionName]["En"] = section.Keys["En"];
             new FileIniDataParser().WriteFile(resultsFile, results, Encoding.UTF8);

@@ -36,7 +36,14 @@ namespace FenmeBex.Model
         public void Preload() =>
             Shown(WindowManager.ExecSplashWindow(new UIInteractionClass(WindowManager), null, SplashInfo.ProgramName, SplashInfo.Status ?? "", 0, true));
 
-        public void Hide() => _splashInteraction = null;
+        /// <summary>
+        /// Closes the splash window (open until its progress is full).
+        /// </summary>
+        public void Hide()
+        {
+            _splashInteraction?.ProgressInteraction.ReportProgressMax();
+            _splashInteraction = null;
+        }
 
         /// <summary>
         /// Shows the splash with the given text as its status.

@@ -171,7 +171,7 @@ namespace FenmeBex.Model
             pil.LoadLight();
             var request = new SpecialDataSupportRequest
             {
-                InstalledPrograms = pil.ListProgramInfo.Select(m => new KeyValuePair<string, string>(m.ProgramId, m.ProgramName)).ToList(),
+                InstalledPrograms = pil.ListProgramInfo.Select(m => new KeyValuePair<string, string>(m.ProgramName, m.ProgramPath)).ToList(),
                 Files = files,
             };
             return WindowManager.ExecSupportRequestWindowAsync(uiInteraction, programInfo, request);
