@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using ElriLia.Model.SupportRequest;
 using ElriLia.ViewModel.ImageBased;
 using ElriLia.ViewModel.News;
 using FenmeBex.Model;
@@ -60,6 +61,13 @@ public class LibraryWindowsTests
 
         Assert.Equal(dir, select.SelectedProgram.Value);
         Assert.Equal(new[] { "DEMO program", "TOOLS program" }, select.Programs.Select(m => m.Key));
+
+        // The external support: the program's Support.ini names where the request goes.
+        var mail = SupportRequestSender.SupportMail;
+        File.WriteAllText(Path.Combine(dir, SupportHelper.ExternalSupportIni), "[Support]\nMail=help@demo.example\n");
+        await FenmeBexMain.Instance.SupportRequestAsync(dir, "").WaitAsync(TimeSpan.FromMinutes(1));
+        Assert.Equal(("help@demo.example", 2), (SupportRequestSender.SupportMail, host.Shown.Count));
+        SupportRequestSender.SupportMail = mail;
     }
 
     [Fact]
