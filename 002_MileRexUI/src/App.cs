@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Windows;
 using MileRex.Model.Shared;
 using MileRex.Model.Shared.InstallationData;
@@ -16,20 +17,29 @@ namespace MileRex.UI;
 public static class App {
     [STAThread]
     public static int Main() {
-        // The windows look the app-wide Window style up as they are built. The application is not
-        // run: the wizard's dialog runs its own loop, and no closed window shuts it down.
-        var application = new Application { ShutdownMode = ShutdownMode.OnExplicitShutdown };
-        application.Resources.MergedDictionaries.Add(new ResourceDictionary {
-            Source = new Uri($"pack://application:,,,/{CommonInfo.VendorAssemblyNames.Ralvenor_UI_Wpf};component/src/Themes/CompanyResources.xaml")
-        });
-
-        Localizer.Instance.AddAssemblies(typeof(MainViewModel).Assembly, typeof(MessageBoxViewModel).Assembly);
-        Localizer.Instance.SetDefaultAssembly(typeof(MainViewModel).Assembly.GetName().Name);
-        LanguageSelectorHelper.RestoreSelectedLanguage();
+        Prepare();
 
         var setupProgramInfo = new SetupProgramInfo(AppContext.BaseDirectory);
         setupProgramInfo.Load();
 
         return new Starter().Start(setupProgramInfo, null, null, IntPtr.Zero, out _) ? 0 : 1;
+    }
+
+    /// <summary>
+    /// Readies the windows and their texts: the company resources, the text tables of the wizard
+    /// and of the given assemblies, the saved language. The tools library's WPF host calls it too,
+    /// in a program that may run a WPF application of its own.
+    /// </summary>
+    public static void Prepare(params Assembly[] textAssemblies) {
+        // The windows look the app-wide Window style up as they are built. An application made here
+        // is not run: the wizard's dialog runs its own loop, and no closed window shuts it down.
+        var application = Application.Current ?? new Application { ShutdownMode = ShutdownMode.OnExplicitShutdown };
+        application.Resources.MergedDictionaries.Add(new ResourceDictionary {
+            Source = new Uri($"pack://application:,,,/{CommonInfo.VendorAssemblyNames.Ralvenor_UI_Wpf};component/src/Themes/CompanyResources.xaml")
+        });
+
+        Localizer.Instance.AddAssemblies([typeof(MainViewModel).Assembly, typeof(MessageBoxViewModel).Assembly, .. textAssemblies]);
+        Localizer.Instance.SetDefaultAssembly(typeof(MainViewModel).Assembly.GetName().Name);
+        LanguageSelectorHelper.RestoreSelectedLanguage();
     }
 }
