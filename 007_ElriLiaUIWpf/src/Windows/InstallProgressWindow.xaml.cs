@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Input;
 using Ralvenor.UI.Wpf;
 using Ralvenor.UI.Common.ViewModels;
+using ElriLia.ViewModel.Progress;
 
 namespace ElriLia.UI.Wpf.Windows
 {
@@ -22,6 +23,11 @@ namespace ElriLia.UI.Wpf.Windows
         private void InstallProgressWindow_Loaded(object sender, RoutedEventArgs e)
         {
             this.LoadCompanyResources();
+
+            // The window manager starts the work before the window is shown; a run that has ended
+            // by now closed its view model (1, 2 or 3) before the window could hear of it.
+            if (DataContext is InstallProgressViewModel { DialogResult: not 0 })
+                Close();
         }
 
         /// <summary>
