@@ -32,11 +32,6 @@ public class SupportRequestParameters
     public string Email { get; set; }
     public string Phone { get; set; }
 
-    /// <summary>
-    /// The file the request was last saved to.
-    /// </summary>
-    public string SavedFileName { get; private set; }
-
     public string Subject => $"{ProgramInfo?.ProgramName} {ProgramInfo?.ProgramVersionInstalled}: {FIO}, {Company}";
 
     /// <summary>
@@ -46,8 +41,7 @@ public class SupportRequestParameters
     public void Save()
     {
         var dir = Directory.CreateDirectory(Path.Combine(IOHelperShared.GetSetupTempDirectory(), "SupportRequest")).FullName;
-        SavedFileName = Path.Combine(dir, $"{ProgramInfo?.ProgramId}_{DateTime.Now:yyyyMMdd_HHmmss}.txt");
-        File.WriteAllText(SavedFileName, BuildBody(false));
+        File.WriteAllText(Path.Combine(dir, $"{ProgramInfo?.ProgramId}_{DateTime.Now:yyyyMMdd_HHmmss}.txt"), BuildBody(false));
     }
 
     /// <summary>
