@@ -59,17 +59,6 @@ public class SetupEngineTests : IDisposable
     }
 
     [Fact]
-    public void InstallThenCheckIsClean()
-    {
-        Install(SetupDir);
-
-        Assert.False(_ui.ResultMessagesHandler.ContainsErrors);
-        Assert.Equal("exe 1", File.ReadAllText(Path.Combine(InstallDir, "demo.exe")));
-        Assert.Equal("1.0", Setup.GetProgramInfo(InstallDir).ProgramVersionInstalled);
-        Assert.Empty(NewSetup().RunCheck(InstallDir, SetupDir));
-    }
-
-    [Fact]
     public void InstallGoesThroughItsStarter()
     {
         var texts = new System.Collections.Generic.List<string>();

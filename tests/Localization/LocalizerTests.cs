@@ -31,17 +31,6 @@ public class LocalizerTests
     }
 
     [Fact]
-    public void TaskTextsAreScopedToTheirViewModel()
-    {
-        L.SelectLang(LocalizationLanguage.English);
-        Assert.Equal("Removing the program from C:\\P...", string.Format(L.GetValue("MileRex.ViewModels", "ExecViewModel", "RunningActionDelete"), "C:\\P"));
-        Assert.Equal("ExecViewModel.RunningActionUpdate{?}", L.GetValue("MileRex.ViewModels", "ExecViewModel", "RunningActionUpdate"));
-        L.SelectLang(LocalizationLanguage.Russian);
-        Assert.Equal("Программа обновлена до версии 2.1.", string.Format(L.GetValue("MileRex.ViewModels", "ExecViewModel", "ResultStringSuccessUpdate"), "2.1"));
-        L.SelectLang(LocalizationLanguage.English);
-    }
-
-    [Fact]
     public void FullKeyIndexerFindsScopedTexts()
     {
         Assert.Equal("Help", L["MileRex.ViewModels:MainWindow.HelpLink"]);

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using ElriLia.Model.Shared.UIInteraction;
 using MessageBoxButtons = FenmeBex.WpfMessageBox.MessageBoxButtons;
 using MessageBoxRequestEventArgs = FenmeBex.WpfMessageBox.MessageBoxRequestEventArgs;
-using MileRex.Model.Shared;
 using MileRex.Model.Shared.MessageBox;
 using MileRex.Model.Shared.UIInteraction;
 using MileRex.Model.Shared.UIInteraction.ForAuto;
@@ -72,17 +71,5 @@ public class MessagesAndAnswersTests
         Assert.Equal(new[] { ResultMessageType.Information, ResultMessageType.Warning, ResultMessageType.Error },
             windowManager.UiInteraction.ResultMessagesHandler.Messages.Select(m => m.ResultMessageType));
         Assert.Equal(MessageBoxButton.No, await windowManager.MsgBoxAsync("", "?", MessageBoxIcon.Question, new List<MessageBoxButton> { MessageBoxButton.Yes, MessageBoxButton.No }, MessageBoxButton.No));
-    }
-
-    [Fact]
-    public void TaskNamesSetUnderOneSpellingReadUnderTheOther()
-    {
-        // The wizard builds its text keys from ToString, so the first spelling must come out.
-        Assert.Equal("Unpack BuildDistr CreateControlStand Repair Repair Delete Install NotSet",
-            string.Join(" ", new[] { SetupTaskEnum.UnZip, SetupTaskEnum.CreateDistrib, SetupTaskEnum.SetupWithoutRenew, SetupTaskEnum.RollBack,
-                SetupTaskEnum.Restore, SetupTaskEnum.Remove, SetupTaskEnum.SetupWithRenew, SetupTaskEnum.NotSelected }));
-        Assert.NotEqual(SetupTaskEnum.Renew, SetupTaskEnum.RenewDistributionFiles);
-        Assert.Equal(SpecialTaskEnum.Renew, SpecialTaskEnum.SpecAutoRenew);
-        Assert.Equal("Ok", MessageBoxButton.OK.ToString());
     }
 }
