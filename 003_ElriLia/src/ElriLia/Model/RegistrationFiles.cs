@@ -11,7 +11,7 @@ namespace ElriLia.Model;
 
 public static class ProgramVersion
 {
-    public static string ElriLiaVersion => typeof(ProgramVersion).Assembly.GetName().Version?.ToString();
+    public static string ElriLiaVersion => FenmeBex.Model.FenmeBexMain.Version;
 }
 
 public static class DirProvider
