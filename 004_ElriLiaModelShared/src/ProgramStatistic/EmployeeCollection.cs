@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
-using IniParser;
 
 namespace ElriLia.Model.Shared.ProgramStatistic;
 
@@ -22,9 +20,7 @@ public class EmployeeCollection
     {
         _items.Clear();
         var path = Path.Combine(PathManager.Current.ProgramsDirectory, FileName);
-        if (!File.Exists(path))
-            return;
-        var section = new FileIniDataParser().ReadFile(path, Encoding.UTF8).Sections.GetSectionData("Employees");
+        var section = MileRex.Model.Shared.Ini.IniFile.Read(path).Sections.GetSectionData("Employees");
         foreach (var key in section?.Keys ?? new IniParser.Model.KeyDataCollection())
             _items[key.KeyName] = new EmployeeInfo { Nummer = key.KeyName, Name = key.Value };
     }

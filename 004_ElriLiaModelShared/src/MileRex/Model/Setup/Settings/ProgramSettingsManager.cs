@@ -1,7 +1,5 @@
 using System.IO;
-using System.Text;
-using IniParser;
-using IniParser.Model;
+using MileRex.Model.Shared.Ini;
 
 namespace MileRex.Model.Setup.Settings
 {
@@ -23,7 +21,7 @@ namespace MileRex.Model.Setup.Settings
 
         public ProgramSettings ReadProgramSettingsFile()
         {
-            var data = File.Exists(_filePath) ? new FileIniDataParser().ReadFile(_filePath, Encoding.UTF8) : new IniData();
+            var data = IniFile.Read(_filePath);
             return new ProgramSettings
             {
                 OneOrSeveralZipsWhileReinstall = data["Distrib"]["OneOrSeveralZips"] == "1",
@@ -33,9 +31,9 @@ namespace MileRex.Model.Setup.Settings
 
         public void RecordOneOrSeveralZipsWhileReinstall(bool value)
         {
-            var data = File.Exists(_filePath) ? new FileIniDataParser().ReadFile(_filePath, Encoding.UTF8) : new IniData();
+            var data = IniFile.Read(_filePath);
             data["Distrib"]["OneOrSeveralZips"] = value ? "1" : "0";
-            new FileIniDataParser().WriteFile(_filePath, data, Encoding.UTF8);
+            IniFile.Write(_filePath, data);
         }
     }
 

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Text;
-using IniParser;
 using IniParser.Model;
 using MileRex.Model.Shared.Enums;
 
@@ -26,7 +24,7 @@ public class InstCfgIni
     public InstCfgIni(string directory)
     {
         FilePath = Path.Combine(directory ?? string.Empty, DefaultFileName);
-        _data = File.Exists(FilePath) ? new FileIniDataParser().ReadFile(FilePath, Encoding.UTF8) : new IniData();
+        _data = IniFile.Read(FilePath);
     }
 
     public string FilePath { get; }
@@ -42,14 +40,7 @@ public class InstCfgIni
     /// <summary>
     /// Saves the settings; with keepBackup the previous file stays beside it as .bak.
     /// </summary>
-    public void Write(bool keepBackup)
-    {
-        if (keepBackup && Exists())
-        {
-            File.Copy(FilePath, FilePath + ".bak", true);
-        }
-        new FileIniDataParser().WriteFile(FilePath, _data, Encoding.UTF8);
-    }
+    public void Write(bool keepBackup) => IniFile.Write(FilePath, _data, keepBackup);
 
     public string StationName => GetStation("Name");
 

@@ -1,8 +1,6 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Text;
-using IniParser;
 using IniParser.Model;
 
 namespace MileRex.Model.Shared.Ini
@@ -23,7 +21,7 @@ namespace MileRex.Model.Shared.Ini
         {
             ProgramPath = programPath;
             FilePath = string.IsNullOrEmpty(programPath) ? null : Path.Combine(programPath, DefaultFileName);
-            _data = File.Exists(FilePath) ? new FileIniDataParser().ReadFile(FilePath, Encoding.UTF8) : new IniData();
+            _data = IniFile.Read(FilePath);
             if (string.IsNullOrEmpty(ProgramId))
                 ProgramId = programId;
         }
@@ -103,7 +101,7 @@ namespace MileRex.Model.Shared.Ini
 
         public void Save() => Save(FilePath);
 
-        public void Save(string filePath) => new FileIniDataParser().WriteFile(filePath, _data, Encoding.UTF8);
+        public void Save(string filePath) => IniFile.Write(filePath, _data);
 
         protected string Get(string section, string key)
         {

@@ -1,7 +1,4 @@
-using System.IO;
 using System.Linq;
-using System.Text;
-using IniParser;
 using MileRex.CheckVersion.ErrorResults;
 
 namespace MileRex.Model.Shared.Ini
@@ -16,12 +13,7 @@ namespace MileRex.Model.Shared.Ini
 
         public void ReadFile(string filePath)
         {
-            if (!File.Exists(filePath))
-            {
-                Errors = new ICheckVerError[0];
-                return;
-            }
-            var section = new FileIniDataParser().ReadFile(filePath, Encoding.UTF8).Sections.GetSectionData("Errors");
+            var section = IniFile.Read(filePath).Sections.GetSectionData("Errors");
             Errors = section == null ? new ICheckVerError[0] : section.Keys
                 .Select(k => k.Value == "Absent" ? (ICheckVerError)new FileAbsentError(k.KeyName) : new FileChangedError(k.KeyName))
                 .ToArray();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using IniParser;
 using ElriLia.Model.Shared.ProgramInfo;
 using MileRex.Model.Shared.PackedIniFile.Classes;
 using MileRex.Model.Shared.VdSettings;
@@ -64,7 +63,7 @@ namespace MileRex.Model.Shared.Ini
         public GlobalIniList GetCubeCfg(string cubeDir)
         {
             var list = new GlobalIniList();
-            foreach (var section in new FileIniDataParser().ReadFile(Path.Combine(cubeDir, CubeCfgFileName), Encoding.UTF8).Sections)
+            foreach (var section in IniFile.Read(Path.Combine(cubeDir, CubeCfgFileName)).Sections)
                 foreach (var key in section.Keys)
                     list[section.SectionName + "." + key.KeyName] = key.Value;
             return list;

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Text;
-using IniParser;
 using IniParser.Model;
 using MileRex.Model.Shared.Enums;
 
@@ -24,7 +22,7 @@ namespace MileRex.Model.Shared.Ini
 
         public string FilePath { get; }
 
-        public void Reload() => _data = File.Exists(FilePath) ? new FileIniDataParser().ReadFile(FilePath, Encoding.UTF8) : new IniData();
+        public void Reload() => _data = IniFile.Read(FilePath);
 
         public enum ConfigFileType
         {

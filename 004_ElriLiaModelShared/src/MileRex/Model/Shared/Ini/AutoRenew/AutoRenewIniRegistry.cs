@@ -1,6 +1,4 @@
 using System.IO;
-using System.Text;
-using IniParser;
 using IniParser.Model;
 
 namespace MileRex.Model.Shared.Ini.AutoRenew;
@@ -20,7 +18,7 @@ public class AutoRenewIniRegistry : IAutoRenewIni
     public AutoRenewIniRegistry(string programDirectory)
     {
         FilePath = Path.Combine(programDirectory ?? string.Empty, DefaultFileName);
-        _data = File.Exists(FilePath) ? new FileIniDataParser().ReadFile(FilePath, Encoding.UTF8) : new IniData();
+        _data = IniFile.Read(FilePath);
     }
 
     public string FilePath { get; }
@@ -61,7 +59,7 @@ public class AutoRenewIniRegistry : IAutoRenewIni
         Write(false);
     }
 
-    void IAutoRenewIni.ReLoad() => _data = File.Exists(FilePath) ? new FileIniDataParser().ReadFile(FilePath, Encoding.UTF8) : new IniData();
+    void IAutoRenewIni.ReLoad() => _data = IniFile.Read(FilePath);
 
     /// <summary>PackedProductsIni: a local packed product catalogue.</summary>
     string IAutoRenewIni.PackedProductsIni => _data.Sections.GetSectionData(Section)?.Keys["PackedProductsIni"];
@@ -91,14 +89,7 @@ public class AutoRenewIniRegistry : IAutoRenewIni
     /// <summary>
     /// Saves the settings; with keepBackup the previous file stays beside it as .bak.
     /// </summary>
-    public void Write(bool keepBackup)
-    {
-        if (keepBackup && Exists())
-        {
-            File.Copy(FilePath, FilePath + ".bak", true);
-        }
-        new FileIniDataParser().WriteFile(FilePath, _data, Encoding.UTF8);
-    }
+    public void Write(bool keepBackup) => IniFile.Write(FilePath, _data, keepBackup);
 
     public IAutoRenewIni Clone()
     {
