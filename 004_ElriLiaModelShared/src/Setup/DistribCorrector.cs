@@ -1,5 +1,6 @@
 using System.IO;
 using MileRex.Lst;
+using MileRex.Model.Shared.Helpers;
 using MileRex.Model.Shared.Ini.AutoRenew;
 
 namespace ElriLia.Model.Shared.Setup;
@@ -29,8 +30,7 @@ public class DistribCorrector
             var target = Path.Combine(_saveDistrPath, Path.GetRelativePath(sourceDirectory, file));
             if (File.Exists(target) && InstallableLstFile.FileHash(target) == InstallableLstFile.FileHash(file))
                 continue;
-            Directory.CreateDirectory(Path.GetDirectoryName(target));
-            File.Copy(file, target, true);
+            IOHelperShared.CopyFile(file, target, true);
         }
         var setupIni = new MileRex.Model.Shared.Ini.SetupIni(null, _saveDistrPath);
         if (setupIni.Exists && !string.IsNullOrEmpty(_autoRenewIni.CurrentProgramVersionName))

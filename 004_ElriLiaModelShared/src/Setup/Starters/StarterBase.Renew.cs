@@ -6,6 +6,7 @@ using System.Linq;
 using MileRex.Lst;
 using MileRex.Model.Setup.Setup;
 using MileRex.Model.Shared.Exceptions;
+using MileRex.Model.Shared.Helpers;
 using MileRex.Model.Shared.InstallationData;
 
 namespace ElriLia.Model.Shared.Setup.Starters
@@ -61,9 +62,7 @@ namespace ElriLia.Model.Shared.Setup.Starters
             var target = Path.Combine(BackupRoot, $"{name}-{DateTime.Now:yyyyMMddHHmmss}");
             foreach (var file in Directory.GetFiles(directory, "*", SearchOption.AllDirectories))
             {
-                var copy = Path.Combine(target, Path.GetRelativePath(directory, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy, true);
+                IOHelperShared.CopyFile(file, Path.Combine(target, Path.GetRelativePath(directory, file)), true);
             }
         }
 

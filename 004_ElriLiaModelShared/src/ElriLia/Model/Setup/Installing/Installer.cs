@@ -8,6 +8,7 @@ using MileRex.Lst;
 using MileRex.Model.Setup.Setup;
 using MileRex.Model.Shared;
 using MileRex.Model.Shared.Enums;
+using MileRex.Model.Shared.Helpers;
 using MileRex.Model.Shared.Ini;
 using MileRex.Model.Shared.InstallationData;
 using MileRex.Model.Shared.Localization;
@@ -217,8 +218,7 @@ namespace ElriLia.Model.Setup.Installing
                     return false;
                 }
                 var target = item.PathIn(targetDirectory);
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(source, target, true);
+                IOHelperShared.CopyFile(source, target, true);
             }
             return true;
         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using MileRex.Lst;
+using MileRex.Model.Shared.Helpers;
 using MileRex.Model.Shared.LogJournals;
 using MileRex.Model.Shared.UIInteraction;
 
@@ -37,8 +38,7 @@ namespace MileRex.Model.Setup.AutoRenew.FileLoader
                 var target = items[i].PathIn(targetDirectory);
                 try
                 {
-                    Directory.CreateDirectory(Path.GetDirectoryName(target));
-                    File.Copy(items[i].PathIn(sourceDirectory), target, true);
+                    IOHelperShared.CopyFile(items[i].PathIn(sourceDirectory), target, true);
                 }
                 catch (IOException e)
                 {
