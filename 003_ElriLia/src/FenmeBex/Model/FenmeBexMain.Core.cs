@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using ElriLia.Model.Shared;
-using ElriLia.Model.Shared.ProgramStatistic;
 using ElriLia.Model.Shared.UIInteraction;
 using Licensing;
 using MileRex.Model.Shared;

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using ElriLia.Model.Shared.UIInteraction;
 using MileRex.Model.Shared;
 using MileRex.Model.Shared.UIInteraction;
 
