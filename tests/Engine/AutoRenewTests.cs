@@ -1,9 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
-using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using MileRex.Impl;
@@ -23,7 +20,7 @@ public class AutoRenewTests : IDisposable
     private const string Id = "ARDEMO";
     private readonly string _root = Path.Combine(Path.GetTempPath(), "autorenew-" + Guid.NewGuid().ToString("N"));
     private readonly UIInteractionClass _ui = new UIInteractionClass(new ProgressInteractionAuto(), new UserQuestionsHandlerAuto());
-    private readonly Process _server;
+    private readonly FtpServer _server;
 
     private string InstallDir => Path.Combine(_root, "program");
 
@@ -33,25 +30,16 @@ public class AutoRenewTests : IDisposable
         Package(ftp, "1.0", "1.1", ("demo.exe", "exe 1.1"));
         Package(ftp, "1.1", "1.2", ("demo.exe", "exe 1.2"), ("new.txt", "added"));
         File.WriteAllText(Path.Combine(ftp, "Versions.ini"), "[Versions]\nLast=1.2\n");
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        _server = Process.Start(new ProcessStartInfo("timeout", $"120 /usr/bin/python3 -m pyftpdlib -i 127.0.0.1 -p {port} -d {ftp}") { RedirectStandardError = true });
-        _server.ErrorDataReceived += (s, e) => { };
-        _server.BeginErrorReadLine();
-        FtpFilesBagTests.WaitForPort(port);
+        _server = new FtpServer(ftp);
 
         var setup = Path.Combine(_root, "setup");
         WriteDistribution(setup, "1.0", null, ("demo.exe", "exe 1.0"), ("data/readme.txt", "text"));
         NewSetup().RunSetup(InstallDir, setup, false, false, false, string.Empty, null, false);
-        File.WriteAllText(Path.Combine(InstallDir, "AutoRenew.ini"), $"[AutoRenew]\nServer=ftp://127.0.0.1:{port}/\n");
+        File.WriteAllText(Path.Combine(InstallDir, "AutoRenew.ini"), $"[AutoRenew]\nServer={_server.Url}\n");
     }
 
     public void Dispose()
     {
-        if (!_server.HasExited)
-            _server.Kill(true);
         _server.Dispose();
         Directory.Delete(_root, true);
     }

@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using ElriLia.Model.Shared.ProgramInfo.FileItems;
 using ElriLia.Model.Shared.Setup;
 using ElriLia.Model.Shared.Setup.FilesBags;
@@ -24,7 +20,7 @@ namespace Tests.Engine;
 public class FtpFilesBagTests : IDisposable
 {
     private readonly string _root = Path.Combine(Path.GetTempPath(), "ftp-" + Guid.NewGuid().ToString("N"));
-    private readonly Process _server;
+    private readonly FtpServer _server;
     private readonly UIInteractionClass _ui = new UIInteractionClass(new ProgressInteractionAuto(), new UserQuestionsHandlerAuto());
     private readonly List<string> _texts = new List<string>();
     private readonly IAutoRenewIni _ini;
@@ -35,46 +31,18 @@ public class FtpFilesBagTests : IDisposable
         File.WriteAllText(Path.Combine(distrib, "DEMO1_0-1_1.rnw"), "package 1.1");
         File.WriteAllText(Path.Combine(distrib, "DEMO1_1-1_2.rnw"), new string('x', 300_000));
         File.WriteAllText(Path.Combine(distrib, "Versions.ini"), "[Versions]\nLast=1.2\n[Renew]\nProgrammSubDirectory.Internet.OSRouteModeOff=demo\n");
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        // The server ends by itself after two minutes even when the test run dies.
-        _server = Process.Start(new ProcessStartInfo("timeout", $"120 /usr/bin/python3 -m pyftpdlib -i 127.0.0.1 -p {port} -d {distrib}") { RedirectStandardError = true });
-        _server.ErrorDataReceived += (s, e) => { };
-        _server.BeginErrorReadLine();
-        WaitForPort(port);
+        _server = new FtpServer(distrib);
 
         var program = Directory.CreateDirectory(Path.Combine(_root, "base", "program")).FullName;
-        File.WriteAllText(Path.Combine(program, AutoRenewIniRegistry.DefaultFileName), $"[AutoRenew]\nServer=ftp://127.0.0.1:{port}/\nCurrentVersion=1.0\n");
+        File.WriteAllText(Path.Combine(program, AutoRenewIniRegistry.DefaultFileName), $"[AutoRenew]\nServer={_server.Url}\nCurrentVersion=1.0\n");
         _ini = new AutoRenewIniRegistry(program);
         _ui.ProgressInteraction.ExecutionActionOnPropertyChange = () => _texts.Add(_ui.ProgressInteraction.ExecutionActionMessage.Message);
     }
 
     public void Dispose()
     {
-        if (!_server.HasExited)
-            _server.Kill(true);
         _server.Dispose();
         Directory.Delete(_root, true);
-    }
-
-    internal static void WaitForPort(int port)
-    {
-        for (var i = 0; i < 100; i++)
-        {
-            try
-            {
-                using var client = new TcpClient();
-                client.Connect(IPAddress.Loopback, port);
-                return;
-            }
-            catch (SocketException)
-            {
-                Thread.Sleep(100);
-            }
-        }
-        throw new TimeoutException("FTP server did not start");
     }
 
     private InstallFilesBag NewBag(out DirectoryMap map)

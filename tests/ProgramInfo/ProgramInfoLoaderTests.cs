@@ -1,17 +1,14 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
-using System.Threading;
 using ElriLia.Model.Shared.ProgramInfo;
 using MileRex.Model.Shared.Ftp;
 using MileRex.Model.Shared.Ini;
 using Tests.FenmeBexLibrary;
+using Tests.Engine;
 using Xunit;
 
 namespace Tests.ProgramInfoLoading;
@@ -52,33 +49,18 @@ public class ProgramInfoLoaderTests
         const string catalogue = "[DEMO]\nName=Demo 2027\n";
         var ftp = Path.Combine(site.Root, "ftp");
         Pack(Path.Combine(ftp, "global", PackedProductsIni.DefaultIniFileName), catalogue, catalogue);
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        using var server = Process.Start(new ProcessStartInfo("timeout", $"60 /usr/bin/python3 -m pyftpdlib -i 127.0.0.1 -p {port} -d {ftp}") { RedirectStandardError = true });
-        server.BeginErrorReadLine();
-        try
-        {
-            for (var i = 0; i < 50; i++, Thread.Sleep(100))
-                try { new TcpClient("127.0.0.1", port).Dispose(); break; } catch (SocketException) { }
+        using var server = new FtpServer(ftp);
+        var products = Load(site, new AutoRenewIni { DownloadSource = new FtpDistribSource(server.Url, null, null) });
 
-            var products = Load(site, new AutoRenewIni { DownloadSource = new FtpDistribSource($"ftp://127.0.0.1:{port}/", null, null) });
-
-            var demo = products[0];
-            Assert.Equal("DEMO", demo.ProductId);
-            Assert.Equal("Demo 2027", demo.FullName);
-            Assert.True(demo.IsLocallyInstalled);
-            Assert.Equal(Path.Combine(site.Root, "DEMO"), demo.FullPath);
-            Assert.True(demo.IsABetaVersion);
-            // Not in the catalogue: the local name stays; not installed.
-            Assert.Equal("Blank local", products[1].FullName);
-            Assert.False(products[1].IsLocallyInstalled);
-        }
-        finally
-        {
-            server.Kill(true);
-        }
+        var demo = products[0];
+        Assert.Equal("DEMO", demo.ProductId);
+        Assert.Equal("Demo 2027", demo.FullName);
+        Assert.True(demo.IsLocallyInstalled);
+        Assert.Equal(Path.Combine(site.Root, "DEMO"), demo.FullPath);
+        Assert.True(demo.IsABetaVersion);
+        // Not in the catalogue: the local name stays; not installed.
+        Assert.Equal("Blank local", products[1].FullName);
+        Assert.False(products[1].IsLocallyInstalled);
     }
 
     [Fact]
