@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
-using IniParser;
-using IniParser.Model;
+using MileRex.Model.Shared.Ini;
 
 namespace FenmeBex.Model
 {
@@ -18,8 +16,7 @@ namespace FenmeBex.Model
 
         public void GetAllGroups(List<string> groups)
         {
-            if (File.Exists(FilePath))
-                groups.AddRange(new FileIniDataParser().ReadFile(FilePath, Encoding.UTF8).Sections.Select(s => s.SectionName));
+            groups.AddRange(IniFile.Read(FilePath).Sections.Select(s => s.SectionName));
         }
     }
 
@@ -42,17 +39,17 @@ namespace FenmeBex.Model
             if (!File.Exists(IniGeneralRoot.FilePath))
                 return true;
             var languages = (LanguageMUI ?? "").Split(' ');
-            var groups = new FileIniDataParser().ReadFile(IniGeneralRoot.FilePath, Encoding.UTF8).Sections
+            var groups = IniFile.Read(IniGeneralRoot.FilePath).Sections
                 .Where(s => !s.SectionName.StartsWith("Lang.MUI.") || languages.Contains(s.SectionName.Substring(9).ToLower()))
                 .ToList();
             var missing = groups.Where(s => !File.Exists(Path.Combine(AdditinalFilesPath, s.Keys["File"] ?? ""))).ToList();
             var resultsFile = SupportHelper.GetResultsIniFile();
-            var results = File.Exists(resultsFile) ? new FileIniDataParser().ReadFile(resultsFile, Encoding.UTF8) : new IniData();
+            var results = IniFile.Read(resultsFile);
             foreach (var section in groups)
                 results.Sections.RemoveSection(section.SectionName);
             foreach (var section in missing)
                 results[section.SectionName]["En"] = section.Keys["En"];
-            new FileIniDataParser().WriteFile(resultsFile, results, Encoding.UTF8);
+            IniFile.Write(resultsFile, results);
             return missing.Count == 0;
         }
     }
@@ -67,14 +64,14 @@ namespace FenmeBex.Model
         {
             if (!File.Exists(file))
                 return;
-            var data = new FileIniDataParser().ReadFile(file, Encoding.UTF8);
+            var data = IniFile.Read(file);
             data.Sections.RemoveSection(section);
-            new FileIniDataParser().WriteFile(file, data, Encoding.UTF8);
+            IniFile.Write(file, data);
         }
 
         /// <summary>Empty when the file, section or key is missing.</summary>
         public string GetValueString(string section, string key, string file) =>
-            File.Exists(file) ? new FileIniDataParser().ReadFile(file, Encoding.UTF8)[section][key] ?? "" : "";
+            IniFile.Read(file)[section][key] ?? "";
 
         public string GetEmployeeNumber() =>
             GetValueString("Users", System.Environment.UserName,

@@ -1,6 +1,4 @@
 using System.IO;
-using System.Text;
-using IniParser;
 using IniParser.Model;
 using MileRex.Model.Shared.Ini;
 using ElriLia.Model.Setup.Installing;
@@ -19,14 +17,12 @@ namespace MileRex.Model.Setup.InstallVecr.Station
             var setupDirectory = Controller.Run.SetupDirectory;
             var stationDirectory = Path.Combine(new Installer().StationRootDirectory, stationName);
             var file = Path.Combine(stationDirectory, new InstCfgIni(setupDirectory).ToolSettingsFile);
-            if (backupFiles && File.Exists(file))
-                File.Copy(file, file + ".bak", true);
             var data = new IniData();
             data.Sections.AddSection("Station");
             data["Station"]["Name"] = stationName;
             data["Station"]["ProgramDirectory"] = stationDirectory;
             data["Station"]["SetupDirectory"] = setupDirectory;
-            new FileIniDataParser().WriteFile(file, data, Encoding.UTF8);
+            IniFile.Write(file, data, backupFiles);
         }
     }
 }
