@@ -7,7 +7,7 @@ namespace Ralvenor.UI.Wpf;
 
 public static class WindowExtension
 {
-    private static readonly Uri CompanyResourcesUri = new Uri($"pack://application:,,,/{CommonInfo.VendorAssemblyNames.Ralvenor_UI_Wpf};component/src/Themes/CompanyResources.xaml");
+    public static readonly Uri CompanyResourcesUri = new Uri($"pack://application:,,,/{CommonInfo.VendorAssemblyNames.Ralvenor_UI_Wpf};component/src/Themes/CompanyResources.xaml");
 
     /// <summary>
     /// Merges the company's resource dictionary (styles and images) into the window's resources,

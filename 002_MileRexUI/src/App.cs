@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using System.Windows;
-using MileRex.Model.Shared;
 using MileRex.Model.Shared.InstallationData;
 using MileRex.ViewModels;
 using Ralvenor.Localization;
@@ -34,9 +33,7 @@ public static class App {
         // The windows look the app-wide Window style up as they are built. An application made here
         // is not run: the wizard's dialog runs its own loop, and no closed window shuts it down.
         var application = Application.Current ?? new Application { ShutdownMode = ShutdownMode.OnExplicitShutdown };
-        application.Resources.MergedDictionaries.Add(new ResourceDictionary {
-            Source = new Uri($"pack://application:,,,/{CommonInfo.VendorAssemblyNames.Ralvenor_UI_Wpf};component/src/Themes/CompanyResources.xaml")
-        });
+        application.Resources.MergedDictionaries.Add(new ResourceDictionary { Source = WindowExtension.CompanyResourcesUri });
 
         Localizer.Instance.AddAssemblies([typeof(MainViewModel).Assembly, typeof(MessageBoxViewModel).Assembly, .. textAssemblies]);
         Localizer.Instance.SetDefaultAssembly(typeof(MainViewModel).Assembly.GetName().Name);
