@@ -7,7 +7,6 @@ using ElriLia.Model.Shared;
 using ElriLia.Model.Shared.ProgramInfo;
 using ElriLia.Model.Shared.Setup;
 using ElriLia.Model.SupportRequest;
-using IniParser;
 using MileRex.Impl;
 using MileRex.Model.Shared;
 using MileRex.Model.Shared.Enums;
@@ -184,7 +183,7 @@ namespace FenmeBex.Model
         public static Task ShowExternalSupportDialog(UIInteractionClass uiInteraction, SetupProgramInfo programInfo, List<string> files, int color = 0)
         {
             var iniFile = FileExtendedSync.GetFileExactName(Path.Combine(programInfo.ProgramPath, ExternalSupportIni)) ?? PathManager.Current.GetAttachmentsFolderFileName(ExternalSupportIni);
-            var support = new FileIniDataParser().ReadFile(iniFile)["Support"];
+            var support = IniFile.Read(iniFile)["Support"];
             SupportRequestSender.SupportMail = support["Mail"] ?? SupportRequestSender.SupportMail;
             SupportRequestSender.SmtpHost = support["SmtpHost"] ?? SupportRequestSender.SmtpHost;
             if (int.TryParse(support["SmtpPort"], out var port))
