@@ -334,8 +334,7 @@ namespace ElriLia.Model.Shared.Setup.Starters
                 UIActionSilent(cmd, args);
                 return;
             }
-            var answer = UI.UserQuestionsHandler.AskUser(args.Message, UserQuestionResult.Yes | UserQuestionResult.No, false, UI.OwnerHandle);
-            args.MessageType = answer == UserQuestionResult.Yes ? MessageType.Messaging : MessageType.Warning;
+            args.MessageType = UI.Result(args.Message) == Results.Yes ? MessageType.Messaging : MessageType.Warning;
         }
 
         /// <summary>
