@@ -1,14 +1,10 @@
 using System;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Threading.Tasks;
 using MileRex;
-using MileRex.Model.Setup.Setup;
-using MileRex.Model.Shared;
 using MileRex.Model.Shared.Agents;
 using MileRex.Model.Shared.Ini.AutoRenew;
-using MileRex.Model.Shared.InstallationData;
 using MileRex.Model.Shared.MessageBox;
 using MileRex.Model.Shared.UIInteraction;
 using MileRex.Model.Shared.UIInteraction.MessagesHandler;
@@ -53,20 +49,9 @@ namespace ElriLia.Model.Shared.Setup
             var progress = new Progress(uiInteraction);
             foreach (var command in request.RenewCommands)
             {
-                var renewDirectory = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-                try
-                {
-                    progress.ChangeDescription(command.ToString());
-                    ZipFile.ExtractToDirectory(Path.Combine(bag.TargetSaveDirectory, command.FileName), renewDirectory);
-                    if (!((IInstaller)new Installer()).InstalInSetup(SetupTaskEnum.Renew, null, Run.GrantUserAccess, renewDirectory,
-                            SetupProgramInfo.Load(Run.InstallDirectory, renewDirectory), progress, new ProgressBar(), SetupTaskEnum.Full, Run.InstallDirectory, null, Run.ShortcutLevel))
-                        return;
-                }
-                finally
-                {
-                    if (Directory.Exists(renewDirectory))
-                        Directory.Delete(renewDirectory, true);
-                }
+                progress.ChangeDescription(command.ToString());
+                if (!Installer.ApplyPackage(Path.Combine(bag.TargetSaveDirectory, command.FileName), Run.InstallDirectory, progress))
+                    return;
             }
             foreach (var command in request.RenewCommands)
             {

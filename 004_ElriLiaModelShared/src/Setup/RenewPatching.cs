@@ -1,15 +1,11 @@
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Threading.Tasks;
 using MileRex;
-using MileRex.Model.Setup.Setup;
-using MileRex.Model.Shared;
 using MileRex.Model.Shared.Enums;
 using MileRex.Model.Shared.Ini;
 using MileRex.Model.Shared.Ini.AutoRenew;
-using MileRex.Model.Shared.InstallationData;
 using MileRex.Model.Shared.UIInteraction;
 using MileRex.Model.Shared.VersionsStuff;
 using ElriLia.Model.Setup.Installing;
@@ -118,22 +114,10 @@ public class CustomPatch
     {
         foreach (var item in _dump.Chain)
         {
-            var directory = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            try
+            if (!Installer.ApplyPackage(item.FullPath, _dump.ProgramPath, new Progress(_uiInteraction)))
             {
-                ZipFile.ExtractToDirectory(item.FullPath, directory);
-                var info = SetupProgramInfo.Load(_dump.ProgramPath, directory);
-                if (!((IInstaller)new Installer()).InstalInSetup(SetupTaskEnum.Renew, null, null, directory, info, new Progress(_uiInteraction), new ProgressBar(),
-                        SetupTaskEnum.Renew, _dump.ProgramPath, null, MainFileShortcutLevel.None))
-                {
-                    errors.Add(item.FileName);
-                    return;
-                }
-            }
-            finally
-            {
-                if (Directory.Exists(directory))
-                    Directory.Delete(directory, true);
+                errors.Add(item.FileName);
+                return;
             }
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using MileRex;
 using MileRex.CheckVersion.ErrorResults;
@@ -97,6 +98,26 @@ namespace ElriLia.Model.Setup.Installing
             lst.Save(Path.Combine(curInstallDirectory, InstallableLstFile.LstBagFileName));
             setupIni.Save(Path.Combine(curInstallDirectory, SetupIni.DefaultFileName));
             return true;
+        }
+
+        /// <summary>
+        /// Applies an update package (a zipped distribution) to the program folder as Renew does,
+        /// unpacked in a temp folder that is removed afterwards.
+        /// </summary>
+        public static bool ApplyPackage(string package, string programPath, Progress progress)
+        {
+            var directory = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            try
+            {
+                ZipFile.ExtractToDirectory(package, directory);
+                return new Installer().InstalInSetup(SetupTaskEnum.Renew, null, null, directory, SetupProgramInfo.Load(programPath, directory), progress, new ProgressBar(),
+                    SetupTaskEnum.Renew, programPath, null, MainFileShortcutLevel.None);
+            }
+            finally
+            {
+                if (Directory.Exists(directory))
+                    Directory.Delete(directory, true);
+            }
         }
 
         /// <summary>
