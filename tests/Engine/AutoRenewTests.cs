@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.IO.Compression;
-using System.Security.Cryptography;
-using System.Text;
 using MileRex.Impl;
 using MileRex.Model.Shared.Enums;
 using MileRex.Model.Shared.UIInteraction;
@@ -33,7 +31,7 @@ public class AutoRenewTests : IDisposable
         _server = new FtpServer(ftp);
 
         var setup = Path.Combine(_root, "setup");
-        WriteDistribution(setup, "1.0", null, ("demo.exe", "exe 1.0"), ("data/readme.txt", "text"));
+        Distribution.Write(setup, Id, "", "1.0", null, ("demo.exe", "exe 1.0"), ("data/readme.txt", "text"));
         NewSetup().RunSetup(InstallDir, setup, false, false, false, string.Empty, null, false);
         File.WriteAllText(Path.Combine(InstallDir, "AutoRenew.ini"), $"[AutoRenew]\nServer={_server.Url}\n");
     }
@@ -49,23 +47,8 @@ public class AutoRenewTests : IDisposable
     private void Package(string ftp, string from, string to, params (string Name, string Text)[] files)
     {
         var dir = Path.Combine(_root, "pkg" + to);
-        WriteDistribution(dir, to, from, files);
+        Distribution.Write(dir, Id, "", to, from, files);
         ZipFile.CreateFromDirectory(dir, Path.Combine(ftp, $"{Id}{from.Replace('.', '_')}-{to.Replace('.', '_')}.rnw"));
-    }
-
-    private static void WriteDistribution(string dir, string version, string versionFrom, params (string Name, string Text)[] files)
-    {
-        Directory.CreateDirectory(dir);
-        File.WriteAllText(Path.Combine(dir, "Setup.ini"), $"[Program]\nId={Id}\nName=Demo\nVersion={version}\nMainFile=demo.exe\nRenewMask={Id}\n"
-            + (versionFrom == null ? "" : $"[Renew]\nFrom={versionFrom}\n"));
-        var lst = new StringBuilder();
-        foreach (var (name, text) in files)
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(dir, name)));
-            File.WriteAllText(Path.Combine(dir, name), text);
-            lst.AppendLine($"{name}|{Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(text)))}|{(name.EndsWith(".exe") ? 1 : 0)}");
-        }
-        File.WriteAllText(Path.Combine(dir, "Setup.lst"), lst.ToString());
     }
 
     [Fact]

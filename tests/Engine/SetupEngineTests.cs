@@ -3,8 +3,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
-using System.Security.Cryptography;
-using System.Text;
 using MileRex.CheckVersion.ErrorResults;
 using MileRex.Impl;
 using MileRex.Model.Shared.Enums;
@@ -42,21 +40,8 @@ public class SetupEngineTests : IDisposable
     private void Install(string setupDir, MainFileShortcutLevel level = MainFileShortcutLevel.None) =>
         NewSetup(level).RunSetup(InstallDir, setupDir, false, false, false, string.Empty, "Group " + _id, false);
 
-    private void WriteDistribution(string dir, string version, string versionFrom, params (string Name, string Text)[] files)
-    {
-        Directory.CreateDirectory(dir);
-        var ini = $"[Program]\nId={_id}\nName=Demo {_id}\nVersion={version}\nMainFile=demo.exe\nRenewMask={_id}\n";
-        File.WriteAllText(Path.Combine(dir, "Setup.ini"), ini + (versionFrom == null ? "" : $"[Renew]\nFrom={versionFrom}\n"));
-        var lst = new StringBuilder();
-        foreach (var (name, text) in files)
-        {
-            var path = Path.Combine(dir, name);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, text);
-            lst.AppendLine($"{name}|{Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(text)))}|{(name.EndsWith(".exe") ? 1 : 0)}");
-        }
-        File.WriteAllText(Path.Combine(dir, "Setup.lst"), lst.ToString());
-    }
+    private void WriteDistribution(string dir, string version, string versionFrom, params (string Name, string Text)[] files) =>
+        Distribution.Write(dir, _id, "", version, versionFrom, files);
 
     [Fact]
     public void InstallGoesThroughItsStarter()

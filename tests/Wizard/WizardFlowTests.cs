@@ -5,8 +5,6 @@ using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Reflection;
-using System.Security.Cryptography;
-using System.Text;
 using System.Threading.Tasks;
 using ElriLia.Model.SupportRequest;
 using MileRex.Impl;
@@ -61,21 +59,8 @@ public partial class WizardFlowTests : IDisposable
         Directory.Delete(_root, true);
     }
 
-    void WriteDistribution(string dir, string version, string versionFrom, params (string Name, string Text)[] files)
-    {
-        Directory.CreateDirectory(dir);
-        File.WriteAllText(Path.Combine(dir, "Setup.ini"), $"[Program]\nId={_id}\nName=Demo {_id}\nVersion={version}\nMainFile=demo.exe\nRenewMask={_id}\nAutoRenew=1\n"
-            + (versionFrom == null ? "" : $"[Renew]\nFrom={versionFrom}\n"));
-        var lst = new StringBuilder();
-        foreach (var (name, text) in files)
-        {
-            var path = Path.Combine(dir, name);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, text);
-            lst.AppendLine($"{name}|{Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(text)))}|{(name.EndsWith(".exe") ? 1 : 0)}");
-        }
-        File.WriteAllText(Path.Combine(dir, "Setup.lst"), lst.ToString());
-    }
+    void WriteDistribution(string dir, string version, string versionFrom, params (string Name, string Text)[] files) =>
+        Tests.Engine.Distribution.Write(dir, _id, "AutoRenew=1\n", version, versionFrom, files);
 
     void WriteStationConfig() =>
         File.WriteAllText(Path.Combine(SetupDir, "InstCfg.ini"), $"[Station]\nName=ST{_id}\nToolSettings=Tools.ini\nRoot={Path.Combine(_root, "stations")}\n");
