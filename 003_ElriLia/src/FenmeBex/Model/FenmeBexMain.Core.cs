@@ -51,7 +51,7 @@ namespace FenmeBex.Model
         {
             _windowsManager = windowManager;
             uiInteractionClass = new UIInteractionClass(windowManager, true);
-            SplashHelper.Instance.WindowManager = SupportHelper.WindowManager = windowManager;
+            SupportHelper.WindowManager = windowManager;
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace FenmeBex.Model
 
             _windowsManager = windowsManager;
             uiInteractionClass = new MileRex.Model.Shared.UIInteraction.UIInteractionClass(windowsManager, true);
-            SplashHelper.Instance.WindowManager = SupportHelper.WindowManager = windowsManager;
+            SupportHelper.WindowManager = windowsManager;
 
 #if !WPF_APP
             if (SupportHelper.LoggerConfigurationGetCurrentFileName("") == null || doLoggerInit)

@@ -13,8 +13,8 @@ namespace FenmeBex.Model
     {
         public static SplashHelper Instance { get; } = new SplashHelper();
 
-        /// <summary>The window manager of the library's host; FenmeBexMain sets it.</summary>
-        public IWindowManager WindowManager { get; set; }
+        /// <summary>The window manager of the library's host, SupportHelper's.</summary>
+        public IWindowManager WindowManager => SupportHelper.WindowManager;
 
         public SplashInfoData SplashInfo { get; } = new SplashInfoData();
 
