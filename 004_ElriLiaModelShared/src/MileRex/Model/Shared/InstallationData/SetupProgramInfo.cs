@@ -12,8 +12,6 @@ namespace MileRex.Model.Shared.InstallationData
     /// </summary>
     public class SetupProgramInfo
     {
-        public const string InstCfgFileName = "InstCfg.ini";
-
         public SetupProgramInfo()
         {
         }
@@ -44,7 +42,7 @@ namespace MileRex.Model.Shared.InstallationData
         public bool? AutoRenewActive { get; set; }
         public bool AutoRenewSupport { get; set; }
         public bool HideExecCheckBox { get; set; }
-        public bool InstCfgSetupExists => !string.IsNullOrEmpty(SetupDirectory) && File.Exists(Path.Combine(SetupDirectory, InstCfgFileName));
+        public bool InstCfgSetupExists => !string.IsNullOrEmpty(SetupDirectory) && File.Exists(Path.Combine(SetupDirectory, InstCfgIni.DefaultFileName));
         /// <summary>The file list a distribution is built from.</summary>
         public ProgrInstData ProgrInstData { get; set; } = new ProgrInstData();
 
