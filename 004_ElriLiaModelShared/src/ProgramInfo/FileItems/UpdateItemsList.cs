@@ -245,8 +245,7 @@ public partial class UpdateItemsList : FileItemsListBase<UpdateItem> {
         //Проверка наличия обновления для обновляемого файла
         //Если его нет, то выходим из рекурсии
         if (!allFilesDic.ContainsKey(versionTo)) {
-            // Nothing is recorded for this branch, and items already pushed by outer levels stay
-            // on the stack.
+            // Nothing is recorded for this branch.
             logger.Trace($"Обновление для версии '{versionTo}' отсутствует");
             return;
         }
@@ -297,7 +296,7 @@ public partial class UpdateItemsList : FileItemsListBase<UpdateItem> {
                     //Конец обработки 
                     batchStack.Push(file);
                     logger.Debug($"Теоретическая {s} -> {versionTo}  Level:{level} из Stack push \t {file}");
-                    // After this, the stack is cleared and the method returns, so the remaining
+                    // After this, the item is popped and the method returns, so the remaining
                     // items of this version are not visited.
                     EndOfRecursion(batchStack, batchDic);
                     batchStack.Pop();
