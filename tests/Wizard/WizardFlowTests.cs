@@ -17,7 +17,6 @@ using MileRex.Model.Shared.InstallationData;
 using MileRex.Model.Shared.SpecialTaskData;
 using MileRex.Model.Shared.UIInteraction;
 using MileRex.Model.Shared.UIInteraction.ForAuto;
-using MileRex.Model.Shared.UIInteraction.MessagesHandler;
 using MileRex.ViewModels;
 using MileRex.ViewModels.Enums;
 using MileRex.ViewModels.RenewSettings;
