@@ -15,9 +15,9 @@ namespace Ralvenor.UI.Wpf.Converters
             FalseValue = falseValue;
         }
 
-        public T TrueValue { get; set; }
+        public T TrueValue { get; }
 
-        public T FalseValue { get; set; }
+        public T FalseValue { get; }
 
         public virtual object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
