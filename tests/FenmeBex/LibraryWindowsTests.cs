@@ -10,6 +10,7 @@ using FenmeBex.Model;
 using MileRex.Model.Shared.MessageBox;
 using MileRex.ViewModels;
 using MileRex.ViewModels.SupportRequest;
+using Ralvenor.Localization;
 using Tests.Windows;
 using Tests.Wizard;
 using Xunit;
@@ -34,7 +35,9 @@ public class LibraryWindowsTests
         wrapper.ToolsStartup();
         FenmeBexMain.Instance.SetLanguge("ru-RU");
         Assert.Equal("ru-RU", CultureInfo.CurrentUICulture.Name);
+        Assert.Equal(LocalizationLanguage.Russian, Localizer.Instance.CurrentLang);
         CultureInfo.CurrentUICulture = culture;
+        Localizer.Instance.SelectLang(LocalizationLanguage.English);
         Assert.Equal(IntPtr.Zero, wrapper.SetApplicationHandle(5));
         Assert.Equal(5, wrapper.SetApplicationHandle(7));
         Assert.Equal(7, host.Root.MainWindowHandle);

@@ -7,6 +7,10 @@ using Ralvenor.Localization;
 using Ralvenor.UI.Common;
 using Xunit;
 
+// The localizer and the tools library are process-wide: the library's language switch changes the
+// texts other collections read, so collections run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests.Localization;
 
 [Collection("Localizer")]

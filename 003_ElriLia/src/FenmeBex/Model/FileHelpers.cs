@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using ElriLia.Model.Shared.ProgramInfo;
 using MileRex.Model.Shared.Ini;
+using Ralvenor.Localization;
 
 namespace FenmeBex.Model
 {
@@ -52,7 +53,16 @@ namespace FenmeBex.Model
     {
         public static LocalizationManager Instance { get; } = new LocalizationManager();
 
-        public void SetCurrentUiCulture(string language) => CultureInfo.CurrentUICulture = new CultureInfo(language);
+        /// <summary>
+        /// Sets the UI culture and the language of the text tables named like its language
+        /// ("ru-RU" gives Russian); a language without a table keeps the current one.
+        /// </summary>
+        public void SetCurrentUiCulture(string language)
+        {
+            CultureInfo.CurrentUICulture = new CultureInfo(language);
+            if (Enum.TryParse<LocalizationLanguage>(new CultureInfo(CultureInfo.CurrentUICulture.TwoLetterISOLanguageName).EnglishName, out var lang))
+                Localizer.Instance.SelectLang(lang);
+        }
     }
 
     public class LibConverter
