@@ -5,5 +5,4 @@ namespace Ralvenor.UI.Common.Abstractions;
 /// </summary>
 public interface IExecutableViewModel
 {
-    void Run();
 }
