@@ -2,13 +2,11 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Reflection;
 using MileRex.CheckVersion.ErrorResults;
 using MileRex.Impl;
 using MileRex.Model.Shared.Enums;
 using MileRex.Model.Shared.UIInteraction;
 using MileRex.Model.Shared.UIInteraction.ForAuto;
-using MileRex.Model.Shared.UIInteraction.Interfaces;
 using Tests.UIInteraction;
 using Xunit;
 
@@ -111,9 +109,7 @@ public class SetupEngineTests : IDisposable
     public void ACancelledCheckEndsInItsCancelMarker()
     {
         Install(SetupDir);
-        var yes = DispatchProxy.Create<IUserQuestionsHandler, ProgressTests.AnswerProxy>();
-        ((ProgressTests.AnswerProxy)(object)yes).Answer = UserQuestionResult.Yes;
-        var ui = new UIInteractionClass(new ProgressInteractionAuto(), yes);
+        var ui = new UIInteractionClass(new ProgressInteractionAuto(), ProgressTests.Answering(UserQuestionResult.Yes));
         ui.ProgressInteraction.RequestCancel("Cancel?", IntPtr.Zero);
 
         var errors = new Setup(RunMode.CheckIntegrity, MainFileShortcutLevel.None, true, false, true, ui).RunCheck(InstallDir, SetupDir);
@@ -227,9 +223,7 @@ public class SetupEngineTests : IDisposable
         var stations = Path.Combine(_root, "stations");
         File.WriteAllText(Path.Combine(SetupDir, "InstCfg.ini"), $"[Station]\nName=ST1\nToolSettings=Tools.ini\nRoot={stations}\n");
         Directory.CreateDirectory(Path.Combine(stations, "ST1"));
-        var no = DispatchProxy.Create<IUserQuestionsHandler, ProgressTests.AnswerProxy>();
-        ((ProgressTests.AnswerProxy)(object)no).Answer = UserQuestionResult.No;
-        var ui = new UIInteractionClass(new ProgressInteractionAuto(), no);
+        var ui = new UIInteractionClass(new ProgressInteractionAuto(), ProgressTests.Answering(UserQuestionResult.No));
 
         new Setup(RunMode.Interactive, MainFileShortcutLevel.None, true, false, true, ui).RunStationSetup(SetupDir);
 

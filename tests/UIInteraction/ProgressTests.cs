@@ -78,7 +78,7 @@ public class ProgressTests
         Assert.Equal(string.Empty, ui.ProgressInteraction.ExecutionActionMessage.Message);
     }
 
-    private static IUserQuestionsHandler Answering(UserQuestionResult answer)
+    internal static IUserQuestionsHandler Answering(UserQuestionResult answer)
     {
         var handler = DispatchProxy.Create<IUserQuestionsHandler, AnswerProxy>();
         ((AnswerProxy)(object)handler).Answer = answer;
