@@ -217,20 +217,15 @@ namespace ElriLia.ViewModel {
         }
 
         public Task<UIInteractionClass> ExecSplashWindowAsync(UIInteractionClass uiInteraction,string programId,string programName,string status,int showMiliseconds,bool showStatusPanel) {
-            SplashViewModel mvm = _viewModelFactory.Create<SplashViewModel>(
-                m=>m.Prepare(uiInteraction, programId, programName, status, showMiliseconds, showStatusPanel));
-
-            // The splash stays open while the caller reports through its interaction, so the
-            // window is not waited for.
-            _ = Task.Run(() => _viewManager.ShowModalAsync(mvm));
-            return Task.FromResult(mvm.SplashInteraction);
+            return Task.FromResult(ExecSplashWindow(uiInteraction, programId, programName, status, showMiliseconds, showStatusPanel));
         }
 
         public UIInteractionClass ExecSplashWindow(UIInteractionClass uiInteraction,string programId,string programName,string status,int showMiliseconds,bool showStatusPanel) {
             SplashViewModel mvm = _viewModelFactory.Create<SplashViewModel>(
                 m=>m.Prepare(uiInteraction,programId,programName,status,showMiliseconds,showStatusPanel));
 
-            // As above: the splash window is not waited for.
+            // The splash stays open while the caller reports through its interaction, so the
+            // window is not waited for.
             _ = Task.Run(() => _viewManager.ShowModalAsync(mvm));
             return mvm.SplashInteraction;
         }
