@@ -14,6 +14,7 @@ using MileRex.Model.Shared.Helpers;
 using MileRex.Model.Shared.Ini;
 using MileRex.Model.Shared.Ini.AutoRenew;
 using MileRex.Model.Shared.InstallationData;
+using MileRex.Model.Shared.Localization;
 using MileRex.Model.Shared.SpecialTaskData;
 using MileRex.Model.Shared.UIInteraction;
 using MileRex.Model.Shared.UIInteraction.ForAuto;
@@ -111,6 +112,30 @@ public partial class WizardFlowTests : IDisposable
         for (var i = 0; i < 200 && !File.Exists(started); i++)
             await Task.Delay(50);
         Assert.True(File.Exists(started));
+    }
+
+    [Fact]
+    public async Task ReinstallFromANewerDistributionKeepsUserFiles()
+    {
+        InstallBefore();
+        File.WriteAllText(Path.Combine(InstallDir, "user.txt"), "mine");
+        var newDir = Path.Combine(_root, "setup2");
+        Tests.Engine.Distribution.Write(newDir, _id, $"AutoRenew=1\nDirectory={InstallDir}\n", "2.0", null, ("demo.exe", "2.0"), ("data/readme.txt", "text 2.0"));
+
+        var run = new WizardRun(SetupProgramInfo.Load(null, newDir), Auto());
+        var selector = await run.Page<TaskSelectorViewModel>();
+        await selector.OnClickNext();
+        var install = await run.Page<InstallViewModel>();
+        Assert.True(install.SaveUserFiles);
+        install.CheckAgreementViewModel.UserApprovedAgreement = true;
+        await install.OnClickNext();
+        await (await run.Page<ShortcutsViewModel>()).OnClickNext();
+
+        var finish = await run.Page<FinishViewModel>();
+        Assert.Equal("Setup completed successfully.", finish.ResultString);
+        Assert.Equal("2.0", Setup.GetProgramInfo(InstallDir).ProgramVersionInstalled);
+        Assert.Equal("text 2.0", File.ReadAllText(Path.Combine(InstallDir, "data", "readme.txt")));
+        Assert.Equal("mine", File.ReadAllText(Path.Combine(InstallDir, "user.txt")));
     }
 
     [Fact]
@@ -319,6 +344,34 @@ public partial class WizardFlowTests : IDisposable
     }
 
     [Fact]
+    public async Task CancelledInstallEndsNotCompleted()
+    {
+        // The second file is a pipe that the test holds open: its copy waits until the test has cancelled.
+        WriteDistribution(SetupDir, "1.0", null, ("demo.exe", "main"), ("data/wait.txt", ""), ("data/readme.txt", "text"));
+        var pipe = Path.Combine(SetupDir, "data", "wait.txt");
+        File.Delete(pipe);
+        System.Diagnostics.Process.Start("mkfifo", pipe).WaitForExit();
+        var writer = new FileStream(pipe, FileMode.Open, FileAccess.ReadWrite);
+        var run = new WizardRun(SetupProgramInfo.Load(null, SetupDir), Auto());
+        var start = await run.Page<StartViewModel>();
+        start.SetupInstallSettingsViewModel.SelectedFolder = InstallDir;
+        start.SetupInstallSettingsViewModel.SelectedGroup = "Group " + _id;
+        start.CheckAgreementViewModel.UserApprovedAgreement = true;
+        await start.OnClickNext();
+        await (await run.Page<ShortcutsViewModel>()).OnClickNext();
+        await (await run.Page<ExecViewModel>()).OnClickCancelAsync();
+        writer.Dispose();
+
+        var finish = await run.Page<FinishViewModel>();
+        Assert.Equal("Setup finished with errors.", finish.ResultString);
+        Assert.Equal(new[] { Msg.CancelledByUser }, finish.ErrorList);
+        Assert.False(finish.ShowExecCheckBox);
+        Assert.False(File.Exists(Path.Combine(InstallDir, "data", "readme.txt")));
+        Assert.False(Setup.GetProgramInfo(InstallDir).IsProgramInstalled);
+        Assert.True(run.Ui.ResultMessagesHandler.ContainsErrors);
+    }
+
+    [Fact]
     public async Task SupportRequestIsMailedWithTheCheckAndTheAttachment()
     {
         InstallBefore();
@@ -370,7 +423,7 @@ public partial class WizardFlowTests : IDisposable
         var settings = await run.Page<RenewSettingsMainViewModel>();
         Assert.Equal(RenewSettingsTabIndexEnum.Internet, settings.SelectedTab);
 
-        settings.SelectedTab = RenewSettingsTabIndexEnum.Local;
+        settings.LocalTab.IsSelected = true; // a click on the tab, which the view binds to IsSelected
         ((RenewSettingsLocalViewModel)settings.LocalTab).LocalRootDir = Path.Combine(_root, "updates");
         await settings.OnClickNext();
 

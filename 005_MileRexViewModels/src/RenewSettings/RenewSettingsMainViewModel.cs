@@ -49,6 +49,9 @@ namespace MileRex.ViewModels.RenewSettings
             _viewModels[0] = new RenewSettingsInternetViewModel(_messageBoxService, _autoRenewIni, () => ViewModelLocalizer.GetValue("RenewSettingsInternetViewTitle"));
             _viewModels[1] = new RenewSettingsLocalViewModel(_autoRenewIni, messageBoxService);
             _viewModels[2] = new RenewSettingsOffViewModel(setupProgramInfo);
+            // The tab the user picks (the view binds each tab's IsSelected) becomes the selected tab.
+            foreach (var tab in _viewModels)
+                tab.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(TabViewModelBase.IsSelected) && tab.IsSelected) { _selectedTab = (RenewSettingsTabIndexEnum)Array.IndexOf(_viewModels, tab); SetSettings(); } };
 
             // Setting the tab also runs SetSettings, so the ini flag is normalized before any user
             // edit.

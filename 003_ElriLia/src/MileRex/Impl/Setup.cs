@@ -213,7 +213,7 @@ namespace MileRex.Impl
                 var run = new Controller.RunParameters
                 {
                     ProgramId = info.ProgramId,
-                    SetupDirectory = info.SetupDirectory ?? setupDirectory,
+                    SetupDirectory = setupDirectory ?? info.SetupDirectory,
                     InstallDirectory = installDirectory,
                     ShortcutLevel = _shortcutLevel,
                     AutoRenewActive = _autoRenewActive,
@@ -230,7 +230,7 @@ namespace MileRex.Impl
             }
             catch (UserCancelledException e)
             {
-                _uiInteraction.ResultMessagesHandler.HandleMessage(e.Message, ResultMessageType.Warning);
+                _uiInteraction.ResultMessagesHandler.HandleMessage(e.Message, ResultMessageType.WarningError);
             }
             catch (Exception e)
             {
