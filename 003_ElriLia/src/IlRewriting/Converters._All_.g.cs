@@ -74,7 +74,7 @@ namespace IlRewriting
 		public virtual double ToDouble()
 		{
 			object o = Value();
-			return System.Convert.ToDouble( o );
+			return o is char c ? c : System.Convert.ToDouble( o );
 		}
 
 		public override string ToString()

@@ -204,7 +204,7 @@ public sealed partial class UInt32Value : Variant
                     return val;
                 }
                 case TypeCode.UInt64:
-                return un ? fValue : fValue;
+                return (ulong)fValue;
                 case TypeCode.Double:
                 double dVal = un ? fValue : fValue;
                 return dVal;

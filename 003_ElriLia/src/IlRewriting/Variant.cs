@@ -25,7 +25,7 @@ namespace IlRewriting
 
 		public virtual float ToSingle()
 		{
-			return System.Convert.ToSingle( Value() );
+			return Value() is char c ? c : System.Convert.ToSingle( Value() );
 		}
 
 		public virtual IntPtr ToIntPtr()
@@ -88,6 +88,8 @@ namespace IlRewriting
 		{
 			object o = Value();
 			bool real = o is float || o is double;
+			if ( real && type == typeof( double ) )
+				return ToDouble();
 			// decimal holds every 64-bit integer, so only the target's range decides
 			decimal d = real ? Math.Truncate( System.Convert.ToDecimal( o ) ) : o switch
 			{
@@ -117,7 +119,7 @@ namespace IlRewriting
 				case TypeCode.UInt64:
 					return System.Convert.ChangeType( d, type );
 				case TypeCode.Double:
-					return real ? ToDouble() : ( double )d;
+					return ( double )d;
 				default:
 					throw new ArgumentException();
 			}

@@ -118,12 +118,12 @@ public abstract class StackValue
 
 	public virtual float ToSingle()
 	{
-		return Convert.ToSingle(Value());
+		return Value() is char c ? c : Convert.ToSingle(Value());
 	}
 
 	public virtual double ToDouble()
 	{
-		return Convert.ToDouble(Value());
+		return Value() is char c ? c : Convert.ToDouble(Value());
 	}
 
 	public virtual nint ToIntPtr()
@@ -139,6 +139,10 @@ public abstract class StackValue
 	{
 		object value = Value();
 		bool real = value is float || value is double;
+		if (real && type == typeof(double))
+		{
+			return ToDouble();
+		}
 		// decimal holds every 64-bit integer, so only the target's range decides.
 		decimal number = real ? Math.Truncate(Convert.ToDecimal(value)) : value switch
 		{
@@ -169,7 +173,7 @@ public abstract class StackValue
 		case TypeCode.UInt64:
 			return Convert.ChangeType(number, type);
 		case TypeCode.Double:
-			return real ? ToDouble() : (double)number;
+			return (double)number;
 		default:
 			throw new ArgumentException();
 		}

@@ -101,9 +101,9 @@ public sealed partial class UInt32Value : StackValue
 		case TypeCode.UInt64:
 			if (un)
 			{
-				return _value;
+				return (ulong)_value;
 			}
-			return _value;
+			return (ulong)_value;
 		case TypeCode.Double:
 			if (un)
 			{
