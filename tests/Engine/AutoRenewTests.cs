@@ -78,5 +78,12 @@ public class AutoRenewTests : IDisposable
         Assert.False(File.Exists(Path.Combine(InstallDir, "Changes.lst.counted")));
         // The distribution the program was installed from is rebuilt from the renewed program.
         Assert.Contains("Version = 1.2", File.ReadAllText(Path.Combine(_root, "setup", "Setup.ini")));
+
+        // Up to date now: nothing to renew, but the check still restores a damaged file.
+        File.WriteAllText(Path.Combine(InstallDir, "data", "readme.txt"), "damaged");
+        NewSetup().RunAutoRenew(InstallDir, withCheck: true);
+
+        Assert.False(_ui.ResultMessagesHandler.ContainsErrors, string.Join("; ", _ui.ResultMessagesHandler.Messages));
+        Assert.Equal("text", File.ReadAllText(Path.Combine(InstallDir, "data", "readme.txt")));
     }
 }

@@ -90,22 +90,21 @@ public abstract partial class AutoRenewStarterBase : RemotableStarterBase<AutoRe
     }
 
     /// <summary>
-    /// Unless the option is OnlyCheck, applies the last update batch; unless it is OnlyRenew,
-    /// self-renew follows. Any other option runs both steps. Every path returns 0.
+    /// Unless the option is OnlyCheck, applies the last update batch, when there is one; unless it
+    /// is OnlyRenew, self-renew follows. Any other option runs both steps. Every path returns 0.
     /// </summary>
     public override async Task<int> Start()
     {
         string program = ProgramId;
         var autoRenewIni = SetupIni.Load(program);
         var result = 0;
-        if (_renewOptions != RenewOptionsEnum.OnlyCheck)
+        if (_renewOptions != RenewOptionsEnum.OnlyCheck && FilesCatalog.Catalog.UpdateBatchesList.Length > 0)
         {
             bool isWindowsOs = OsCompatibility.IsWindows;
             var renewOsSettingsAll = _autoRenewIni.RenewOperation.GetRenewOsSettingsAll();
             await Setup.Controller.ApplyOsSettings(renewOsSettingsAll);
             var actionInteraction = CreateUIInteraction();
-            // Last() throws on an empty batch list, and the final entry is the batch that gets
-            // applied.
+            // The final entry is the batch that gets applied.
             UpdateItemOrdering.UpdateItemList? updateBatch = FilesCatalog.Catalog.UpdateBatchesList.Last();
             // Null file and command arrays become empty arrays, and a null version becomes an
             // empty string.
