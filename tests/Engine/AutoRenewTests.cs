@@ -11,7 +11,7 @@ namespace Tests.Engine;
 
 /// <summary>
 /// Auto renewal of an installed 1.0 program from the update packages 1.0-1.1 and 1.1-1.2 on an FTP
-/// distribution served by pyftpdlib on 127.0.0.1.
+/// distribution served by pyftpdlib on 127.0.0.1; with check, from a newer distribution in Distrib.
 /// </summary>
 public class AutoRenewTests : IDisposable
 {
@@ -85,5 +85,17 @@ public class AutoRenewTests : IDisposable
 
         Assert.False(_ui.ResultMessagesHandler.ContainsErrors, string.Join("; ", _ui.ResultMessagesHandler.Messages));
         Assert.Equal("text", File.ReadAllText(Path.Combine(InstallDir, "data", "readme.txt")));
+    }
+
+    [Fact]
+    public void WithCheckANewerDistributionInDistribIsTaken()
+    {
+        Distribution.Write(Path.Combine(_root, "Distrib"), Id, "AutoRenew=1\n", "2.0", null, ("demo.exe", "exe 2.0"), ("data/readme.txt", "text"));
+
+        NewSetup().RunAutoRenew(InstallDir, withCheck: true);
+
+        Assert.False(_ui.ResultMessagesHandler.ContainsErrors, string.Join("; ", _ui.ResultMessagesHandler.Messages));
+        Assert.Equal("2.0", Setup.GetProgramInfo(InstallDir).ProgramVersionInstalled);
+        Assert.Equal("exe 2.0", File.ReadAllText(Path.Combine(InstallDir, "demo.exe")));
     }
 }

@@ -80,7 +80,7 @@ namespace MileRex.Model.Setup.AutoRenew
             {
                 var distrib = new SetupIni(null, directory);
                 if (distrib.Exists && new RenewFileVersion(distrib.ProgramVersion).CompareTo(installed) > 0)
-                    return _lastVersion = new LastVersionDownloaded { isRepo = isRepo, NewSetupProgramInfo = SetupProgramInfo.Load(_curInstallDirectory, directory) };
+                    return _lastVersion = new LastVersionDownloaded { isRepo = isRepo, NewSetupProgramInfo = SetupProgramInfo.Load(null, directory) };
             }
             return null;
         }
