@@ -31,7 +31,7 @@ public class AutoRenewTests : IDisposable
         _server = new FtpServer(ftp);
 
         var setup = Path.Combine(_root, "setup");
-        Distribution.Write(setup, Id, "", "1.0", null, ("demo.exe", "exe 1.0"), ("data/readme.txt", "text"));
+        Distribution.Write(setup, Id, "AutoRenew=1\n", "1.0", null, ("demo.exe", "exe 1.0"), ("data/readme.txt", "text"));
         NewSetup().RunSetup(InstallDir, setup, false, false, false, string.Empty, null, false);
         File.WriteAllText(Path.Combine(InstallDir, "AutoRenew.ini"), $"[AutoRenew]\nServer={_server.Url}\n");
     }
@@ -78,6 +78,7 @@ public class AutoRenewTests : IDisposable
         Assert.False(File.Exists(Path.Combine(InstallDir, "Changes.lst.counted")));
         // The distribution the program was installed from is rebuilt from the renewed program.
         Assert.Contains("Version = 1.2", File.ReadAllText(Path.Combine(_root, "setup", "Setup.ini")));
+        Assert.Contains("AutoRenew = 1", File.ReadAllText(Path.Combine(_root, "setup", "Setup.ini")));
 
         // Up to date now: nothing to renew, but the check still restores a damaged file.
         File.WriteAllText(Path.Combine(InstallDir, "data", "readme.txt"), "damaged");

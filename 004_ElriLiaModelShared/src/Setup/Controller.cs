@@ -49,7 +49,7 @@ namespace ElriLia.Model.Shared.Setup
             public bool SkipMainFileSetup { get; set; }
             /// <summary>A distribution built from disk keeps its version instead of taking the installed one.</summary>
             public bool SkipSetOldVer { get; set; }
-            /// <summary>Whether a distribution built from disk supports auto-renew; null keeps it.</summary>
+            /// <summary>The auto-renew check choice a distribution build is given; the built Setup.ini keeps the program's AutoRenew flag.</summary>
             public bool? AutoRenewCheckOn { get; set; }
             /// <summary>Where the task installs; a station setup sets Station.</summary>
             public Destinations Destination { get; set; }

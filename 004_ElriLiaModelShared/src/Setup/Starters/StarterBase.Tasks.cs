@@ -222,7 +222,7 @@ namespace ElriLia.Model.Shared.Setup.Starters
 
         public void SkipSetOldVer() => Controller.Run.SkipSetOldVer = true;
 
-        /// <param name="autoRenewCheckOn">Whether the built distribution supports auto-renew; null keeps it.</param>
+        /// <param name="autoRenewCheckOn">The build's auto-renew check choice; the built distribution keeps the program's AutoRenew flag.</param>
         public void SetupInitValues(bool? autoRenewCheckOn = null) => Controller.Run.AutoRenewCheckOn = autoRenewCheckOn;
 
         /// <summary>

@@ -88,8 +88,6 @@ namespace MileRex.Model.Setup.CMT
                 _programInfo.ProgramVersion = installedVersion;
             if (!run.SkipMainFileSetup && string.IsNullOrEmpty(_programInfo.MainFile))
                 _programInfo.MainFile = Bag.FirstOrDefault(m => m.Exe == "1")?.FullName;
-            if (run.AutoRenewCheckOn.HasValue)
-                _programInfo.AutoRenewSupport = run.AutoRenewCheckOn.Value;
         }
 
         public void EndCreateProgramInfoFile()
