@@ -5,7 +5,7 @@ namespace MileRex.Model.Shared.VersionsStuff
 {
     /// <summary>
     /// What an update file name says: "{RenewMask}{from}-{to}.rn?", e.g. DEMO1_0-1_1.rnw (the mask ends
-    /// with a non-digit). "{RenewMask}-{to}.rn?" fits any earlier version. Each update package weighs 1,
+    /// with a non-digit). "{RenewMask}-{to}.rn?" names no start version. Each update package weighs 1,
     /// so the lightest chain is the one of fewest packages.
     /// </summary>
     public class RenewFileNameInfo

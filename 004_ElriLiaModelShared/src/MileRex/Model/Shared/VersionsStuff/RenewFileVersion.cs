@@ -43,7 +43,7 @@ namespace MileRex.Model.Shared.VersionsStuff
         public override string ToString() => Text;
 
         /// <summary>
-        /// The unknown version an update starts from when it fits any earlier version.
+        /// The unknown start version of an update file that names none ("{RenewMask}-{to}.rn?").
         /// </summary>
         public class NeedRenewFileVersion : RenewFileVersion
         {
