@@ -11,7 +11,7 @@ namespace Tests.Engine;
 
 /// <summary>
 /// Auto renewal of an installed 1.0 program from the update packages 1.0-1.1 and 1.1-1.2 on an FTP
-/// distribution served by pyftpdlib on 127.0.0.1.
+/// distribution served by pyftpdlib on 127.0.0.1; with check, from a newer distribution in Distrib.
 /// </summary>
 public class AutoRenewTests : IDisposable
 {
@@ -31,7 +31,7 @@ public class AutoRenewTests : IDisposable
         _server = new FtpServer(ftp);
 
         var setup = Path.Combine(_root, "setup");
-        Distribution.Write(setup, Id, "", "1.0", null, ("demo.exe", "exe 1.0"), ("data/readme.txt", "text"));
+        Distribution.Write(setup, Id, "AutoRenew=1\n", "1.0", null, ("demo.exe", "exe 1.0"), ("data/readme.txt", "text"));
         NewSetup().RunSetup(InstallDir, setup, false, false, false, string.Empty, null, false);
         File.WriteAllText(Path.Combine(InstallDir, "AutoRenew.ini"), $"[AutoRenew]\nServer={_server.Url}\n");
     }
@@ -78,5 +78,25 @@ public class AutoRenewTests : IDisposable
         Assert.False(File.Exists(Path.Combine(InstallDir, "Changes.lst.counted")));
         // The distribution the program was installed from is rebuilt from the renewed program.
         Assert.Contains("Version = 1.2", File.ReadAllText(Path.Combine(_root, "setup", "Setup.ini")));
+        Assert.Contains("AutoRenew = 1", File.ReadAllText(Path.Combine(_root, "setup", "Setup.ini")));
+
+        // Up to date now: nothing to renew, but the check still restores a damaged file.
+        File.WriteAllText(Path.Combine(InstallDir, "data", "readme.txt"), "damaged");
+        NewSetup().RunAutoRenew(InstallDir, withCheck: true);
+
+        Assert.False(_ui.ResultMessagesHandler.ContainsErrors, string.Join("; ", _ui.ResultMessagesHandler.Messages));
+        Assert.Equal("text", File.ReadAllText(Path.Combine(InstallDir, "data", "readme.txt")));
+    }
+
+    [Fact]
+    public void WithCheckANewerDistributionInDistribIsTaken()
+    {
+        Distribution.Write(Path.Combine(_root, "Distrib"), Id, "AutoRenew=1\n", "2.0", null, ("demo.exe", "exe 2.0"), ("data/readme.txt", "text"));
+
+        NewSetup().RunAutoRenew(InstallDir, withCheck: true);
+
+        Assert.False(_ui.ResultMessagesHandler.ContainsErrors, string.Join("; ", _ui.ResultMessagesHandler.Messages));
+        Assert.Equal("2.0", Setup.GetProgramInfo(InstallDir).ProgramVersionInstalled);
+        Assert.Equal("exe 2.0", File.ReadAllText(Path.Combine(InstallDir, "demo.exe")));
     }
 }
