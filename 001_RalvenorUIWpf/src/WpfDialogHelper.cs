@@ -77,7 +77,9 @@ public class WpfDialogHelper<T> where T : ViewModelExt
         _viewModel.Closed += ViewModel_Closed;
         try
         {
-            _window.ShowDialog();
+            // A close that came before the subscription ends the dialog without showing it.
+            if (!_viewModel.IsClosed)
+                _window.ShowDialog();
         }
         finally
         {

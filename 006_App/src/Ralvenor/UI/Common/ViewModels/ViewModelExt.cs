@@ -89,7 +89,16 @@ public class ViewModelExt : INotifyPropertyChanged
     /// </summary>
     public virtual Task<bool> RequestClose() => Task.FromResult(true);
 
-    public void Close() => Closed?.Invoke(this, EventArgs.Empty);
+    /// <summary>
+    /// Set by Close, so a view shown after the close ends at once.
+    /// </summary>
+    public bool IsClosed { get; private set; }
+
+    public void Close()
+    {
+        IsClosed = true;
+        Closed?.Invoke(this, EventArgs.Empty);
+    }
 }
 
 /// <summary>
