@@ -82,6 +82,9 @@ namespace MileRex.ViewModels
 				case SetupTaskEnum.SetAutorenewService:
 					await Task.Run(() => _mainViewActions.OnNext?.Invoke(new ExecViewModel(_mainViewActions, _setupProgramInfo, _executionSetupParameters, _uiInteraction, _messageBoxService)));
 					break;
+				case SetupTaskEnum.CreateControlStand:
+					await Task.Run(() => _mainViewActions.OnNext?.Invoke(new StartStationViewModel(_mainViewActions, _setupProgramInfo, _executionSetupParameters, _uiInteraction, _messageBoxService)));
+					break;
 				case SetupTaskEnum.CreateShortcuts:
 					await Task.Run(() => _mainViewActions.OnNext?.Invoke(new ShortcutsViewModel(_mainViewActions, _setupProgramInfo, _executionSetupParameters, _uiInteraction, _messageBoxService)));
 					break;
