@@ -7,6 +7,7 @@ using MileRex.Impl;
 using MileRex.Model.Shared.Enums;
 using MileRex.Model.Shared.UIInteraction;
 using MileRex.Model.Shared.UIInteraction.ForAuto;
+using MileRex.Model.Shared.UIInteraction.MessagesHandler;
 using Tests.UIInteraction;
 using Xunit;
 
@@ -115,7 +116,7 @@ public class SetupEngineTests : IDisposable
         var errors = new Setup(RunMode.CheckIntegrity, MainFileShortcutLevel.None, true, false, true, ui).RunCheck(InstallDir, SetupDir);
 
         Assert.IsType<CheckVerErrorUserCancelled>(Assert.Single(errors));
-        Assert.False(ui.ResultMessagesHandler.ContainsErrors);
+        Assert.Equal(ResultMessageType.WarningError, Assert.Single(ui.ResultMessagesHandler.Messages).ResultMessageType);
     }
 
     [Fact]
