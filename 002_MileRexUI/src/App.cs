@@ -25,8 +25,8 @@ public static class App {
     }
 
     /// <summary>
-    /// Readies the windows and their texts: the company resources, the text tables of the wizard
-    /// and of the given assemblies, the saved language. The tools library's WPF host calls it too,
+    /// Readies the windows and their texts: the company resources, the text tables of the wizard,
+    /// of the program model (ElriLia.Model.Shared) and of the given assemblies, the saved language. The tools library's WPF host calls it too,
     /// in a program that may run a WPF application of its own.
     /// </summary>
     public static void Prepare(params Assembly[] textAssemblies) {
@@ -35,7 +35,7 @@ public static class App {
         var application = Application.Current ?? new Application { ShutdownMode = ShutdownMode.OnExplicitShutdown };
         application.Resources.MergedDictionaries.Add(new ResourceDictionary { Source = WindowExtension.CompanyResourcesUri });
 
-        Localizer.Instance.AddAssemblies([typeof(MainViewModel).Assembly, typeof(MessageBoxViewModel).Assembly, .. textAssemblies]);
+        Localizer.Instance.AddAssemblies([typeof(MainViewModel).Assembly, typeof(MessageBoxViewModel).Assembly, typeof(SetupProgramInfo).Assembly, .. textAssemblies]);
         Localizer.Instance.SetDefaultAssembly(typeof(MainViewModel).Assembly.GetName().Name);
         LanguageSelectorHelper.RestoreSelectedLanguage();
     }

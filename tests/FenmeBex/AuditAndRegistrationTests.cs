@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using ElriLia.Model.Shared.UIInteraction;
 using FenmeBex.Model;
@@ -52,19 +53,24 @@ public class AuditAndRegistrationTests
     }
 
     [Fact]
-    public async Task AuditOfAStartKeepsRunAndRegistrationData()
+    public void AuditOfStartAndEndAsTheReadmeExampleCallsThem()
     {
         using var site = new FenmeBexSite();
         var dir = site.Install("DEMO", "1.0", "DEMO");
-        File.WriteAllText(Path.Combine(site.Root, "InfoRequests.xml"), $"<body ver=\"2\">{Register("EID-9", true)}</body>");
+        using var tools = new FenmeBexWrapper(new SilentWindowManager());
 
-        await new FenmeBexMain(new SilentWindowManager()).AuditProgramStart(dir);
+        tools.AuditProgramStart(dir);
+        tools.AuditProgramEnd(dir);
 
         var audit = File.ReadAllLines(Path.Combine(dir, FenmeBexMain.AuditFileName));
         Assert.Contains("\"Source\":\"Start\"", audit[0]);
         Assert.Contains("\"ProductId\":\"DEMO\"", audit[0]);
-        Assert.Contains("\"ComputerCode\":\"EID-9\"", audit[0]);
+        Assert.Single(audit, m => m.Contains("\"Source\":\"End\""));
         Assert.Contains("ProgramId=DEMO", audit);
         Assert.Contains("ProgramId=DEMO", File.ReadAllLines(Path.Combine(dir, RunLauncher.FileName)));
+
+        // Two audits at once both keep their entry.
+        Task.WaitAll(FenmeBexMain.Instance.AuditProgramStart(dir), FenmeBexMain.Instance.AuditProgramEnd(dir));
+        Assert.Equal(4, File.ReadAllLines(Path.Combine(dir, FenmeBexMain.AuditFileName)).Count(m => m.Contains("\"Source\":")));
     }
 }

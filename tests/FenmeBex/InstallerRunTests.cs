@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using ElriLia.Model.Shared.UIInteraction;
 using FenmeBex.Model;
 using MileRex.CheckVersion.ErrorResults;
+using MileRex.Model.Shared.Ini;
 using Xunit;
 
 namespace Tests.FenmeBexLibrary;
@@ -33,6 +34,19 @@ public class InstallerRunTests
         Assert.Equal(0, await main.DeleteProgramAsync(dir));
 
         Assert.Equal(new[] { $"/W:0,{dir}", "/C /S", $"/R{dir}", $"/S /U {dir}/setup.sh" }, File.ReadAllLines(Path.Combine(dir, "args.txt")));
+    }
+
+    [Fact]
+    public async Task SelfRenewSetupOfAProgramWhosePackageIsThere()
+    {
+        using var site = new FenmeBexSite();
+        var dir = site.Install("DEMO", "1.0", "DEMO");
+        File.WriteAllText(Path.Combine(dir, "TOOLS.exe"), "package");
+
+        await new FenmeBexMain(new SilentWindowManager()).AutoRenewSetupAsync(dir);
+
+        Assert.Equal("package", File.ReadAllText(Path.Combine(dir, "TOOLS.exe")));
+        Assert.True(new SetupIni(null, dir).AutoRenewActive);
     }
 
     [Fact]

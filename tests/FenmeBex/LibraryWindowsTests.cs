@@ -7,8 +7,11 @@ using ElriLia.Model.SupportRequest;
 using ElriLia.ViewModel.ImageBased;
 using ElriLia.ViewModel.News;
 using FenmeBex.Model;
+using ElriLia.Model.Shared.UIInteraction;
+using MileRex.Model.Shared.Ini.AutoRenew;
 using MileRex.Model.Shared.MessageBox;
 using MileRex.ViewModels;
+using MileRex.ViewModels.RenewSettings;
 using MileRex.ViewModels.SupportRequest;
 using Ralvenor.Localization;
 using Tests.Windows;
@@ -95,6 +98,7 @@ public class LibraryWindowsTests
         using var site = new FenmeBexSite();
         var host = new RootHost();
         using var wrapper = new FenmeBexWrapper(host.Root);
+        _ = new FenmeBexMain(new SilentWindowManager()); // as the product panel's load makes one
 
         await Task.Run(() => wrapper.SplashShow("Demo", 0, true)).WaitAsync(TimeSpan.FromSeconds(30));
         for (var i = 0; i < 100 && host.Shown.Count == 0; i++)
@@ -110,6 +114,28 @@ public class LibraryWindowsTests
         wrapper.SplashHide();
         Assert.False(wrapper.SplashVisible());
         Assert.True(closed);
+    }
+
+    [Fact]
+    public async Task RenewSettingsThroughTheWrapperAreSaved()
+    {
+        using var site = new FenmeBexSite();
+        var dir = site.Install("DEMO", "1.0", "DEMO");
+        var host = new RootHost();
+        host.Drive = async vm =>
+        {
+            var settings = await WizardRun.Page<RenewSettingsMainViewModel>((MainViewModel)vm);
+            settings.LocalTab.IsSelected = true;
+            ((RenewSettingsLocalViewModel)settings.LocalTab).LocalRootDir = Path.Combine(site.Root, "updates");
+            await settings.OnClickNext();
+        };
+        using var wrapper = new FenmeBexWrapper(host.Root);
+
+        await Task.Run(() => wrapper.RenewSettings(dir)).WaitAsync(TimeSpan.FromMinutes(1));
+
+        var saved = new AutoRenewIniRegistryProgram(dir);
+        Assert.True(saved.IsRenewModeLocal);
+        Assert.Equal(Path.Combine(site.Root, "updates"), saved.LocalRootDir);
     }
 
     [Fact]

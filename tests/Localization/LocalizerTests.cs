@@ -64,8 +64,10 @@ public class LocalizerTests
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", dir);
         try
         {
+            // Without a saved choice the language stays as it is.
+            L.SelectLang(LocalizationLanguage.Russian);
             LanguageSelectorHelper.RestoreSelectedLanguage();
-            Assert.Equal(LocalizationLanguage.English, L.CurrentLang);
+            Assert.Equal(LocalizationLanguage.Russian, L.CurrentLang);
             LanguageSelectorHelper.SaveSelectedLanguage(LocalizationLanguage.Russian);
             L.SelectLang(LocalizationLanguage.English);
             LanguageSelectorHelper.RestoreSelectedLanguage();

@@ -27,6 +27,9 @@ namespace FenmeBex.Model
         /// <summary>Where the audit of a program's runs goes, in its folder.</summary>
         public const string AuditFileName = "Audit.log";
 
+        /// <summary>One audit at a time writes the audit and run list files.</summary>
+        private static readonly object AuditLock = new object();
+
         private static FenmeBexMain _instance;
 
         private readonly SplashHelper _splashHelper = SplashHelper.Instance;
@@ -81,7 +84,7 @@ namespace FenmeBex.Model
         {
             var programInfo = new SetupProgramInfo(programPath);
             programInfo.Load();
-            var settings = new SpecialDataRenewSettings(new AutoRenewIniRegistry(programPath), new InstCfgIni(programPath));
+            var settings = new SpecialDataRenewSettings(new AutoRenewIniRegistryProgram(programPath), new InstCfgIni(programPath));
             _windowsManager.ExecAutoRenewSetupWindowAsync(uiInteractionClass, programInfo, settings).GetAwaiter().GetResult();
         }
 
@@ -129,11 +132,14 @@ namespace FenmeBex.Model
             if (string.IsNullOrEmpty(programPath))
                 programPath = ProgramPath;
             var ini = new SetupIni(null, programPath);
-            RunAuditProgramStartEnd(ini.ProgramId, runList =>
+            lock (AuditLock)
             {
-                var registration = new ProductRegistrationInfo(kind, VendorId, ini.ProgramId, ini.LastVersion, _windowsManager, out _);
-                File.AppendAllLines(Path.Combine(programPath, AuditFileName), new[] { registration.ToEi1Request().RequestBody }.Concat(runList).Append(""));
-            });
+                RunAuditProgramStartEnd(ini.ProgramId, runList =>
+                {
+                    var registration = new ProductRegistrationInfo(kind, VendorId, ini.ProgramId, ini.LastVersion, _windowsManager, out _);
+                    File.AppendAllLines(Path.Combine(programPath, AuditFileName), new[] { registration.ToEi1Request().RequestBody }.Concat(runList).Append(""));
+                });
+            }
         });
     }
 }

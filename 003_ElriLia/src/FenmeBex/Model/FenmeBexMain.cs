@@ -53,7 +53,6 @@ namespace FenmeBex.Model
 
             _windowsManager = windowsManager;
             uiInteractionClass = new MileRex.Model.Shared.UIInteraction.UIInteractionClass(windowsManager, true);
-            SupportHelper.WindowManager = windowsManager;
 
 #if !WPF_APP
             if (SupportHelper.LoggerConfigurationGetCurrentFileName("") == null || doLoggerInit)

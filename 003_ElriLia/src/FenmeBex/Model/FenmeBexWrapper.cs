@@ -273,7 +273,7 @@ public class FenmeBexWrapper : IElriLiaWrapper, IDisposable
 	/// <param name="programPath">Program home folder path. </param>
 	[Obfuscation(Exclude = true, ApplyToMembers = true)]
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	public void AuditProgramStart(string programPath = "") => _fenmeBexMain.AuditProgramStart(programPath);
+	public void AuditProgramStart(string programPath = "") => _fenmeBexMain.AuditProgramStart(programPath).GetAwaiter().GetResult();
 
 
 	/// <summary>
@@ -282,5 +282,5 @@ public class FenmeBexWrapper : IElriLiaWrapper, IDisposable
 	/// <param name="programPath">Program home folder path. </param>
 	[Obfuscation(Exclude = true, ApplyToMembers = true)]
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	public void AuditProgramEnd(string programPath = "") => _fenmeBexMain.AuditProgramEnd(programPath);
+	public void AuditProgramEnd(string programPath = "") => _fenmeBexMain.AuditProgramEnd(programPath).GetAwaiter().GetResult();
 }

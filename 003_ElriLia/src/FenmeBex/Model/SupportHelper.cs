@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using ElriLia.Model.Shared;
 using ElriLia.Model.Shared.ProgramInfo;
 using ElriLia.Model.Shared.Setup;
+using ElriLia.Model.Shared.UIInteraction;
 using ElriLia.Model.SupportRequest;
 using MileRex.Impl;
 using MileRex.Model.Shared;
@@ -27,8 +28,8 @@ namespace FenmeBex.Model
     /// </summary>
     public static class SupportHelper
     {
-        /// <summary>The window manager of the library's host; FenmeBexMain sets it.</summary>
-        public static IWindowManager WindowManager { get; set; }
+        /// <summary>The window manager the host gave the library (FenmeBexMain.Init); until then one without windows.</summary>
+        public static IWindowManager WindowManager { get; set; } = new SilentWindowManager();
 
         /// <summary>The ini of an external support service in a program folder: [Support] Mail, SmtpHost, SmtpPort.</summary>
         public static string ExternalSupportIni => "Support.ini";
@@ -153,7 +154,10 @@ namespace FenmeBex.Model
                 var source = Path.Combine(PathManager.Current.TemplatePath, packageName);
                 if (!File.Exists(source))
                     return 1;
-                File.Copy(source, Path.Combine(programInfo.ProgramPath, packageName), true);
+                var target = Path.Combine(programInfo.ProgramPath, packageName);
+                // The template folder is often the program folder itself: the package is there already.
+                if (Path.GetFullPath(source) != Path.GetFullPath(target))
+                    File.Copy(source, target, true);
             }
             var ini = new SetupIni(programInfo.ProgramId, programInfo.ProgramPath);
             ini.AutoRenewActive = activate;
