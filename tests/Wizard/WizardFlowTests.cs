@@ -313,6 +313,14 @@ public partial class WizardFlowTests : IDisposable
         var finish = await run.Page<FinishViewModel>();
         Assert.Equal("Building the distribution finished with errors.", finish.ResultString);
         Assert.Contains("not available in setup", finish.ErrorList.Single());
+
+        WriteStationConfig();
+        run = new WizardRun(SetupProgramInfo.Load(InstallDir, SetupDir), Auto());
+        selector = await run.Page<TaskSelectorViewModel>();
+        Assert.True(selector.IsStationAllowed);
+        selector.SelectedTask = SetupTaskEnum.CreateControlStand;
+        await selector.OnClickNext();
+        await run.Page<StartStationViewModel>();
     }
 
     [Fact]
