@@ -93,7 +93,7 @@ public class LibraryWindowsTests
     }
 
     [Fact]
-    public async Task SplashShowsProgressAndStatusUntilHidden()
+    public async Task SplashShowsProgressAndStatusUntilClosedAndShowsAgain()
     {
         using var site = new FenmeBexSite();
         var host = new RootHost();
@@ -111,9 +111,20 @@ public class LibraryWindowsTests
         await FenmeBexMain.Instance.SplashStatusAsync("Loading data");
         Assert.Equal(("Demo", 40, "Loading data"), (splash.ProgramName, splash.Progress, splash.Status));
 
+        wrapper.SplashProgress(100); // full progress closes the splash by itself
+        Assert.True(closed);
+        Assert.False(wrapper.SplashVisible());
+
+        await Task.Run(() => wrapper.SplashShow("Demo", 0, true)).WaitAsync(TimeSpan.FromSeconds(30));
+        for (var i = 0; i < 100 && host.Shown.Count < 2; i++)
+            await Task.Delay(20);
+        var second = Assert.IsType<SplashViewModel>(host.Shown[^1]);
+        Assert.NotSame(splash, second);
+        Assert.True(wrapper.SplashVisible());
+
         wrapper.SplashHide();
         Assert.False(wrapper.SplashVisible());
-        Assert.True(closed);
+        Assert.True(second.IsClosed);
     }
 
     [Fact]

@@ -1,6 +1,8 @@
+using System.Threading;
 using System.Threading.Tasks;
 using MileRex.Model.Shared;
 using MileRex.Model.Shared.UIInteraction;
+using MileRex.Model.Shared.UIInteraction.ForAuto;
 
 namespace FenmeBex.Model
 {
@@ -57,6 +59,9 @@ namespace FenmeBex.Model
         private void Shown(UIInteractionClass splash)
         {
             _splashInteraction = splash;
+            // Opened with showMiliseconds 0, the splash closes itself at full progress: then it is no longer visible.
+            if (splash.ProgressInteraction is ProgressInteractionAuto progress)
+                progress.OnApplyReportProgress += value => { if (value >= progress.Maximum) Interlocked.CompareExchange(ref _splashInteraction, null, splash); };
             SetupSubscriptionManager.Instance.SubscribeToMessageBoxRequest(splash.ExecAction);
             SetupSubscriptionManager.Instance.SubscribeToStatusRequest(splash.ExecAction);
         }
