@@ -87,9 +87,9 @@ public class MessageBoxService : IMessageBox
         IntPtr ownerHandle,
         params MessageBoxButton[] buttons)
     {
-        // Blocks the caller until the user answers; ConfigureAwait(false) lets the continuation
-        // avoid the captured context.
-        return ShowAsync(owner, message, title, icon, ownerHandle, buttons).ConfigureAwait(false).GetAwaiter().GetResult();
+        // Blocks the caller until the user answers; the box is asked from a pool thread, so its
+        // awaits do not resume on the blocked caller's context.
+        return Task.Run(() => ShowAsync(owner, message, title, icon, ownerHandle, buttons)).GetAwaiter().GetResult();
     }
     public MessageBoxButton? Show(string message, string title, Model.Shared.Enums.MessageBoxIcon icon, IntPtr ownerHandle, params MessageBoxButton[] buttons)
     {

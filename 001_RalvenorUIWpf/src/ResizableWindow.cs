@@ -209,9 +209,6 @@ namespace Ralvenor.UI.Wpf
             }
         }
 
-        [DllImport("User32.dll")]
-        static extern bool ClientToScreen(IntPtr hWnd, ref System.Drawing.Point lpPoint);
-
         /// <summary>
         /// Handles only 0x0024 to adjust the maximize area. It returns zero and leaves handled
         /// false, so WPF's own processing still runs.
@@ -253,7 +250,8 @@ namespace Ralvenor.UI.Wpf
                     Y = (int)_userPrefs.WindowTop
                 };
 
-                isPosInPreference = ClientToScreen(hwnd, ref topLeft);
+                // The saved bounds are already screen coordinates.
+                isPosInPreference = true;
                 if(isPosInPreference)
                 {
                     monitorWithTopLeft = User32.MonitorFromPoint(new User32.POINT(topLeft.X, topLeft.Y), User32.MonitorOptions.MONITOR_DEFAULTTONEAREST);
@@ -280,10 +278,10 @@ namespace Ralvenor.UI.Wpf
                 if (!User32.GetMonitorInfo(monitorWithTopLeft, monitorInfo))
                     return;
 
-                // The maximize position is relative to the window's monitor. The X offset is taken
-                // relative to that monitor's left edge; the Y value uses the work area top as is.
+                // The maximize position is relative to the window's monitor: both offsets are taken
+                // from that monitor's left and top edges.
                 mmi.ptMaxPosition.X = monitorInfo.rcWork.Left - monitorInfo.rcMonitor.Left;
-                mmi.ptMaxPosition.Y = monitorInfo.rcWork.Top;
+                mmi.ptMaxPosition.Y = monitorInfo.rcWork.Top - monitorInfo.rcMonitor.Top;
                 mmi.ptMaxSize.X = monitorInfo.rcWork.Right - monitorInfo.rcWork.Left;
                 mmi.ptMaxSize.Y = monitorInfo.rcWork.Bottom - monitorInfo.rcWork.Top;
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -17,9 +18,9 @@ public class UserQuestionsHandlerWpf : IUserQuestionsHandler
 {
     /// <summary>
     /// This dictionary is reached from whichever thread calls AskUser, including pool threads from
-    /// the async overloads.
+    /// the async overloads, so it is a concurrent one.
     /// </summary>
-    private Dictionary<string, UserQuestionResult> _prevAnswers = new Dictionary<string, UserQuestionResult>();
+    private ConcurrentDictionary<string, UserQuestionResult> _prevAnswers = new ConcurrentDictionary<string, UserQuestionResult>();
 
     public UserQuestionResult AskUser(string message, UserQuestionResult userQuestionResult, bool usePrevAnswer = false, IntPtr ownerHwnd = default)
     {
