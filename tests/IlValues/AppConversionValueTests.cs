@@ -45,6 +45,7 @@ public class AppConversionValueTests
         Assert.Throws<OverflowException>(() => new UInt64Value(ulong.MaxValue).Conv_ovf(typeof(long), true));
         Assert.Equal(5L, new UInt64Value(5).Conv_ovf(typeof(long), true));
         Assert.Throws<OverflowException>(() => new UInt32Value(70000).Conv_ovf(typeof(ushort), false));
+        Assert.Equal((nint)3000000000, new UInt32Value(3000000000).Conv_ovf(typeof(nint), false));
 
         // TypedValue hands the check to the class of its value.
         Assert.Throws<OverflowException>(() => new TypedValue((byte)200, typeof(byte)).Conv_ovf(typeof(sbyte), false));

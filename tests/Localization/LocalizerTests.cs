@@ -86,5 +86,6 @@ public class LocalizerTests
     {
         Assert.Equal("StartViewModel.NoSuchKey{?}", L.GetValue("MileRex.ViewModels", "StartViewModel", "NoSuchKey"));
         Assert.Equal("Nope:Main.Save", L.GetValue("Nope", "Main", "Save"));
+        Assert.False(L.TryAddAssembly("NoSuchAssembly"));
     }
 }

@@ -44,9 +44,9 @@ public sealed partial class UInt32Value : StackValue
 		{
 			if (IntPtr.Size == 4)
 			{
-				return new nuint(un ? checked((uint)(int)_value) : _value);
+				return new nint(un ? checked((int)_value) : checked((int)_value));
 			}
-			return new nuint(un ? (ulong)_value : (ulong)_value);
+			return new nint(un ? (long)_value : (long)_value);
 		}
 		if (type == typeof(nuint))
 		{

@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -157,7 +158,16 @@ public sealed class Localizer : ILocalizer, INotifyPropertyChanged
         if (ContainsAssembly(assName))
             return false;
 
-        Assembly? ass = Assembly.Load(assName);
+        Assembly? ass;
+        try
+        {
+            ass = Assembly.Load(assName);
+        }
+        catch (FileNotFoundException)
+        {
+            // An assembly that cannot be found is not added.
+            ass = null;
+        }
 
         if (ass is null)
             return false;
@@ -341,7 +351,9 @@ public sealed class Localizer : ILocalizer, INotifyPropertyChanged
                 continue;
 
             // Expects one flat JSON object of string to string; malformed JSON throws.
-            Dictionary<string, string> deserializedData = JsonSerializer.Deserialize<Dictionary<string, string>>(stream)!;
+            Dictionary<string, string> deserializedData;
+            using (stream)
+                deserializedData = JsonSerializer.Deserialize<Dictionary<string, string>>(stream)!;
 
             foreach (var pair in deserializedData)
             {
@@ -398,7 +410,9 @@ public sealed class Localizer : ILocalizer, INotifyPropertyChanged
             if (stream is null)
                 continue;
 
-            var languageInfo = JsonSerializer.Deserialize<List<LocalizationLanguageInfo>>(stream);
+            List<LocalizationLanguageInfo>? languageInfo;
+            using (stream)
+                languageInfo = JsonSerializer.Deserialize<List<LocalizationLanguageInfo>>(stream);
             languages.AddRange(languageInfo!);
         }
 
