@@ -323,12 +323,12 @@ public class ProgramInfoFullViewModel : ViewModelExt
         await priledor.BuildDistribAsync(this.InstalledPath, Path.Combine(IOHelperShared.GetDownloadsRalvenorInstFolder(), "Testing", this.ProgramId));
     }
 
-    private async Task AuditProgramStart()
+    private async void AuditProgramStart()
     {
         await this.BuildToolsMain().AuditProgramStart(this.InstalledPath);
     }
 
-    private async Task AuditProgramEnd()
+    private async void AuditProgramEnd()
     {
         await this.BuildToolsMain().AuditProgramEnd(this.InstalledPath);
     }
