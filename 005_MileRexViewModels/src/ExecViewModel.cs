@@ -569,11 +569,11 @@ namespace MileRex.ViewModels
 
         public override async Task OnClickCancelAsync()
         {
-            await OnCancelAsync(ViewModelLocalizer.GetValue("CancelConfirmMessage"));
-            // The flag is written after the confirmation returns, so RunWorkerCompleted reads
-            // whichever button was clicked last; cancel leads to the finish page, exit closes the
-            // wizard.
+            // The flag is written before the confirmation, so RunWorkerCompleted reads whichever
+            // button was clicked last, also when the work ends before the confirmation returns;
+            // cancel leads to the finish page, exit closes the wizard.
             _isExitClicked = false;
+            await OnCancelAsync(ViewModelLocalizer.GetValue("CancelConfirmMessage"));
         }
 
         public override async Task<bool> RequestClose()
@@ -586,8 +586,8 @@ namespace MileRex.ViewModels
 
         public override async Task OnClickExitAsync()
         {
-            await OnCancelAsync(ViewModelLocalizer.GetValue("ExitConfirmMessage"));
             _isExitClicked = true;
+            await OnCancelAsync(ViewModelLocalizer.GetValue("ExitConfirmMessage"));
         }
 
         /// <summary>

@@ -32,7 +32,7 @@ namespace MileRex.ViewModels
                     OnPropertyChanged(nameof(NextButtonInvalidToolTip));
                 }, _messageBoxService, _mainViewActions.GetHandle());
             // This writes the program's stored desktop preference into the shared parameters each
-            // time the step is built, including when a clone is made on back navigation.
+            // time the step is built; a clone made on back navigation restores the user's choice.
             IsShortcutDesktopChecked = !setupProgramInfo.ShortcutDesktop.HasValue || setupProgramInfo.ShortcutDesktop.Value;
         }
 
@@ -62,8 +62,13 @@ namespace MileRex.ViewModels
         /// </summary>
         protected override ISetupStepViewModel CreateViewModelAndFillProps()
         {
+            // The flag is read before construction because the new instance's constructor resets it.
+            var desktopChecked = IsShortcutDesktopChecked;
             return new StartStationViewModel(_mainViewActions, _setupProgramInfo, _executionSetupParameters,
-                _uiInteraction, _messageBoxService);
+                _uiInteraction, _messageBoxService)
+            {
+                IsShortcutDesktopChecked = desktopChecked
+            };
         }
         
         public override async Task OnClickNext()

@@ -83,6 +83,8 @@ public partial class WizardFlowTests : IDisposable
     public async Task InstallFromTheStartPageThenRunTheProgram()
     {
         var run = new WizardRun(SetupProgramInfo.Load(null, SetupDir), Auto());
+        // A start without launch options opens the same page.
+        Assert.IsType<StartViewModel>(new MainViewModel(SetupProgramInfo.Load(null, SetupDir), run.Ui, run, run).SelectedViewModel);
         var start = await run.Page<StartViewModel>();
         Assert.True(start.NextNotAvailable);
         start.SetupInstallSettingsViewModel.SelectedFolder = InstallDir;
@@ -161,6 +163,9 @@ public partial class WizardFlowTests : IDisposable
         var run = new WizardRun(SetupProgramInfo.Load(null, SetupDir), Auto());
         var station = await run.Page<StartStationViewModel>();
         Assert.True(station.NextNotAvailable);
+        station.IsShortcutDesktopChecked = false;
+        // Back from the next page rebuilds the step with the user's choice.
+        Assert.False(((StartStationViewModel)station.Clone()).IsShortcutDesktopChecked);
         station.CheckAgreementViewModel.UserApprovedAgreement = true;
         await station.OnClickNext();
 

@@ -35,13 +35,12 @@ namespace MileRex.ViewModels.ModelViewModels
         }
 
         /// <summary>
-        /// Hashing is case-sensitive while Equals ignores case, so two paths differing only in case
-        /// are equal yet may hash differently.
+        /// Hashing ignores case as Equals does, so two paths differing only in case hash alike.
         /// </summary>
         public override int GetHashCode()
         {
             // A null path hashes like an empty one.
-            return FullName?.GetHashCode() ?? string.Empty.GetHashCode();
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(FullName ?? string.Empty);
         }
 
         public override bool Equals(object obj)

@@ -179,10 +179,10 @@ namespace MileRex.ViewModels.SupportRequest
 		#region Кнопки
 		public override async Task OnClickExitAsync()
         {
-			await RequestCancelAsync(ViewModelLocalizer.GetValue("Messages", "ExitMessage"));
-			// The flag is set only after the cancel request returns. RunWorkerCompleted reads it,
-			// so this order decides whether Exit or Next wins.
+			// The flag is set before the cancel request, so RunWorkerCompleted reads it even when
+			// the check ends before the request returns; the last button clicked wins.
 			_isExitClicked = true;
+			await RequestCancelAsync(ViewModelLocalizer.GetValue("Messages", "ExitMessage"));
 		}
 
 		public override async Task OnClickNext()
@@ -191,8 +191,8 @@ namespace MileRex.ViewModels.SupportRequest
 			// is pending.
 			IsNavigationHided = true;
 			OnPropertyChanged(nameof(NextNotAvailable));
-			await RequestCancelAsync(ViewModelLocalizer.GetValue("ContinueWithoutCheck"));
 			_isExitClicked = false;
+			await RequestCancelAsync(ViewModelLocalizer.GetValue("ContinueWithoutCheck"));
 		}
 
 		private async Task RequestCancelAsync(string message)

@@ -113,12 +113,14 @@ namespace MileRex.ViewModels.SupportRequest
 
         protected override ISetupStepViewModel CreateViewModelAndFillProps()
         {
-            // The clone shares the same collection instance and parameters object, not copies.
-            return new RequestDescriptionViewModel(_mainViewActions, _setupProgramInfo, _executionSetupParameters, _uiInteraction, _messageBoxService, _supportRequestParameters)
+            // The clone shares the parameters object; its files are the same attachments, removed
+            // through the clone.
+            var vm = new RequestDescriptionViewModel(_mainViewActions, _setupProgramInfo, _executionSetupParameters, _uiInteraction, _messageBoxService, _supportRequestParameters)
             {
-                Files = Files,
                 Description = Description
             };
+            vm.Files = new ObservableCollection<FileViewModel>(Files.Select(m => new FileViewModel(m.Attachment, vm.RemoveFile)));
+            return vm;
         }
     }
 }

@@ -55,7 +55,10 @@ namespace MileRex.ViewModels.SupportRequest
 
         protected override ISetupStepViewModel CreateViewModelAndFillProps()
         {
-            return new SelectProgramViewModel(_mainViewActions, _setupProgramInfo, _executionSetupParameters, _uiInteraction, _messageBoxService);
+            return new SelectProgramViewModel(_mainViewActions, _setupProgramInfo, _executionSetupParameters, _uiInteraction, _messageBoxService)
+            {
+                SelectedProgram = SelectedProgram
+            };
         }
 
         public override async Task OnClickNext()
