@@ -89,6 +89,20 @@ public class AutoRenewTests : IDisposable
     }
 
     [Fact]
+    public void WithCheckAProgramWhoseRecordNamesNoDistributionIsNotRenewedFromOne()
+    {
+        // Nothing downloaded and nothing to rebuild: the packages renew it, the check finds no
+        // distribution to renew from and leaves it so.
+        var ini = Path.Combine(InstallDir, "Setup.ini");
+        File.WriteAllLines(ini, Array.FindAll(File.ReadAllLines(ini), m => !m.StartsWith("SetupDirectory")));
+
+        NewSetup().RunAutoRenew(InstallDir, withCheck: true);
+
+        Assert.False(_ui.ResultMessagesHandler.ContainsErrors, string.Join("; ", _ui.ResultMessagesHandler.Messages));
+        Assert.Equal("1.2", Setup.GetProgramInfo(InstallDir).ProgramVersionInstalled);
+    }
+
+    [Fact]
     public void WithCheckANewerDistributionInDistribIsTaken()
     {
         Distribution.Write(Path.Combine(_root, "Distrib"), Id, "AutoRenew=1\n", "2.0", null, ("demo.exe", "exe 2.0"), ("data/readme.txt", "text"));

@@ -68,11 +68,16 @@ public class LibraryWindowsTests
         Assert.Equal(dir, select.SelectedProgram.Value);
         Assert.Equal(new[] { "DEMO program", "TOOLS program" }, select.Programs.Select(m => m.Key));
 
+        // The synchronous form returns once the wizard has closed.
+        select = null;
+        await Task.Run(() => FenmeBexMain.Instance.SupportRequest(dir, "")).WaitAsync(TimeSpan.FromMinutes(1));
+        Assert.Equal(dir, select?.SelectedProgram.Value);
+
         // The external support: the program's Support.ini names where the request goes.
         var mail = SupportRequestSender.SupportMail;
         File.WriteAllText(Path.Combine(dir, SupportHelper.ExternalSupportIni), "[Support]\nMail=help@demo.example\n");
         await FenmeBexMain.Instance.SupportRequestAsync(dir, "").WaitAsync(TimeSpan.FromMinutes(1));
-        Assert.Equal(("help@demo.example", 2), (SupportRequestSender.SupportMail, host.Shown.Count));
+        Assert.Equal(("help@demo.example", 3), (SupportRequestSender.SupportMail, host.Shown.Count));
         SupportRequestSender.SupportMail = mail;
     }
 

@@ -56,6 +56,23 @@ public class IlRewritingValueTests
         Assert.Equal(3, new SingleVariant(3.9f).Conv_ovf(typeof(int), false));
         Assert.Throws<OverflowException>(() => new SingleVariant(float.NaN).Conv_ovf(typeof(int), false));
         Assert.Throws<OverflowException>(() => new Int64Variant(long.MaxValue).Conv_ovf(typeof(int), false));
+        Assert.Equal(new IntPtr(200), new UInt32Value(200).Conv_ovf(typeof(IntPtr), false));
+    }
+
+    [Fact]
+    public void SetValue_converts_a_number_and_an_element_accessor_reaches_its_element()
+    {
+        var number = new DoubleVariant();
+        number.SetValue(3);
+        Assert.Equal(3d, number.Value());
+        number.SetValue(2.5f);
+        Assert.Equal(2.5d, number.Value());
+
+        var array = new ArrayValue(new[] { 10, 20, 30 });
+        var element = new ElementAccessor(array, 1);
+        Assert.Equal(20, element.Value());
+        element.SetValue(25);
+        Assert.Equal(new[] { 10, 25, 30 }, (int[])array.Value());
     }
 
     [Fact]

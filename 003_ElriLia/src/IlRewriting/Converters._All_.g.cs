@@ -296,7 +296,7 @@ namespace IlRewriting
 
 		public override void SetValue( Object value )
 		{
-			m_value = ( double )value;
+			m_value = System.Convert.ToDouble( value );
 		}
 
 		public override Boolean ToBoolean()

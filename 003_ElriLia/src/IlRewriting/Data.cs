@@ -132,19 +132,19 @@ public sealed partial class UInt32Value : Variant
     {
         if (type == typeof(IntPtr))
         {
-            // With un on a 4-byte platform, values above 0x7FFFFFFF throw, because the inner cast
-            // to int is checked too.
+            // With un on a 4-byte platform, values above 0x7FFFFFFF throw, because the cast to int
+            // is checked.
             if (IntPtr.Size == 0x4)
-                return new UIntPtr(un ? checked((uint)(int)fValue) : fValue);
+                return new IntPtr(un ? checked((int)fValue) : (int)fValue);
             else if (!un)
             {
                 ulong val = fValue;
-                return new UIntPtr(val);
+                return new IntPtr((long)val);
             }
             else
             {
                 ulong val = fValue;
-                return new UIntPtr(val);
+                return new IntPtr((long)val);
             }
         }
         else if (type == typeof(UIntPtr))

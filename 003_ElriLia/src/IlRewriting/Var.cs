@@ -149,12 +149,12 @@ namespace IlRewriting
 
         public override object Value()
         {
-            return this.variable.Value();
+            return ((Array)this.variable.Value()).GetValue(this.index);
         }
 
         public override void SetValue(object value)
         {
-            this.variable.SetValue(value);
+            ((Array)this.variable.Value()).SetValue(value, this.index);
         }
     }
 

@@ -690,7 +690,7 @@ namespace FenmeBex.Model
 
             TaskLib.ExecuteTask(programInfo.SetupIni.ProgrammInstallFile, programInfo.ProgramPath);
 
-            SupportRequestAsyncNew(programInfo, files, color);
+            SupportRequestAsyncNew(programInfo, files, color).GetAwaiter().GetResult();
         }
 
         /// <summary>Launch support request dialog for a program in the template directory pay attention to proper selfrenew dlls and then run this procedure</summary>
@@ -1317,7 +1317,7 @@ namespace FenmeBex.Model
                 unc = "\"" + unc + "\"";
 
             if (unc.StartsWithUnicode("\""))
-                unc = unc.SubStringUnicode(1);
+                unc = unc.Trim('"');
 
             var str = $"/aboutbox2 \"{programName}\" \"{programVersion}\" \"{developYears}\" \"{supportEmail}\" \"{developers}\"";
 
@@ -1326,7 +1326,7 @@ namespace FenmeBex.Model
                     unc,
                     str,
                     Path.Combine(this.ProgramPath, this.SetupIni.ProgrammInstallFile),
-                    true);
+                    true).GetAwaiter().GetResult();
         }
 
         /// <summary>Show the "AboutBox" for current program with all the details.
@@ -1402,7 +1402,7 @@ namespace FenmeBex.Model
                 unc = "\"" + unc + "\"";
 
             if (unc.StartsWithUnicode("\""))
-                unc = unc.SubStringUnicode(1);
+                unc = unc.Trim('"');
 
             var str = $"/aboutbox2 \"{programName}\" \"{programVersion}\" \"{developYears}\" \"{supportEmail}\" \"{developers}\"";
 

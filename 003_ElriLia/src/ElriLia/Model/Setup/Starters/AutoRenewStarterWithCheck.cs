@@ -79,7 +79,7 @@ public class AutoRenewStarterWithCheck : AutoRenewStarterWithCheckBase
         if (lastDownloadedVersion != null)
             autoRenewApp.DownloadSetupIni(false);
         else
-            DistribFiles = true;
+            DistribFiles = false;
         BackupFiles(installDirName, directory.FullName, backupFiles);
         if (autoRenewApp.UpdatePossibility(false) == AutoRenewPossibilityEnum.UpdatePossible)
         {
