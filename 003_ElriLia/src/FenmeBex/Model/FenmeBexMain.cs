@@ -690,7 +690,7 @@ namespace FenmeBex.Model
 
             TaskLib.ExecuteTask(programInfo.SetupIni.ProgrammInstallFile, programInfo.ProgramPath);
 
-            SupportRequestAsyncNew(programInfo, files, color).GetAwaiter().GetResult();
+            Task.Run(() => SupportRequestAsyncNew(programInfo, files, color)).GetAwaiter().GetResult();
         }
 
         /// <summary>Launch support request dialog for a program in the template directory pay attention to proper selfrenew dlls and then run this procedure</summary>
@@ -1321,12 +1321,12 @@ namespace FenmeBex.Model
 
             var str = $"/aboutbox2 \"{programName}\" \"{programVersion}\" \"{developYears}\" \"{supportEmail}\" \"{developers}\"";
 
-            TaskLib.ExecuteAsync(
+            Task.Run(() => TaskLib.ExecuteAsync(
                     PathManager.Current.TemplatePath,
                     unc,
                     str,
                     Path.Combine(this.ProgramPath, this.SetupIni.ProgrammInstallFile),
-                    true).GetAwaiter().GetResult();
+                    true)).GetAwaiter().GetResult();
         }
 
         /// <summary>Show the "AboutBox" for current program with all the details.

@@ -44,7 +44,7 @@ public sealed partial class UInt32Value : StackValue
 		{
 			if (IntPtr.Size == 4)
 			{
-				return new nint(un ? checked((int)_value) : checked((int)_value));
+				return new nint(un ? checked((int)_value) : (int)_value);
 			}
 			return new nint(un ? (long)_value : (long)_value);
 		}
