@@ -1,10 +1,17 @@
 using System;
 using System.IO;
 using System.IO.Compression;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using ElriLia.Model.Setup.Starters;
+using ElriLia.Model.Shared.Setup;
 using MileRex.Impl;
 using MileRex.Model.Shared.Enums;
+using MileRex.Model.Shared.Exceptions;
 using MileRex.Model.Shared.UIInteraction;
 using MileRex.Model.Shared.UIInteraction.ForAuto;
+using Tests.UIInteraction;
 using Xunit;
 
 namespace Tests.Engine;
@@ -61,6 +68,24 @@ public class AutoRenewTests : IDisposable
         Assert.Equal("exe 1.2", File.ReadAllText(Path.Combine(InstallDir, "demo.exe")));
         Assert.Equal("added", File.ReadAllText(Path.Combine(InstallDir, "new.txt")));
         Assert.False(File.Exists(Path.Combine(InstallDir, "Renew.lst.locked")));
+    }
+
+    [Fact]
+    public async Task RepairWithTheProgressViewHidesTheViewBeforeAFailedDownloadClosesIt()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        File.WriteAllText(Path.Combine(InstallDir, "AutoRenew.ini"), $"[AutoRenew]\nServer=ftp://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/\n");
+        listener.Stop();
+        var splash = new SlowSplash();
+        var ui = new UIInteractionClass(new ProgressInteractionAuto(), ProgressTests.Answering(UserQuestionResult.Yes));
+        Controller.Run = new Controller.RunParameters { ProgramId = Id, InstallDirectory = InstallDir, UIInteraction = ui, WindowManager = splash.Manager() };
+        using var starter = new RepairStarter();
+
+        await Assert.ThrowsAsync<SomeErrorsException>(starter.Start);
+
+        Assert.True(splash.HiddenWhileOpen);
+        Assert.Equal("1.0", Setup.GetProgramInfo(InstallDir).ProgramVersionInstalled);
     }
 
     [Fact]

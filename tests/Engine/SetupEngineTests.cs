@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Threading.Tasks;
+using ElriLia.Model.Setup.Starters;
+using ElriLia.Model.Shared.Setup;
 using MileRex.CheckVersion.ErrorResults;
 using MileRex.Impl;
 using MileRex.Model.Shared.Enums;
@@ -230,6 +233,36 @@ public class SetupEngineTests : IDisposable
 
         Assert.True(ui.ResultMessagesHandler.ContainsErrors);
         Assert.False(File.Exists(Path.Combine(stations, "ST1", "demo.exe")));
+    }
+
+    [Fact]
+    public async Task StationStartWithTheProgressViewTakesTheDownloadPathToTheStationSetupVersion()
+    {
+        Install(SetupDir);
+        File.WriteAllText(Path.Combine(InstallDir, "AutoRenew.ini"), "[AutoRenew]\nServer=ftp://127.0.0.1/Updates-1.0\n");
+        var stSetup = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "STSetup")).FullName;
+        File.WriteAllText(Path.Combine(stSetup, "Setup.ini"), "[Installed]\nVersion=2.0\n");
+        try
+        {
+            var splash = new SlowSplash();
+            var ui = new UIInteractionClass(new ProgressInteractionAuto(), ProgressTests.Answering(UserQuestionResult.Yes));
+            Controller.Run = new Controller.RunParameters { ProgramId = _id, InstallDirectory = InstallDir, UIInteraction = ui, WindowManager = splash.Manager() };
+            using var starter = new StationStart();
+
+            Assert.Equal(0, await starter.Start());
+
+            Assert.True(splash.HiddenWhileOpen);
+            Assert.Equal("ftp://127.0.0.1/Updates-2.0", starter.DownloadPath);
+        }
+        finally
+        {
+            Directory.Delete(stSetup, true);
+        }
+    }
+
+    private class StationStart : StationInstallStarter
+    {
+        public string DownloadPath => _autoRenewIni.DownloadSource.Path;
     }
 
     [Fact]

@@ -28,10 +28,10 @@ namespace ElriLia.Model.Shared.Setup.Starters
                 {
                     uiInteractionClass.SendData(ActionReceiverNames.NameOfActualAction, "Подождите: выполняется поиск нового обновления");
 
-                    // This task is not awaited, so the download below runs at the same time. It
-                    // waits for the form to load and for the UI to allow continuing, then hides
-                    // the splash on the UI thread.
-                    var hideStartProductDistribPackSetupFormProgressTask = Task.Run(() =>
+                    // The download below starts once this task has ended. It waits for the form
+                    // to load and for the UI to allow continuing, then hides the splash on the UI
+                    // thread.
+                    var hideStartProductDistribPackSetupFormProgressTask = Task.Run(async () =>
                     {
                         try
                         {
@@ -43,7 +43,7 @@ namespace ElriLia.Model.Shared.Setup.Starters
 
                             if (!bloaded) return;
 
-                            uiInteractionClass.InvokeAsync(() =>
+                            await uiInteractionClass.InvokeAsync(() =>
                             {
                                 var delegateFuncHideForm = () =>
                                 {
@@ -60,10 +60,12 @@ namespace ElriLia.Model.Shared.Setup.Starters
                         catch (Exception exception)
                         {
 	                        // Any failure while hiding the form starts a repair on this background
-	                        // thread, alongside the download on the calling thread.
+	                        // thread, before the download on the calling thread.
 	                        RunRepair(uiInteractionClass);
                         }
                     });
+
+                    await hideStartProductDistribPackSetupFormProgressTask;
 
                     var renewIni = RenewIni.Load(_programPath, RenewIni.FileName());
 

@@ -38,7 +38,7 @@ namespace ElriLia.Model.Shared.Setup.Starters
 				{
 					uiInteractionClass.SendData(ActionReceiverNames.NameOfActualAction, "Подождите: выполняется поиск нового обновления");
 
-					var hideStartProductDistribPackSetupFormProgressTask = Task.Run(() =>
+					var hideStartProductDistribPackSetupFormProgressTask = Task.Run(async () =>
 					{
 						try
 						{
@@ -50,7 +50,7 @@ namespace ElriLia.Model.Shared.Setup.Starters
 
 							if (!bloaded) return;
 
-							uiInteractionClass.InvokeAsync(() =>
+							await uiInteractionClass.InvokeAsync(() =>
 							{
 								var delegateFuncHideForm = () =>
 								{
@@ -70,17 +70,21 @@ namespace ElriLia.Model.Shared.Setup.Starters
 						}
 					});
 
+					await hideStartProductDistribPackSetupFormProgressTask;
+
 					var localAutoRenewIni = AutoRenewIni.Build(_programPath);
 					
 					var tempAutoRenewIni = AutoRenewIni.Build(Path.Combine(_tempDirectory, "STSetup"));
+
+					var localVersionName = localAutoRenewIni.CurrentProgramVersionName;
 					
 					// The local ini object takes its version name from the copy under the temp
-					// "STSetup" folder.
+					// "STSetup" folder; the download path goes from the local version name to that one.
 					localAutoRenewIni.CurrentProgramVersionName = tempAutoRenewIni.CurrentProgramVersionName;
 					
-					if (_autoRenewIni.DownloadSource.Path.Contains(localAutoRenewIni.CurrentProgramVersionName))
+					if (_autoRenewIni.DownloadSource.Path.Contains(localVersionName))
 					{
-						_autoRenewIni.DownloadSource.Path.Replace(localAutoRenewIni.CurrentProgramVersionName, tempAutoRenewIni.CurrentProgramVersionName);
+						_autoRenewIni.DownloadSource.Path = _autoRenewIni.DownloadSource.Path.Replace(localVersionName, tempAutoRenewIni.CurrentProgramVersionName);
 					}
 				}
 			}
