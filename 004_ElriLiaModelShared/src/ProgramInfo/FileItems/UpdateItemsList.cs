@@ -400,9 +400,9 @@ public partial class UpdateItemsList : FileItemsListBase<UpdateItem> {
 
         var key = new RenewFileVersionPair(versionFrom, versionTo);
 
-        // An existing entry is replaced only when the stack length exceeds its stored ApplyWeight.
+        // For an existing pair, the lighter batch wins.
         if (batchDic.ContainsKey(key))
-            batchDic[key] = arrBatch.Length > batchDic[key].ApplyWeight ? batchFromStack : batchDic[key];
+            batchDic[key] = weight < batchDic[key].ApplyWeight ? batchFromStack : batchDic[key];
         else batchDic.Add(key, batchFromStack);
     }
 
