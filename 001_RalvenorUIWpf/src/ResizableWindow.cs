@@ -252,10 +252,7 @@ namespace Ralvenor.UI.Wpf
 
                 // The saved bounds are already screen coordinates.
                 isPosInPreference = true;
-                if(isPosInPreference)
-                {
-                    monitorWithTopLeft = User32.MonitorFromPoint(new User32.POINT(topLeft.X, topLeft.Y), User32.MonitorOptions.MONITOR_DEFAULTTONEAREST);
-                }
+                monitorWithTopLeft = User32.MonitorFromPoint(new User32.POINT(topLeft.X, topLeft.Y), User32.MonitorOptions.MONITOR_DEFAULTTONEAREST);
             }
 
             if(!isPosInPreference)
